@@ -1,0 +1,24 @@
+using Masa.Blazor;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+
+namespace SyveNo.Components.Pages
+{
+    [Authorize]
+    [Route("/notfound-page")]
+    public partial class NotFoundPage : ComponentBase
+    {
+        [Inject]
+        NavigationManager _navMagager { get; set; } = null!;
+        [Inject]
+        IPopupService _popSvc { get; set; } = null!;
+        protected override void OnInitialized()
+        {
+            // Redirects straight to login on initialization, so the buttons in the markup are
+            // rarely reached; the false arguments keep client-side routing without forcing a
+            // reload.
+            _navMagager.NavigateTo("/login", false, false);
+            base.OnInitialized();
+        }
+    }
+}
