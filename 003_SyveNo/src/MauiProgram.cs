@@ -44,7 +44,9 @@ public static class MauiProgram
         baseAddress = "https://client.airline.example/";
         builder.Services.AddSingleton<IUpgradeService, AndroidUpgradeService>();
 #else
-        baseAddress = "http://192.168.1.42:26000/";
+        // SYVENO_API_URL points the app at another back end (this machine's, in a run here).
+        baseAddress = Environment.GetEnvironmentVariable("SYVENO_API_URL") ?? "http://192.168.1.42:26000/";
+        builder.Services.AddScoped<IUpgradeService, UpgradeService>();
 #endif
 
 
@@ -120,7 +122,7 @@ public static class MauiProgram
 #if ANDROID
             return new Settings { ApiUrl = "https://client-dev.airline.example/", PayUrl = "https://p.airline.example", PolicyPrivacyUrl = "https://www.airline.example/Policy/Privacy" };
 #else
-            return new Settings { ApiUrl = "http://192.168.1.42:26000", PayUrl = "https://p.airline.example", PolicyPrivacyUrl = "https://www.airline1.example/Policy/Privacy" };
+            return new Settings { ApiUrl = baseAddress.TrimEnd('/'), PayUrl = Environment.GetEnvironmentVariable("SYVENO_PAY_URL") ?? "https://p.airline.example", PolicyPrivacyUrl = Environment.GetEnvironmentVariable("SYVENO_PRIVACY_URL") ?? "https://www.airline1.example/Policy/Privacy" };
 #endif
         });
         // base address - API server

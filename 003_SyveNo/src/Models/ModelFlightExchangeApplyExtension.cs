@@ -4,6 +4,7 @@ using SyveNo.State;
 using Shares;
 using Shares.Dtos.DM;
 using Shares.Dtos.DM.Extend;
+using Shares.Enums;
 
 namespace SyveNo.Models
 {

@@ -216,7 +216,7 @@ public class Login : ComponentBase, IDisposable
             __builder2.OpenComponent<SyveNo.Components.Shared.Footer>(124);
             __builder2.CloseComponent();
             __builder2.AddMarkupContent(125, "\r\n     ");
-            __builder2.OpenComponent<SyveNo.Components.Shared.DialogArticle>(126);
+            __builder2.OpenComponent<SyveNo.Components.Pages.DialogArticle>(126);
             __builder2.AddComponentReferenceCapture(127, (__value) => {
                 refDialogArticle = (DialogArticle)__value;
             }

@@ -9,9 +9,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Shares.Dtos.DM;
-using Shares.Dtos.DM.Order;
 using Shares.Enums;
-using Shares.Models.DM.Basic;
 
 namespace SyveNo.Components.Pages
 {

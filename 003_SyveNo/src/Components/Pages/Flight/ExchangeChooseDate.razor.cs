@@ -10,7 +10,6 @@ using SyveNo.Libraries;
 using SyveNo.Models;
 using SyveNo.Services;
 using SyveNo.State;
-using Future;
 using Masa.Blazor;
 using Masa.Blazor.Popup;
 using Microsoft.AspNetCore.Authorization;
@@ -20,8 +19,8 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Shares.Dtos.Client;
 using Shares.Dtos.DM;
-using static Shares.Dtos.DM.DtoFlightExchangeRouteRequest;
 
+using static Shares.Dtos.DM.DtoFlightExchangeRouteRequest;
 
 namespace SyveNo.Components.Pages.Flight
 {

@@ -1,7 +1,6 @@
 using BlazorComponent;
 using ClientApi.Config;
 using ClientApi.Order;
-using Common.NormalTools;
 using SyveNo.Components.Pages.Flight.Com;
 using SyveNo.Libraries;
 using SyveNo.Models;
@@ -13,10 +12,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.JSInterop;
 using Newtonsoft.Json;
-using Shares.Api.ELTETO.Request;
-using Shares.Api.ELTETO.Response;
-using Shares.DataBase.SOLRIFEN.Order;
-using Shares.Domain.ELTETO;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -5,7 +5,6 @@ using MiroNex;
 using MiroNex.Order;
 using SyveNo.Components.Shared.Pay;
 using SyveNo.Models;
-using SyveNo.Assets;
 using SyveNo.Libraries;
 using Masa.Blazor;
 using Microsoft.AspNetCore.Components;
@@ -14,7 +13,6 @@ using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using Shares.Dtos.DM;
 using Shares.Enums;
-using static SyveNo.Models.ModelHomeHotelOrder;
 using SyveNo.Components.Shared.Form;
 
 namespace SyveNo.Components.Pages.Flight

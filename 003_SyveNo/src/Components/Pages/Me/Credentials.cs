@@ -8,7 +8,6 @@ using ClientApi.Config;
 using Commom;
 using SyveNo.Components.Pages.Me.Com;
 using SyveNo.Components.Shared.Com;
-using SyveNo.Extensions;
 using SyveNo.Libraries;
 using SyveNo.Models;
 using SyveNo.Services;

@@ -13,8 +13,6 @@ using Microsoft.JSInterop;
 using OneOf.Types;
 using Shares.Dtos.Client;
 using Shares.Enums;
-using Shares.Extensions;
-using Shares.Reqs;
 
 namespace SyveNo.Components.Pages.Me
 {

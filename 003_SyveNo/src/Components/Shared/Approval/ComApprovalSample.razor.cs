@@ -44,7 +44,7 @@ namespace SyveNo.Components.Shared.Approval
         /// approvalOrder as it was, which on the first call means nothing renders. StateHasChanged
         /// is needed because this call comes from outside the render lifecycle.
         /// </summary>
-        public async Task Init(Guid? approvalOrderId, Guid? orderId, Guid? applyId)
+        public async Task Init(Guid? approvalOrderId = null, Guid? orderId = null, Guid? applyId = null)
         {
             var res = await approvalApi.GetApprovalOrder(approvalOrderId, orderId, applyId);
             if (res.Success)

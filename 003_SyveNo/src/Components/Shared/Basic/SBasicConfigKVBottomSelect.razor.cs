@@ -1,6 +1,7 @@
 namespace SyveNo.Components.Shared.Basic;
 
 using ClientApi.Config;
+using SyveNo.Components.Shared.Form;
 using SyveNo.Models;
 using Masa.Blazor;
 using Microsoft.AspNetCore.Authorization;

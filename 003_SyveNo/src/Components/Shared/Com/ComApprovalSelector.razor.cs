@@ -3,7 +3,6 @@ using Commom;
 using SyveNo.Libraries;
 using SyveNo.Models;
 using SyveNo.State;
-using SyveNo.Utilitys;
 using Masa.Blazor;
 using Microsoft.AspNetCore.Components;
 using Shares.Dtos.Client;

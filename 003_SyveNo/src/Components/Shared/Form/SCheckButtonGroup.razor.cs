@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using System;
-using static SyveNo.Components.Pages.PageSupaCode;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace SyveNo.Components.Shared.Form

@@ -1,13 +1,11 @@
 using BlazorComponent;
 using ClientApi.Basic;
 using ClientApi.Order;
-using Commom.Types;
 using MiroNex.Order;
 using SyveNo.Components.Pages.Flight.Models;
 using SyveNo.Libraries;
-using SyveNo.Libraries.Extensions;
 using SyveNo.Services;
-using SyveNo.Settings;
+using SyveNo.Libraries.Extensions;
 using Masa.Blazor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

@@ -4,7 +4,6 @@ using SyveNo.Libraries;
 using SyveNo.Models;
 using SyveNo.Services;
 
-using static SyveNo.Components.Pages.Flight.FlightBooking;
 
 using Masa.Blazor;
 
@@ -16,7 +15,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 
-using Shares.Entities;
 using SyveNo.Components.Pages.Flight.Models;
 using Shares.Enums;
 using Commom;

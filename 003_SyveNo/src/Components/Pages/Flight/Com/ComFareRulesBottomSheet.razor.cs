@@ -1,8 +1,5 @@
 using BlazorComponent;
-using SyveNo.Common_Static;
 using SyveNo.Components.Pages.Flight.Models;
-using SyveNo.Components.Pages.Flight.Sttfs;
-using SyveNo.Components.Pages.Flight.StaticParams;
 using Masa.Blazor;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -10,11 +7,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
 using Shares.Dtos.DM;
-using Shares.Dtos.DM.DtoFlightRouteRet;
-using Shares.Dtos.DM.DtoPNR1A;
-using Shares.Dtos.DM.DtoPNR1ARet;
+using static Shares.Dtos.DM.DtoFlightRouteRet;
 using Shares.Enums;
-using Shares.Extensions;
 using System.Linq;
 using static Masa.Blazor.Colors;
 

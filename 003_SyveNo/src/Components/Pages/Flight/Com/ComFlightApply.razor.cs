@@ -1,4 +1,4 @@
-using SyveNo.Components.Pages.Flight.Models.ModelFlightOrderDetails;
+using static SyveNo.Components.Pages.Flight.Models.ModelFlightOrderDetails;
 using static SyveNo.Components.Pages.Flight.Models.ModelFlightOrderDetails.ModelFlightOrderDetailsApply.ModelFlightOrderDetailsPassenger;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;

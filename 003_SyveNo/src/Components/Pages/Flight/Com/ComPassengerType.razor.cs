@@ -1,7 +1,6 @@
 using Masa.Blazor;
 using Microsoft.AspNetCore.Authorization;
 using Shares.Enums;
-using Shares.Request.ApiTrip;
 
 using Microsoft.AspNetCore.Components;
 using System.ComponentModel.DataAnnotations;

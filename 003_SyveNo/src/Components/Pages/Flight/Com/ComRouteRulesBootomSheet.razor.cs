@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
-using Shares.Dtos.DM.DtoFlightRouteRet;
+using static Shares.Dtos.DM.DtoFlightRouteRet;
 using Shares.Enums;
 using Shares.Dtos.Client;
 using ClientApi.Config;

@@ -1,7 +1,5 @@
-using SyveNo.Client;
 using SyveNo.Components.Pages.Flight.Models;
 using SyveNo.Models;
-using SyveNo.RestAPI;
 using SyveNo.State;
 using Masa.Blazor;
 using System;

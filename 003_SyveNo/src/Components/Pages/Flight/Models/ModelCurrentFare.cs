@@ -1,6 +1,5 @@
 using BlazorComponent;
 using Shares.Dtos.DM;
-using Shares.Dtos.Shared;
 using static Shares.Dtos.DM.DtoFlightRouteRet;
 using static Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare;
 

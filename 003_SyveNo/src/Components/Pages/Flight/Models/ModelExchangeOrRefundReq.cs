@@ -1,4 +1,3 @@
-using SyveNo.Components.Pages.Trip.Models;
 
 using Shares.Dtos.DM;
 using Shares.Enums;

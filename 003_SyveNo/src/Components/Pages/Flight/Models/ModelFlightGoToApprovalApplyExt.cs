@@ -5,7 +5,6 @@ using Shares.Enums;
 using System;
 using System.Collections.Generic;
 using static Shares.Dtos.DM.DtoFlightExchangeRouteRequest;
-using static Shares.Dtos.DM.DtoOrder;
 
 /// <summary>
 /// Builds the list of pending after-sale requests shown for approval from one order's details.

@@ -1,10 +1,7 @@
 using SyveNo.Components.Pages.Flight.Models;
-using SyveNo.Components.Pages.Hotel.Models;
-using SyveNo.Components.Pages.Product;
 using Shares;
 using Shares.Dtos.DM;
 using Shares.Enums;
-using Shares.Extends;
 
 namespace SyveNo.Components.Pages.Flight.Models
 {

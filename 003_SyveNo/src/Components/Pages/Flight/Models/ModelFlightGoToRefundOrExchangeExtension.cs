@@ -1,4 +1,3 @@
-using Common.Enum.HelperEnums;
 using Shares.Dtos.Client;
 using Shares.Dtos.DM;
 using Shares.Enums;

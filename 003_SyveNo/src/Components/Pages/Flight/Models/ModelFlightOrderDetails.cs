@@ -1,19 +1,13 @@
-using Masa.BlazorMaui;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using BlazorComponent;
 using Shares;
 using Shares.Dtos.DM;
-using Shares.Dtos.Shared;
-using Shares.Dtos.User;
 using Masa.Blazor.Presets;
-using static SyveNo.Components.Common.CreateOrderBottomSheet;
 using static Shares.Dtos.DM.DtoClientOrderDetail;
 using Shares.Enums;
 using System.Linq;
-using static Shares.Dtos.ConfigAutoFlight.DtoConfigAutoFlight;
 using System.Collections.Generic;
-using Currency = Shares.Dtos.Shared.Currency;
 using System.ComponentModel.DataAnnotations;
 
 namespace SyveNo.Components.Pages.Flight.Models;

@@ -1,8 +1,3 @@
-using Common.Enum;
-using Common.Extends;
-using SyveNo.Attributes;
-using SyveNo.Components.Dialogs;
-using SyveNo.Components.Pages.Flight.FlightForm;
 using SyveNo.Components.Pages.Flight.Models;
 using SyveNo.Components.Pages.Hotel;
 using SyveNo.Services;
@@ -10,7 +5,6 @@ using Shares;
 using Shares.Dtos.Client;
 using Shares.Dtos.DM;
 using Shares.Enums;
-using Shares.Requests.DM;
 
 namespace SyveNo.Components.Pages.Flight.Models;
 

@@ -1,17 +1,11 @@
-using Masa.BlazorMaui;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Shares;
 using Shares.Dtos;
 using Shares.Dtos.DM;
-using Shares.Dtos.Shared;
-using Shares.Dtos.User;
 using Masa.Blazor.Presets;
-using static SyveNo.Components.Common.CreateOrderBottomSheet;
 using Shares.Enums;
-using static Shares.Dtos.ConfigAutoFlight.DtoConfigAutoFlight;
 using System.Collections.Generic;
-using Currency = Shares.Dtos.Shared.Currency;
 using System.ComponentModel.DataAnnotations;
 
 namespace SyveNo.Components.Pages.Flight.Models;

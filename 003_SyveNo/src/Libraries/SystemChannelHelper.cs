@@ -1,0 +1,15 @@
+using Shares.Enums;
+
+namespace SyveNo.Libraries
+{
+    public static class SystemChannelHelper
+    {
+        /// <summary>
+        /// The channel an order is booked through: the Android app, otherwise the website.
+        /// </summary>
+        public static EnumOrderChannel GetChannel()
+        {
+            return DeviceInfo.Current.Platform == DevicePlatform.Android ? EnumOrderChannel.Android : EnumOrderChannel.Website;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.ComponentModel;
+
+namespace Shares.Enums
+{
+    /// <summary>
+    /// 差旅审批（出差申请）状态。
+    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
+    /// </summary>
+    public enum EnumApprovalState
+    {
+        [Description("待审批")]
+        待审批 = 0,
+
+        [Description("已通过")]
+        已通过 = 1,
+        已办 = 已通过,
+
+        [Description("已拒绝")]
+        已拒绝 = 2,
+
+        [Description("已取消")]
+        已取消 = 3
+    }
+}

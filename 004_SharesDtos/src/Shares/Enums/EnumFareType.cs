@@ -1,0 +1,18 @@
+using System.ComponentModel;
+
+namespace Shares.Enums
+{
+    /// <summary>
+    /// 运价类型。
+    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
+    /// </summary>
+    public enum EnumFareType
+    {
+        [Description("普通运价")]
+        普通 = 0,
+
+        [Description("组合运价")]
+        组合 = 1,
+        Combination = 组合
+    }
+}

@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+namespace Shares.Enums
+{
+    /// <summary>
+    /// 航程类型。
+    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
+    /// </summary>
+    public enum EnumOrderFlightTripType
+    {
+        [Description("单程")]
+        单程 = 0,
+
+        [Description("往返")]
+        往返 = 1
+    }
+}

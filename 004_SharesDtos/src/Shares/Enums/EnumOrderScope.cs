@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+namespace Shares.Enums
+{
+    /// <summary>
+    /// 预订范围。
+    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
+    /// </summary>
+    public enum EnumOrderScope
+    {
+        [Description("本人")]
+        本人 = 0,
+
+        [Description("他人")]
+        他人 = 1
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace Shares.Models
+{
+    /// <summary>
+    /// 列表应答
+    /// </summary>
+    public class DtoListRes<T>
+    {
+        /// <summary>
+        /// 本页数据
+        /// </summary>
+        public List<T> List { get; set; } = new List<T>();
+
+        /// <summary>
+        /// 总条数
+        /// </summary>
+        public int Total { get; set; }
+    }
+}
