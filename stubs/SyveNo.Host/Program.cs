@@ -13,18 +13,23 @@ MainPage mainPage = new();
 BlazorWebView webView = (BlazorWebView)mainPage.Content;
 
 var builder = WebApplication.CreateBuilder(args);
+// The framework script and the static files of the app and its libraries, as the build left them.
+builder.WebHost.UseStaticWebAssets();
 builder.WebHost.UseUrls(Environment.GetEnvironmentVariable("SYVENO_HOST_URL") ?? "http://127.0.0.1:5000");
 // The app's own registrations, as the phone's container holds them; the web host keeps its own where both register one.
 foreach (ServiceDescriptor service in MauiProgram.Services)
     builder.Services.TryAdd(service);
 builder.Services.AddSingleton(webView);
+builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 
 var app = builder.Build();
 webView.OnInitializing(new BlazorWebViewInitializingEventArgs());
 string hostPage = Path.Combine(AppContext.BaseDirectory, webView.HostPage ?? "wwwroot/index.html");
 app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.GetDirectoryName(hostPage)!) });
+app.UseRouting();
 app.UseAntiforgery();
+app.MapStaticAssets();
 app.MapRazorComponents<HostPage>().AddInteractiveServerRenderMode();
 app.Lifetime.ApplicationStarted.Register(() => webView.OnInitialized(new BlazorWebViewInitializedEventArgs()));
 app.Run();

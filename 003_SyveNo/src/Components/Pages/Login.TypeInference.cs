@@ -68,7 +68,7 @@ namespace __Blazor.SyveNo.Components.Pages.Login
         }
 
         /// <summary>验证码</summary>
-        public static void CreateMTextField_3<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, string __arg0, int __seq1, bool __arg1, int __seq2, bool __arg2, int __seq3, string __arg3, int __seq4, string __arg4, int __seq5, bool __arg5, int __seq6, bool __arg6, int __seq7, Action<TextFieldNumberProperty> __arg7, int __seq8, TValue __arg8, int __seq9, EventCallback<TValue> __arg9, int __seq10, Expression<Func<TValue>> __arg10, int __seq11, RenderFragment __arg11)
+        public static void CreateMTextField_3<TValue>(RenderTreeBuilder __builder, int seq, int __seq0, string __arg0, int __seq1, bool __arg1, int __seq2, bool __arg2, int __seq3, string __arg3, int __seq4, string __arg4, int __seq5, bool __arg5, int __seq6, StringBoolean? __arg6, int __seq7, Action<TextFieldNumberProperty> __arg7, int __seq8, TValue __arg8, int __seq9, EventCallback<TValue> __arg9, int __seq10, Expression<Func<TValue>> __arg10, int __seq11, RenderFragment __arg11)
         {
             __builder.OpenComponent<MTextField<TValue>>(seq);
             __builder.AddComponentParameter(__seq0, "Placeholder", __arg0);
