@@ -18,7 +18,8 @@ public class ExternalAuthStateProvider(HttpClient httpClient, IServiceProvider s
     public string UserName { get; set; } = "";
     public override async Task<AuthenticationState> GetAuthenticationStateAsync()
     {
-        var user = await _userSvc.GetUserInfo();
+        // Nobody is asked for before a sign-in: the user's API is made for the company chosen there.
+        var user = string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>(PreferencesConst.TOKEN)) ? null : await _userSvc.GetUserInfo();
         if (user is null)
         {
             // Clears the bearer header and raises the signed-out notification before returning the

@@ -135,6 +135,8 @@ public class MTextField<TValue> : MBase, IFormField, IDisposable
     [Parameter] public bool Rounded { get; set; }
     [Parameter] public bool Solo { get; set; }
     [Parameter] public StringBoolean? HideDetails { get; set; }
+    /// <summary>Accepted for the callers that pass one; the field draws its own content.</summary>
+    [Parameter] public RenderFragment? ChildContent { get; set; }
 
     private string? _text;
     private TValue? _lastValue;
@@ -142,7 +144,6 @@ public class MTextField<TValue> : MBase, IFormField, IDisposable
     private List<string> _messages = new();
 
     public ElementReference InputElement { get; private set; }
-    public IReadOnlyList<string> ErrorMessages => _messages;
 
     protected override void OnInitialized() => Form?.Register(this);
 

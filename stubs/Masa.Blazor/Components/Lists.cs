@@ -204,8 +204,6 @@ public class MInfiniteScroll : MBase
     private bool _loading;
     private InfiniteScrollLoadStatus? _status;
 
-    public InfiniteScrollLoadStatus? Status => _status;
-
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         if (firstRender) await LoadAsync();
@@ -222,10 +220,10 @@ public class MInfiniteScroll : MBase
             await OnLoad.InvokeAsync(args);
             _status = args.Status;
         }
-        catch
+        catch (Exception)
         {
+            // As when the load runs from the scroll observer: a failed load shows the retry button.
             _status = InfiniteScrollLoadStatus.Error;
-            throw;
         }
         finally
         {

@@ -49,8 +49,9 @@ public class PopupService : IPopupService
 
     public PopupService(MasaBlazorOptions? options = null) => _options = options ?? new MasaBlazorOptions();
 
-    public IReadOnlyList<Toast> Toasts => _toasts;
-    public ConfirmRequest? CurrentConfirm => _confirms.FirstOrDefault();
+    // Toasts also expire on timer threads, so the lists are only touched under their lock.
+    public IReadOnlyList<Toast> Toasts { get { lock (_toasts) return _toasts.ToList(); } }
+    public ConfirmRequest? CurrentConfirm { get { lock (_confirms) return _confirms.FirstOrDefault(); } }
     public bool ProgressCircularVisible { get; private set; }
     public bool LoadingVisible { get; private set; }
 
@@ -66,10 +67,13 @@ public class PopupService : IPopupService
     public Task ShowToast(string message, AlertTypes type = AlertTypes.None)
     {
         var toast = new Toast(message, type);
-        _toasts.Add(toast);
         var defaults = Defaults("PopupService.Snackbar");
-        if (defaults.TryGetValue(nameof(Snackbar.MaxCount), out var max) && max is int m && m > 0)
-            while (_toasts.Count > m) _toasts.RemoveAt(0);
+        lock (_toasts)
+        {
+            _toasts.Add(toast);
+            if (defaults.TryGetValue(nameof(Snackbar.MaxCount), out var max) && max is int m && m > 0)
+                while (_toasts.Count > m) _toasts.RemoveAt(0);
+        }
         var timeout = defaults.TryGetValue(nameof(Snackbar.Timeout), out var t) && t is int ms ? ms : 3000;
         Notify();
         if (timeout > 0) _ = RemoveLaterAsync(toast, timeout);
@@ -84,7 +88,9 @@ public class PopupService : IPopupService
 
     public void CloseToast(Toast toast)
     {
-        if (_toasts.Remove(toast)) Notify();
+        bool removed;
+        lock (_toasts) removed = _toasts.Remove(toast);
+        if (removed) Notify();
     }
 
     public Task<bool> ConfirmAsync(string title, string content, AlertTypes type = AlertTypes.None) =>
@@ -102,7 +108,7 @@ public class PopupService : IPopupService
             typeof(ConfirmOptions).GetProperty(key)?.SetValue(options, value);
         configure(options);
         var request = new ConfirmRequest(options);
-        _confirms.Add(request);
+        lock (_confirms) _confirms.Add(request);
         Notify();
         return request.Answer.Task;
     }
@@ -110,7 +116,8 @@ public class PopupService : IPopupService
     /// <summary>Answers the confirm dialog (the provider's buttons call this).</summary>
     public void Answer(ConfirmRequest request, bool ok)
     {
-        if (!_confirms.Remove(request)) return;
+        lock (_confirms)
+            if (!_confirms.Remove(request)) return;
         Notify();
         request.Answer.TrySetResult(ok);
     }
@@ -169,7 +176,7 @@ public class PopupProvider : ComponentBase, IDisposable
         {
             b.OpenComponent<Snackbar>(2);
             b.AddMultipleAttributes(3, svc.Defaults("PopupService.Snackbar")!);
-            b.AddComponentParameter(4, nameof(Snackbar.Items), svc.Toasts.ToList());
+            b.AddComponentParameter(4, nameof(Snackbar.Items), svc.Toasts);
             b.AddComponentParameter(5, nameof(Snackbar.OnClose), EventCallback.Factory.Create<PopupService.Toast>(this, svc.CloseToast));
             b.CloseComponent();
         }
