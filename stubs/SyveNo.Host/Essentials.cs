@@ -18,6 +18,18 @@ public static class Essentials
         SetDefault(typeof(PhoneDialer), "SetDefault", new HostPhoneDialer());
     }
 
+    /// <summary>The app's singletons become one per browser session (the host serves many phones at once).</summary>
+    public static ServiceDescriptor PerPhone(ServiceDescriptor service)
+    {
+        bool appOwn = service.ServiceType.Assembly == typeof(MauiProgram).Assembly
+            || service.ServiceType.GenericTypeArguments.Any(t => t.Namespace?.StartsWith("Shares") == true);
+        if (service.Lifetime != ServiceLifetime.Singleton || !appOwn || service.ImplementationInstance is not null)
+            return service;
+        return service.ImplementationFactory is not null
+            ? new ServiceDescriptor(service.ServiceType, service.ImplementationFactory, ServiceLifetime.Scoped)
+            : new ServiceDescriptor(service.ServiceType, service.ImplementationType!, ServiceLifetime.Scoped);
+    }
+
     static void SetDefault(Type type, string method, object implementation)
         => type.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(null, [implementation]);
 }

@@ -17,8 +17,9 @@ var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
 builder.WebHost.UseUrls(Environment.GetEnvironmentVariable("SYVENO_HOST_URL") ?? "http://127.0.0.1:5000");
 // The app's own registrations, as the phone's container holds them; the web host keeps its own where both register one.
+// Each browser is a phone of its own: what the app keeps once per phone is kept once per browser session here.
 foreach (ServiceDescriptor service in MauiProgram.Services)
-    builder.Services.TryAdd(service);
+    builder.Services.TryAdd(Essentials.PerPhone(service));
 builder.Services.AddSingleton(webView);
 builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();

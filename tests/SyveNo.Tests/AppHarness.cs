@@ -15,8 +15,10 @@ namespace SyveNo.Tests;
 /// </summary>
 public sealed class AppHarness : IAsyncLifetime
 {
-    public const string Api = "http://127.0.0.1:26100/";
-    public const string ServiceDomain = "localhost:26101";
+    /// <summary>The server's two ports: SYVENO_TEST_PORT and the next one (26100 and 26101 unless set).</summary>
+    public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("SYVENO_TEST_PORT") ?? "26100");
+    public static readonly string Api = $"http://127.0.0.1:{Port}/";
+    public static readonly string ServiceDomain = $"localhost:{Port + 1}";
 
     public WebApplication Server { get; private set; } = default!;
 
@@ -28,7 +30,7 @@ public sealed class AppHarness : IAsyncLifetime
         Environment.SetEnvironmentVariable("SYVENO_PAY_URL", $"https://{ServiceDomain}/Pay");
         Environment.SetEnvironmentVariable("SYVENO_PRIVACY_URL", Api + "Policy/Privacy");
         Host.Essentials.Install(Path.Combine(Path.GetTempPath(), $"syveno-tests-{Guid.NewGuid():N}.json"));
-        Server = ServerApp.Build([$"--urls=http://127.0.0.1:26100;https://{ServiceDomain}"]);
+        Server = ServerApp.Build([$"--urls=http://127.0.0.1:{Port};https://{ServiceDomain}"]);
         await Server.StartAsync();
         MauiProgram.CreateMauiApp();
     }
