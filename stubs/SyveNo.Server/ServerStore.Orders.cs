@@ -239,7 +239,10 @@ public partial class ServerStore
             : EnumPaidState.未支付;
         order.PaidStateName = order.PaidState.ToString();
         var open = order.FlightTicketApplies.Where(a => OpenApplyStates.Contains(a.State)).OrderByDescending(a => a.CreateTime).ToList();
-        order.HandleType = open.Select(a => a.HandleType).FirstOrDefault(h => h is EnumHandleType.需审批 or EnumHandleType.需支付 or EnumHandleType.需补充, open.FirstOrDefault()?.HandleType ?? EnumHandleType.无);
+        // A ticketed order stays 已出票 while change applications wait (each carries its own handling; the details show
+        // their pay and approval buttons in the ticketed order's footer).
+        order.HandleType = order.State == EnumOrderState.已出票 ? EnumHandleType.已出票
+            : open.Select(a => a.HandleType).FirstOrDefault(h => h is EnumHandleType.需审批 or EnumHandleType.需支付 or EnumHandleType.需补充, open.FirstOrDefault()?.HandleType ?? EnumHandleType.无);
         var change = order.FlightTicketApplies.Where(a => a.Type != EnumTicketApplyType.出票).MaxBy(a => a.CreateTime);
         order.FlightTicketApplyTypeName = change == null ? "" : change.Type + (change.State switch
         {

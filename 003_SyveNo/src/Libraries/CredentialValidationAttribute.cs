@@ -34,9 +34,8 @@ public class CredentialValidationAttribute : ValidationAttribute
         {
             return new ValidationResult("证件为5-18位字符", ["IdNO"]);
         }
-        // A null ExpireDate is not equal to MinValue, so this check only catches an explicit
-        // MinValue.
-        if (model.IdType != EnumIDType.身份证 && model.ExpireDate == DateOnly.MinValue)
+        // A missing ExpireDate (null) counts as MinValue, so an unpicked expiry date is refused.
+        if (model.IdType != EnumIDType.身份证 && model.ExpireDate.GetValueOrDefault() == DateOnly.MinValue)
         {
             return new ValidationResult("证件有效期必选", ["ExpireDate"]);
         }

@@ -50,6 +50,12 @@ public class ExternalAuthStateProvider(HttpClient httpClient, IServiceProvider s
         // The header is set first, so later requests sent through this HttpClient carry the token.
         _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", token);
         var user = await _userSvc.GetUserInfo();
+        // A null user (signed out by UserService, e.g. no longer employed) is not signed in.
+        if (user is null)
+        {
+            MarkUserAsLoggedOut();
+            return;
+        }
         UserName = user?.Name ?? "";
         // Every signed-in user gets an "Admin" claim here. GetAuthenticationStateAsync does not
         // add it.

@@ -25,8 +25,8 @@ namespace SyveNo.Libraries
             {
                 return new ValidationResult("不是正确的身份证号码", ["IdNO"]);
             }
-            // Only an explicit MinValue fails here. A null expiry date passes.
-            if (model.IdType != EnumIDType.身份证 && model.ExpireDate == DateOnly.MinValue)
+            // A missing ExpireDate (null) counts as MinValue, as in CredentialValidationAttribute.
+            if (model.IdType != EnumIDType.身份证 && model.ExpireDate.GetValueOrDefault() == DateOnly.MinValue)
             {
                 return new ValidationResult("证件有效期必选", ["ExpireDate"]);
             }

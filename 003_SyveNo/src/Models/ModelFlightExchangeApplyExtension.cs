@@ -110,7 +110,7 @@ namespace SyveNo.Models
                         ViolationPolicy = string.Join(';', ct.OverStandards.Select(os => os.OverStandardTitle + os.Method.ToString())),
 
                         // 违反差标的原因
-                        ViolationReason = ct.OverStandards.Any() ? form.OverStandardReasonValue != "其他原因" ? form.OverStandardReasonValue : form.OverStandardReason : ""
+                        ViolationReason = ct.OverStandards.Any() ? form.OverStandardReasonValue != "其他" ? form.OverStandardReasonValue : form.OverStandardReason : ""
                     }
                 });
             }

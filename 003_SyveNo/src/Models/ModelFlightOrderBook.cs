@@ -195,14 +195,14 @@ public class ModelFlightOrderBook
             {
                 foreach (var item in p.OverStandards)
                 {
-                    // When the chosen reason is "其他原因", the free text the user typed is sent
+                    // When the chosen reason is "其他", the free text the user typed is sent
                     // instead; a null result becomes an empty string.
                     dto.FarePassengerPolicies.Add(new DtoBookOrderRequest.FarePassengerPolicy
                     {
                         FareRouteKey = item.FareRouteKey,
                         PassengerRph = item.PassengerRph,
                         ViolationPolicy = item.OverStandardTitle,
-                        ViolationReason = (OverStandardReasonValue != "其他原因"
+                        ViolationReason = (OverStandardReasonValue != "其他"
                             ? OverStandardReasonValue
                             : OverStandardReason) ?? ""
                     });

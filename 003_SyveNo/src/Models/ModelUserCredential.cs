@@ -75,7 +75,7 @@ public class ModelUserCredential
     public string IssueCountry { get; set; } = "CN";
     /// <summary>
     /// No attribute here. Whether an expiry date is needed is decided in
-    /// CredentialValidationAttribute, and only DateOnly.MinValue counts as missing there.
+    /// CredentialValidationAttribute, where null or DateOnly.MinValue counts as missing.
     /// </summary>
     public DateOnly? ExpireDate { get; set; }
 }

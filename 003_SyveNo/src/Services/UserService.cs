@@ -76,6 +76,7 @@ namespace SyveNo.Services
                             Name = responseClient.Dto.Name,
                         };
                         userinfo.UserControl = responseUser.Dto!.UserControl;
+                        userinfo.OrganizationList = responseUser.Dto.OrganizationList;
                         PreferencesHelper.SetObj("user_info", userinfo);
                     }
                 }

@@ -106,9 +106,10 @@ public class MBottomNavigation : MContentBase
     [Parameter] public StringNumber? Value { get; set; }
 
     protected override string Tag => "nav";
+    // Color is the active button's colour (MButton reads it), not the bar's background.
     protected override string? CssClass => Css.Join("m-bottom-navigation", Css.If(App, "m-bottom-navigation--app"),
-        Css.If(Grow, "m-bottom-navigation--grow"), Css.Background(Color).Class);
-    protected override string? CssStyle => Css.Style(Css.Background(Color).Style, Height is null ? null : "height:" + Height.ToUnit());
+        Css.If(Grow, "m-bottom-navigation--grow"));
+    protected override string? CssStyle => Css.Style(Height is null ? null : "height:" + Height.ToUnit());
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {

@@ -48,9 +48,11 @@ public class MButton : MContentBase
         Css.If(XSmall, "m-size--x-small"), Css.If(Outlined, "m-btn--outlined"), Css.If(Rounded, "m-btn--rounded"),
         Css.If(Text, "m-btn--text"), Css.If(Dark, "theme--dark"), Css.If(Light, "theme--light"),
         Css.If(Disabled, "m-btn--disabled"), Css.If(Loading, "m-btn--loading"), Css.Elevation(Elevation),
-        Css.If(Value is not null && Navigation?.Value == Value, "m-btn--active"),
+        Css.If(NavActive, "m-btn--active"), NavActive ? Css.Text(Navigation!.Color).Class : null,
         Flat ? Css.Text(Color).Class : Css.Background(Color).Class);
-    protected override string? CssStyle => Flat ? Css.Text(Color).Style : Css.Background(Color).Style;
+    protected override string? CssStyle => Css.Style(Flat ? Css.Text(Color).Style : Css.Background(Color).Style,
+        NavActive ? Css.Text(Navigation!.Color).Style : null);
+    private bool NavActive => Value is not null && Navigation?.Value == Value;
 
     private async Task Click(MouseEventArgs e)
     {

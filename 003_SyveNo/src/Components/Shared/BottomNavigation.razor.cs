@@ -22,6 +22,8 @@ public class BottomNavigation : ComponentBase
     [Parameter]
     public StringNumber index { get; set; } = 0;
 
+    [Inject] private NavigationManager _navManager { get; set; } = default!;
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MFooter>(0);
@@ -40,7 +42,9 @@ public class BottomNavigation : ComponentBase
                     var item = s_items[i];
                     nav.OpenComponent<MButton>(9);
                     nav.SetKey(item.Href);
-                    nav.AddAttribute(10, "Href", item.Href);
+                    // Navigates by the relative address, the form the pages' location-changing filters let through
+                    // (a followed link arrives there as an absolute address and is refused).
+                    nav.AddAttribute(10, "OnClick", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => _navManager.NavigateTo(item.Href)));
                     nav.AddAttribute(11, "Value", (StringNumber)i);
                     nav.AddAttribute(12, "Class", index == (StringNumber)i ? "m-btn--active" : "");
                     nav.AddAttribute(13, "ChildContent", (RenderFragment)(button =>

@@ -20,6 +20,8 @@ namespace Shares.Enums
         需支付 = 2,
         Payment = 需支付,
         用户操作 = 需支付,
+        // An order waiting for payment of its booking: the details show its buttons (pay, cancel).
+        ApplyFirstTicket = 需支付,
 
         [Description("需补充资料")]
         需补充 = 3,
@@ -30,7 +32,6 @@ namespace Shares.Enums
 
         [Description("已出票")]
         已出票 = 5,
-        Ticket = 已出票,
-        ApplyFirstTicket = 已出票
+        Ticket = 已出票
     }
 }

@@ -9,9 +9,8 @@ namespace Shares.Enums
     [Flags]
     public enum EnumTravelMode
     {
-        [Description("商务出行")]
-        因公 = 1,
-        // Other names the app uses for business travel; ToString still gives 因公.
+        // Other names the app uses for business travel. [Flags] formatting gives the last name declared
+        // for a value, so they come before 因公 and ToString still gives 因公.
         Business = 因公,
         Busines = 因公,
         BusinessTrip = 因公,
@@ -23,10 +22,14 @@ namespace Shares.Enums
         OneWay = 因公,
         私务 = 因公,
 
-        [Description("私人出行")]
-        因私 = 2,
-        // Other names the app uses for private travel; ToString still gives 因私.
+        [Description("商务出行")]
+        因公 = 1,
+
+        // Other names the app uses for private travel; before 因私 for the same reason.
         Personal = 因私,
-        Private = 因私
+        Private = 因私,
+
+        [Description("私人出行")]
+        因私 = 2
     }
 }

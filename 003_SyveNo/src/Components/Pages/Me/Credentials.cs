@@ -383,6 +383,8 @@ namespace SyveNo.Components.Pages.Me
     /// </summary>
     private async Task mMyCredentialsLoad(InfiniteScrollLoadEventArgs args)
     {
+      // The first load can come before OnParametersSetAsync has the user (no cached user info).
+      userInfo ??= await _userSvc.GetUserInfo(false);
       var resData = await _userApi.GetCredentialsList(userInfo.Id, userInfo.Id, null, myPageNum, 10);
       // On failure the status is left unset and the page number stays the same, so a later load
       // asks for the same page again.
@@ -406,6 +408,7 @@ namespace SyveNo.Components.Pages.Me
     /// </summary>
     private async Task mCLKCredentialsLoad(InfiniteScrollLoadEventArgs args)
     {
+      userInfo ??= await _userSvc.GetUserInfo(false);
       var resData = await _userApi.GetCredentialsList(userInfo.Id, null, clkQuery, clkPageNum, 10);
       if (resData.Success == false) return;
       var list = resData.Dto.List;
@@ -429,6 +432,7 @@ namespace SyveNo.Components.Pages.Me
         tCredential.GivenName = model.GivenName;
         tCredential.IdType = model.IdType;
         tCredential.IdNo = model.IdNO;
+        tCredential.Name = model.Name;
       }else{
         var tclkCredential = clkCredentials.Where(q => q.Id == model.Id).FirstOrDefault();
         if (tclkCredential != null)
@@ -437,6 +441,7 @@ namespace SyveNo.Components.Pages.Me
           tclkCredential.GivenName = model.GivenName;
           tclkCredential.IdType = model.IdType;
           tclkCredential.IdNo = model.IdNO;
+          tclkCredential.Name = model.Name;
         }
       }
       }else{

@@ -303,6 +303,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                         DepartureCityName = trip.DepartureCityName,
                         DepartureCityCode = trip.DepartureCityCode,
                         DepartureTime = trip.DepartureTime,
+                        FlightNO = trip.FlightNO,
                         TripKey = trip.Key,
                         SegmentKey = trip.SegmentKey,
                         Segments = trip.Segments

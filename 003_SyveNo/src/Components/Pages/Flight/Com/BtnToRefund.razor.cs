@@ -250,7 +250,7 @@ public class BtnToRefund : ComponentBase, IDisposable
 
     /// <summary>
     /// Shows a confirm dialog that points the user to the phone hotline. The dialer is started only
-    /// when the user confirms.
+    /// when the user confirms; otherwise the order's tickets are loaded and the sheet opens.
     /// </summary>
     private async Task OpenBottomSheet()
     {
@@ -265,6 +265,23 @@ public class BtnToRefund : ComponentBase, IDisposable
         if (res == true)
         {
             PhoneHelper.Call();
+        }
+        else
+        {
+            goToLoading = true;
+            try
+            {
+                var orderRes = await _orderApi.GetOrderDetail(OrderId);
+                if (orderRes.Success)
+                {
+                    model = orderRes.Dto?.ToGoToRefundOrExchangeModel();
+                }
+                bottomSheet = true;
+            }
+            finally
+            {
+                goToLoading = false;
+            }
         }
     }
 
@@ -314,6 +331,7 @@ public class BtnToRefund : ComponentBase, IDisposable
                     DepartureCityName = trip.DepartureCityName,
                     DepartureCityCode = trip.DepartureCityCode,
                     DepartureTime = trip.DepartureTime,
+                    FlightNO = trip.FlightNO,
                     TripKey = trip.Key,
                     SegmentKey = trip.SegmentKey,
                     Segments = trip.Segments,
@@ -362,6 +380,10 @@ public class BtnToRefund : ComponentBase, IDisposable
             }
             else
             {
+                if (!await GetControls())
+                {
+                    return;
+                }
                 // The request holds the same CheckedTickets list and CheckedRoute object as this
                 // component, not copies, so later changes here are also visible through
                 // flightState.

@@ -578,7 +578,7 @@ namespace SyveNo.Components.Pages.Flight.Com
         /// </summary>
         protected override void OnParametersSet()
         {
-            idTypeOptions = Enum.GetValues<EnumIDType>().Select(q => new ModelSelectOption<EnumIDType>
+            idTypeOptions = Enum.GetValues<EnumIDType>().Distinct().Select(q => new ModelSelectOption<EnumIDType>
             {
                 Title = q.ToString(),
                 Value = q

@@ -542,10 +542,10 @@ namespace SyveNo.Components.Pages.Me.Com
         }
 
         /// <summary>
-        /// This is async void because it is wired as a click callback. All exceptions are caught
-        /// inside and shown as a toast, so none escape to the caller.
+        /// Returns a Task, so the click callback awaits it and renders the closed dialog afterwards.
+        /// All exceptions are caught inside and shown as a toast, so none escape to the caller.
         /// </summary>
-        async void mDelete()
+        async Task mDelete()
         {
             try
             {
