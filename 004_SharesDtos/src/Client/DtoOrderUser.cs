@@ -26,29 +26,8 @@ namespace Shares.Dtos.Client
         /// <summary>
         /// 出行人所属组织
         /// </summary>
-        public class Organization
+        public class Organization : DtoUserOrganization
         {
-            /// <summary>
-            /// 用户组织ID
-            /// </summary>
-            public Guid Id { get; set; }
-            public bool IsMain { get; set; }
-
-            public Guid CompanyId { get; set; }
-            public string CompanyCode { get; set; } = "";
-            public string CompanyName { get; set; } = "";
-
-            public Guid DepartmentId { get; set; }
-            public string DepartmentCode { get; set; } = "";
-            public string DepartmentName { get; set; } = "";
-
-            public Guid SettlementEntityId { get; set; }
-            public string SettlementEntityCode { get; set; } = "";
-            public string SettlementEntityName { get; set; } = "";
-
-            public Guid? CostCenterId { get; set; }
-            public string? CostCenterCode { get; set; }
-            public string? CostCenterName { get; set; }
         }
     }
 }
