@@ -165,7 +165,7 @@ public partial class ServerStore
                     {
                         Rph = n + 1, StopCountry = "CN", StopCountryName = "中国", StopCityName = s.StopCityName, StopTimeName = s.StopTimeName
                     }).ToList() ?? [],
-                    MealName = f.IsMeal ? "有餐食" : "无餐食", DurationName = f.DurationName, CabinLevelName = basis.CabinLevelName, AirlineName = f.AirlineName
+                    MealName = f.IsMeal ? "有餐食" : "", DurationName = f.DurationName, CabinLevelName = basis.CabinLevelName, AirlineName = f.AirlineName
                 },
                 FareExtended = new DtoClientOrderFlightTrip.ClientFlightTripFareExtend
                 {

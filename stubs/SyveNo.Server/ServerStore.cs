@@ -285,15 +285,17 @@ public partial class ServerStore
 
     public T ToDtoCredential<T>(SeedCredential c) where T : DtoUserCredential, new()
     {
-        var internalUser = c.IsOutUser ? null : User(c.Key ?? Guid.Empty);
+        var internalUser = User(c.IsOutUser ? c.OwnerId : c.Key ?? Guid.Empty);
         return new T
         {
             Id = c.Id, Key = c.Key ?? Guid.Empty, Name = CredentialName(c), Surname = c.Surname, GivenName = c.GivenName, IdType = c.IdType, IdNo = c.IdNo,
             Gender = c.Gender, BirthDate = c.BirthDate, ExpireDate = c.ExpireDate, HolderNationality = c.HolderNationality, IssueCountry = c.IssueCountry,
             Phone = c.Phone, IsOutUser = c.IsOutUser,
+            // An outside traveller's document carries the organizations and controls of the employee
+            // who keeps it, without that employee's name and staff number (it is not that person).
             InternalUser = internalUser == null ? null : new DtoInternalUser
             {
-                Id = internalUser.Id, Name = internalUser.Name, UserName = internalUser.UserName,
+                Id = internalUser.Id, Name = c.IsOutUser ? "" : internalUser.Name, UserName = c.IsOutUser ? "" : internalUser.UserName,
                 OrganizationList = OrderOrganizations(internalUser), UserControl = internalUser.UserControl
             }
         };

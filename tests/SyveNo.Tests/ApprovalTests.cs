@@ -55,6 +55,32 @@ public class ApprovalTests(AppHarness app)
     }
 
     [Fact]
+    public async Task An_applications_card_shows_its_approval_record_at_the_first_opening()
+    {
+        var (order, change) = Changed(app.Store, needApprove: true);
+        var me = app.Store.UserByName("zhangwei")!;
+        var (id, _) = app.Store.CreateApproval(me, new DtoCreateApprovalOrder
+        {
+            Type = EnumApprovalOrderType.国内机票改签, Key = order.Id, UserOrganizationId = app.Store.MainOrganization(me).Id,
+            Extended = new ApprovalOrderExtended { ApplicationIdList = [change.Id] }
+        });
+        using var ctx = app.NewApp();
+        var cut = await app.SignIn(ctx);
+        OpenOrders(ctx, cut);
+        ctx.Go($"/order-flight-details/{order.Id}");
+        cut.WaitForText(change.ApplyNo);
+
+        cut.Find(".flightTripSampleCard").Click();
+        cut.WaitForElement(".m-bottom-sheet--active .SStemCard").Click();
+        cut.WaitForElements(".m-bottom-sheet--active .m-expansion-panel-header").Last().Click();
+        cut.WaitForText("刘经理");
+        ButtonOf(cut, "关闭送审").Click();
+        ButtonOf(cut, "确定").Click();
+        cut.WaitForText("取消成功");
+        Assert.Equal(EnumApprovalOrderState.已取消, Assert.Single(app.Store.Approvals, r => r.Detail.Id == id).Detail.State);
+    }
+
+    [Fact]
     public void Sending_needs_a_waiting_application_and_a_rule_for_its_type()
     {
         var store = app.Store;

@@ -39,7 +39,7 @@ public class CredentialTests(AppHarness app)
         Assert.Equal(new DateOnly(1990, 3, 7), saved.BirthDate);
 
         cut.FindAll(".m-list-item").First(i => i.TextContent.Contains("钱七")).Click();
-        cut.WaitForElement("input[placeholder='中文名']").Change("小七");
+        cut.WaitForElement(".m-dialog--active input[placeholder='中文名']").Change("小七");
         Save(cut);
         Assert.Equal("小七", saved.GivenName);
         cut.WaitForAssertion(() => Assert.Contains(cut.FindAll(".m-list-item"), i => i.TextContent.Contains("钱小七")), TimeSpan.FromSeconds(15));
@@ -48,7 +48,7 @@ public class CredentialTests(AppHarness app)
         cut.WaitForElement(".m-dialog--active .orange--text").Click();
         cut.WaitForText("您确认要删除该证件信息吗？");
         cut.Find(".m-confirm__ok").Click();
-        cut.WaitForAssertion(() => Assert.DoesNotContain("钱小七", cut.Markup), TimeSpan.FromSeconds(15));
+        cut.WaitForAssertion(() => Assert.DoesNotContain(cut.FindAll(".m-list-item"), i => i.TextContent.Contains("钱小七")), TimeSpan.FromSeconds(15));
         Assert.DoesNotContain(saved, app.Store.Data.Credentials);
     }
 

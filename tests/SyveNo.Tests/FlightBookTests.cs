@@ -83,6 +83,43 @@ public class FlightBookTests(AppHarness app)
     }
 
     [Fact]
+    public async Task A_traveller_removed_and_added_again_on_the_booking_page_gets_the_travel_policy_back()
+    {
+        using var ctx = app.NewApp();
+        var cut = await FlightSteps.OpenSearch(app, ctx);
+        FlightSteps.Search(cut);
+        FlightSteps.ChooseFare(cut, "CA1858", "Y");
+        FlightSteps.ButtonOf(cut, "继续预订").Click();
+        cut.WaitForText("填写订单");
+        cut.Find("i.minus").Click();
+        cut.FindAll(".m-card__title button").Single(b => b.QuerySelector(".mdi-account-multiple-plus") != null).Click();
+        FlightSteps.ClickText(cut, ".m-dialog--active .oneUser .content", "110105198806121231");
+        FlightSteps.ButtonOf(cut, "确定").Click();
+        cut.WaitForAssertion(() => Assert.NotEmpty(Assert.Single(FlightSteps.State(ctx).SearchRq.Passengers).FlightStandards), TimeSpan.FromSeconds(10));
+        FlightSteps.Agree(cut);
+        FlightSteps.ButtonOf(cut, "提交订单").Click();
+        cut.WaitForText("超标原因必填");
+    }
+
+    [Fact]
+    public async Task An_outside_traveller_is_chosen_in_the_picker_and_booked_on_a_private_trip()
+    {
+        using var ctx = app.NewApp();
+        var cut = await FlightSteps.OpenSearch(app, ctx);
+        cut.Find("i.mdi-toggle-switch").Click();
+        cut.FindAll("div.do").First(d => d.TextContent.Contains("张伟")).Click();
+        FlightSteps.ClickText(cut, ".m-dialog--active .oneUser .content", "陈刚");
+        FlightSteps.ButtonOf(cut, "确定").Click();
+        cut.WaitForText("张伟,陈刚");
+        FlightSteps.Search(cut);
+        FlightSteps.ChooseFare(cut, "CA1858", "Y");
+        cut.WaitForText("填写订单");
+        FlightSteps.Agree(cut);
+        var order = Book(ctx, cut);
+        Assert.Equal(["张伟", "陈刚"], order.Passengers.Select(p => p.Name));
+    }
+
+    [Fact]
     public async Task The_server_books_only_with_the_sign_of_the_unchanged_request_and_only_a_fare_it_offers()
     {
         using var ctx = app.NewApp();

@@ -39,14 +39,14 @@ public class MeTests(AppHarness app)
         ctx.Go("/me-info");
         cut.WaitForText("研发部");
         cut.FindAll(".m-list-item").First(i => i.TextContent.Contains("手机号")).Click();
-        cut.WaitForElement(".m-bottom-sheet input").Change("13912345678");
+        cut.WaitForElement(".m-bottom-sheet--active input").Change("13912345678");
         cut.FindAll("button").Single(b => b.TextContent.Contains("确认修改")).Click();
         cut.WaitForText("个人信息已更新");
-        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".m-bottom-sheet input")), TimeSpan.FromSeconds(15));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".m-bottom-sheet--active input")), TimeSpan.FromSeconds(15));
         Assert.Equal("13912345678", app.Store.UserByName("lina")!.Phone);
         // A wrong number is refused by the form and not sent.
         cut.FindAll(".m-list-item").First(i => i.TextContent.Contains("手机号")).Click();
-        cut.WaitForElement(".m-bottom-sheet input").Change("139");
+        cut.WaitForElement(".m-bottom-sheet--active input").Change("139");
         cut.FindAll("button").Single(b => b.TextContent.Contains("确认修改")).Click();
         cut.WaitForText("格式验证失败，请检查");
         Assert.Equal("13912345678", app.Store.UserByName("lina")!.Phone);

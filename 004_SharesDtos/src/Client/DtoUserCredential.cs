@@ -79,7 +79,7 @@ namespace Shares.Dtos.Client
         public bool IsOutUser { get; set; }
 
         /// <summary>
-        /// 关联的内部用户；外部人员为 null
+        /// 关联的内部用户；外部人员为维护该证件的员工（组织与管控，不含姓名、工号）
         /// </summary>
         public DtoInternalUser? InternalUser { get; set; }
     }

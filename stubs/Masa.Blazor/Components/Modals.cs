@@ -7,7 +7,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace Masa.Blazor;
 
 /// <summary>
-/// Renders the activator, and the content only while open (Eager: also while closed, hidden).
+/// Renders the activator, and the content from its first opening on (Eager: from the start), hidden while closed.
 /// Value opens and closes it; the activator opens it and a click on the overlay closes it (unless
 /// Persistent); both report through ValueChanged.
 /// </summary>
@@ -22,6 +22,7 @@ public abstract class MModalBase : MContentBase
 
     private bool _lastValue;
     protected bool IsOpen { get; private set; }
+    private bool _booted;
 
     protected abstract string Kind { get; }
     protected virtual bool CloseOnContentClick => false;
@@ -55,7 +56,8 @@ public abstract class MModalBase : MContentBase
             };
             b.AddContent(0, ActivatorContent(new ActivatorProps(attrs)));
         }
-        if (!IsOpen && !Eager) return;
+        _booted |= IsOpen || Eager;
+        if (!_booted) return;
         if (IsOpen)
         {
             b.OpenElement(1, "div");

@@ -547,6 +547,7 @@ public class DialogCabinList : ComponentBase, IDisposable
         // Each cabin's callbacks capture that cabin's own fare.
         builder.AddAttribute(232, "OnClickShowRules", EventCallback.Factory.Create<MouseEventArgs>(this, () => { refComFareRulesBottomSheet?.mShowRules(fare, route.Flights); }));
         builder.AddAttribute(233, "OnClickBookButton", EventCallback.Factory.Create<MouseEventArgs>(this, (Func<Task>)(() => SelectRouteAndFee(fare))));
+        builder.AddAttribute(234, "ShowOverStandardItems", EventCallback.Factory.Create<List<DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem>>(this, items => refComDialogOverStandardItems?.Show(items)));
         builder.CloseComponent();
     }
 

@@ -1089,11 +1089,11 @@ namespace SyveNo.Components.Pages.Flight
             {
                 flightState.SearchRq.Passengers.ForEach(passenger =>
                 {
-                    if (passenger.FlightStandards == null)
+                    if (passenger.FlightStandards == null || passenger.FlightStandards.Count == 0)
                     {
-                        // One lookup per business-mode passenger whose standards are still null,
+                        // One lookup per business-mode passenger whose standards are still empty,
                         // run in parallel on the thread pool. A passenger without a selected
-                        // organization is skipped and keeps null standards.
+                        // organization is skipped and keeps empty standards.
                         tasks.Add(Task.Run(async () =>
                         {
                             //查询人员标准
