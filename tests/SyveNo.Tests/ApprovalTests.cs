@@ -1,6 +1,8 @@
 using Bunit;
 using Shares.Dtos.Client;
+using Shares.Dtos.DM;
 using Shares.Enums;
+using SyveNo.Server;
 using Xunit;
 using static SyveNo.Tests.OrderTestBookings;
 
@@ -59,11 +61,7 @@ public class ApprovalTests(AppHarness app)
     {
         var (order, change) = Changed(app.Store, needApprove: true);
         var me = app.Store.UserByName("zhangwei")!;
-        var (id, _) = app.Store.CreateApproval(me, new DtoCreateApprovalOrder
-        {
-            Type = EnumApprovalOrderType.国内机票改签, Key = order.Id, UserOrganizationId = app.Store.MainOrganization(me).Id,
-            Extended = new ApprovalOrderExtended { ApplicationIdList = [change.Id] }
-        });
+        var (id, _) = app.Store.CreateApproval(me, Request(app.Store, me, order, EnumApprovalOrderType.国内机票改签, change.Id));
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
         OpenOrders(ctx, cut);
@@ -86,10 +84,7 @@ public class ApprovalTests(AppHarness app)
         var store = app.Store;
         var me = store.UserByName("zhangwei")!;
         var (order, change) = Changed(store, needApprove: true);
-        DtoCreateApprovalOrder Request(EnumApprovalOrderType type, params Guid[] ids) => new()
-        {
-            Type = type, Key = order.Id, UserOrganizationId = store.MainOrganization(me).Id, Extended = new ApprovalOrderExtended { ApplicationIdList = [.. ids] }
-        };
+        DtoCreateApprovalOrder Request(EnumApprovalOrderType type, params Guid[] ids) => ApprovalTests.Request(store, me, order, type, ids);
 
         Assert.Equal("请先选择待送审的申请", store.CreateApproval(me, Request(EnumApprovalOrderType.国内机票改签)).Message);
         Assert.Equal("未配置该类型的审批规则，无需送审", store.CreateApproval(me, Request(EnumApprovalOrderType.国内机票线下操作, change.Id)).Message);
@@ -103,4 +98,10 @@ public class ApprovalTests(AppHarness app)
         Assert.Null(store.CancelApproval(me, id.Value));
         Assert.Equal("审批单已取消，不能取消", store.CancelApproval(me, id.Value));
     }
+
+    /// <summary>A request to send these applications of the order for approval, from the user's main organization.</summary>
+    static DtoCreateApprovalOrder Request(ServerStore store, SeedUser user, DtoClientOrderDetail order, EnumApprovalOrderType type, params Guid[] ids) => new()
+    {
+        Type = type, Key = order.Id, UserOrganizationId = store.MainOrganization(user).Id, Extended = new ApprovalOrderExtended { ApplicationIdList = [.. ids] }
+    };
 }

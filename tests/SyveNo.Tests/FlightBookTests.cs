@@ -18,7 +18,7 @@ public class FlightBookTests(AppHarness app)
         using var ctx = app.NewApp();
         var cut = await FlightSteps.OpenSearch(app, ctx);
         FlightSteps.ClickText(cut, ".m-tab", "往返");
-        FlightSteps.AddColleague(cut, "李娜");
+        FlightSteps.AddTraveller(cut, "李娜");
         FlightSteps.Search(cut);
         cut.WaitForText("MU5105");
         FlightSteps.ChooseFare(cut, "MU5105", "M");
@@ -51,7 +51,7 @@ public class FlightBookTests(AppHarness app)
         {
             using var ctx = app.NewApp();
             var cut = await FlightSteps.OpenSearch(app, ctx);
-            FlightSteps.AddColleague(cut, "李娜");
+            FlightSteps.AddTraveller(cut, "李娜");
             FlightSteps.Search(cut);
             FlightSteps.ChooseFare(cut, "CA1858", "Y");
             FlightSteps.ButtonOf(cut, "继续预订").Click();
@@ -107,10 +107,7 @@ public class FlightBookTests(AppHarness app)
         using var ctx = app.NewApp();
         var cut = await FlightSteps.OpenSearch(app, ctx);
         cut.Find("i.mdi-toggle-switch").Click();
-        cut.FindAll("div.do").First(d => d.TextContent.Contains("张伟")).Click();
-        FlightSteps.ClickText(cut, ".m-dialog--active .oneUser .content", "陈刚");
-        FlightSteps.ButtonOf(cut, "确定").Click();
-        cut.WaitForText("张伟,陈刚");
+        FlightSteps.AddTraveller(cut, "陈刚", "常旅客");
         FlightSteps.Search(cut);
         FlightSteps.ChooseFare(cut, "CA1858", "Y");
         cut.WaitForText("填写订单");

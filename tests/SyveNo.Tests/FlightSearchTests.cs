@@ -93,11 +93,11 @@ static class FlightSteps
         cut.WaitForText(message);
     }
 
-    /// <summary>Adds a colleague through the traveller selector of the search page.</summary>
-    public static void AddColleague(IRenderedComponent<Routes> cut, string name)
+    /// <summary>Adds a traveller from a tab of the search page's traveller selector (a colleague by default).</summary>
+    public static void AddTraveller(IRenderedComponent<Routes> cut, string name, string tab = "同事")
     {
         cut.FindAll("div.do").First(d => d.TextContent.Contains("张伟")).Click();
-        ClickText(cut, ".m-tab", "同事");
+        ClickText(cut, ".m-tab", tab);
         ClickText(cut, ".oneUser .content", name);
         ButtonOf(cut, "确定").Click();
         cut.WaitForText("张伟," + name);
