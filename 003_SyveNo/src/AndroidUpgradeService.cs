@@ -89,6 +89,8 @@ public class AndroidUpgradeService : IUpgradeService
             catch (Exception ex)
             {
                 Console.WriteLine("Error during download: " + ex.Message);
+                // The caller must not install a missing or partial package.
+                throw;
             }
         }
     }

@@ -110,7 +110,7 @@ public static class MauiProgram
                 theme.Themes.Dark.Primary = "#999999";
                 theme.Themes.Dark.UserDefined["primarybg"] = "#000000";
                 theme.Themes.Dark.UserDefined["bg"] = "#000000";
-                theme.Themes.Light.UserDefined["lightprimary"] = "#E8EAF6";
+                theme.Themes.Dark.UserDefined["lightprimary"] = "#E8EAF6";
             });
         });
         #region 公共服务

@@ -37,6 +37,29 @@ public class ExchangeTests(AppHarness app)
     }
 
     [Fact]
+    public async Task A_change_the_server_refuses_is_named_and_no_application_is_added()
+    {
+        var order = OrderTestBookings.Book(app.Store, EnumTravelMode.因公, "CA1831", 28, "B");
+        Assert.True(app.Store.IssueTickets(order.Id));
+        using var ctx = app.NewApp();
+        var cut = await app.SignIn(ctx);
+        var day = app.Store.Today.AddDays(29);
+        ChangeTo(ctx, cut, order.Id, day, "M");
+        // Meanwhile the same ticket's change is applied for elsewhere.
+        var (other, message) = app.Store.CreateExchange(app.Store.UserByName("zhangwei")!, new DtoCreateTicketExchangeApplyReq
+        {
+            OrderId = order.Id, FlightTicketKeys = [order.FlightTickets[0].Id], Reason = "行程变更",
+            ApplyNumber = new() { RouteKey = ServerStore.RouteKey("MU5138", day), FareBasisCode = "M" }
+        });
+        Assert.True(other != null, message);
+        ButtonOf(cut, "确认改期").Click();
+        cut.WaitForText("确认改签申请");
+        ButtonOf(cut, "确定").Click();
+        cut.WaitForText("所选机票已有处理中的改签申请");
+        Assert.Equal(2, order.FlightTicketApplies.Count);
+    }
+
+    [Fact]
     public async Task Trips_of_two_itineraries_are_refused_and_the_date_page_asks_for_a_reason_and_a_day_from_today()
     {
         using var ctx = app.NewApp();
@@ -49,6 +72,7 @@ public class ExchangeTests(AppHarness app)
         ButtonOf(cut, "下一步").Click();
         cut.WaitForText("选择改期日期和原因");
         Assert.Equal(2, FlightSteps.State(ctx).ExchangeRq.CheckedTickets.Count);
+        Assert.Equal("3U8706", FlightSteps.State(ctx).ExchangeRq.FlightNO);
 
         ButtonOf(cut, "查询改期航班").Click();
         cut.WaitForText("请先选择改期原因");

@@ -102,6 +102,32 @@ public class FlightBookTests(AppHarness app)
     }
 
     [Fact]
+    public async Task A_traveller_switched_to_a_document_type_they_lack_is_offered_no_documents_of_another_type()
+    {
+        var me = app.Store.UserByName("zhangwei")!;
+        var passport = app.Store.Data.Credentials.Single(c => c.Key == me.Id && c.IdType == EnumIDType.护照);
+        var idNo = passport.IdNo;
+        (passport.IdType, passport.IdNo) = (EnumIDType.身份证, "110105198806121252");
+        try
+        {
+            using var ctx = app.NewApp();
+            var cut = await FlightSteps.OpenSearch(app, ctx);
+            FlightSteps.Search(cut);
+            FlightSteps.ChooseFare(cut, "CA1858", "M");
+            cut.WaitForText("填写订单");
+            cut.Find(".onePassenger .content").Click();
+            cut.WaitForText("证件选择");
+            FlightSteps.ClickText(cut, ".m-dialog--active .touchBox", "身份证");
+            FlightSteps.ClickText(cut, ".SFormBottomSelectOption", "护照");
+            cut.WaitForAssertion(() => Assert.DoesNotContain("证件选择", cut.Markup));
+        }
+        finally
+        {
+            (passport.IdType, passport.IdNo) = (EnumIDType.护照, idNo);
+        }
+    }
+
+    [Fact]
     public async Task An_outside_traveller_is_chosen_in_the_picker_and_booked_on_a_private_trip()
     {
         using var ctx = app.NewApp();

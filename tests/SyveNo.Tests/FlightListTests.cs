@@ -28,6 +28,14 @@ public class FlightListTests(AppHarness app)
         Assert.Equal(routes.OrderBy(r => r.Amount).Select(r => r.Flights[0].FlightNumber), Listed(cut));
         FlightSteps.ClickText(cut, "button", "时间排序");
         Assert.Equal(routes.OrderBy(r => r.DepartureTime).Select(r => r.Flights[0].FlightNumber), Listed(cut));
+        // A transfer route sorts after the direct ones, under the divider that says so.
+        var transfer = FlightSteps.State(ctx).SearchRss![0].Rets![0];
+        (transfer.IsDirectly, transfer.Flights) = (false, [transfer.Flights[0], transfer.Flights[0]]);
+        FlightSteps.ClickText(cut, "button", "价格排序");
+        cut.WaitForText("直飞方案较少");
+        Assert.Equal(transfer.Flights[0].FlightNumber, Listed(cut).Last());
+        (transfer.IsDirectly, transfer.Flights) = (true, [transfer.Flights[0]]);
+        FlightSteps.ClickText(cut, "button", "时间排序");
 
         var airline = routes[0].Flights[0];
         FlightSteps.ClickText(cut, "button", "条件筛选");
@@ -39,6 +47,21 @@ public class FlightListTests(AppHarness app)
         cut.WaitForAssertion(() => Assert.Equal(day.AddDays(1), FlightSteps.State(ctx).SearchRss![0].DepartureDate));
         var next = app.Store.SearchFlights("SHA", "PEK", day.AddDays(1)).Single(r => r.Flights[0].FlightNumber == airline.FlightNumber);
         cut.WaitForText($"{Math.Round(next.Amount, 0)}");
+        // Closing the date dialog without choosing keeps the day shown.
+        cut.Find("div[style*='min-width:140px']").Click();
+        FlightSteps.ButtonOf(cut, "关闭").Click();
+        Assert.Equal(day.AddDays(1), FlightSteps.State(ctx).SearchRss![0].DepartureDate);
+
+        // A flight whose cabins can no longer be had is not offered with the cabins loaded before.
+        var shown = FlightSteps.State(ctx).SearchRss![0].Rets!.Single(r => r.Flights[0].FlightNumber == airline.FlightNumber);
+        FlightSteps.ClickText(cut, ".oneRoute", airline.FlightNumber);
+        cut.WaitForText("舱位选择");
+        cut.WaitForElement(".oneCabin", TimeSpan.FromSeconds(10));
+        var key = shown.Key;
+        shown.Key = "no-such-route";
+        FlightSteps.ClickText(cut, ".oneRoute", airline.FlightNumber);
+        cut.WaitForText("未获取到舱位数据，请重新查询和选择航班");
+        shown.Key = key;
 
         FlightSteps.ChooseFare(cut, airline.FlightNumber, "Y");
         cut.WaitForText("超标可预订提醒");
@@ -97,6 +120,11 @@ public class FlightListTests(AppHarness app)
         var cheapest = sanya.Fares.OrderBy(f => f.TotalAmount).First();
         FlightStandardHelper.mCabinStandard(true, state, sanya, cheapest, 0, 0);
         Assert.Equal([(1, "张伟违反了三亚-全部航程不允许预订机票的标准", EnumControlMethod.不允许预订)], cheapest.OverStandards.Select(o => (o.PassengerRph, o.OverStandardTitle, o.Method)));
+
+        // Without a route there is no departure to book ahead of.
+        var noRoute = new DtoFlightRouteRet.DtoFlightRouteFare { MaxDiscount = 10 };
+        FlightStandardHelper.mCabinStandardSubFun(true, 2, "李娜", lina, null!, noRoute, 0, 0);
+        Assert.DoesNotContain(noRoute.OverStandards, o => o.OverStandardTitle.Contains("提前"));
 
         // The chosen fare is checked per traveller and leg; checking again replaces the items.
         state.SearchRss = [new FlightSearchRsModel { SelectedRouteAndFare = new SelectedRouteAndFare { SelectedRoute = route, SelectedFare = route.Fares.Single(f => f.CabinCode == "Y") } }];

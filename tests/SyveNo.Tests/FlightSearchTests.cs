@@ -99,6 +99,9 @@ static class FlightSteps
         cut.FindAll("div.do").First(d => d.TextContent.Contains("张伟")).Click();
         ClickText(cut, ".m-tab", tab);
         ClickText(cut, ".oneUser .content", name);
+        // The picker's lists end on their last page, with nothing to retry.
+        cut.WaitForAssertion(() => Assert.Equal(["m-infinite-scroll m-infinite-scroll--empty"],
+            cut.FindAll(".m-dialog--active .m-infinite-scroll").Select(e => e.ClassName)), TimeSpan.FromSeconds(10));
         ButtonOf(cut, "确定").Click();
         cut.WaitForText("张伟," + name);
     }

@@ -78,6 +78,10 @@ public class OrderTests(AppHarness app)
         OpenOrders(ctx, cut);
         ctx.Go($"/order-flight-details/{order.Id}");
         cut.WaitForText("请关注后续出票结果");
+        // A refresh that fails once leaves the timer running.
+        lock (app.Store.Gate) app.Store.Orders.Remove(order);
+        await Task.Delay(TimeSpan.FromSeconds(6));
+        lock (app.Store.Gate) app.Store.Orders.Add(order);
         Assert.True(app.Store.IssueTickets(order.Id));
         cut.WaitForText(order.FlightTickets[0].TicketNo!);
         Assert.DoesNotContain("请关注后续出票结果", cut.Markup);

@@ -42,6 +42,34 @@ public class PayTests(AppHarness app)
     }
 
     [Fact]
+    public async Task An_order_that_no_longer_loads_is_not_paid_and_the_pay_page_returns_only_to_an_address_of_the_app()
+    {
+        var (order, _) = Changed(app.Store, needApprove: false);
+        using var ctx = app.NewApp();
+        var cut = await app.SignIn(ctx);
+        var nav = ctx.Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>();
+        OpenOrders(ctx, cut);
+        ctx.Go($"/order-flight-details/{order.Id}");
+        cut.WaitForText(order.OrderNo);
+        lock (app.Store.Gate) app.Store.Orders.Remove(order);
+        try
+        {
+            ButtonOf(cut, "去支付").Click();
+            cut.WaitForText("未找到该订单或无权查看");
+            Assert.DoesNotContain("/pay/", nav.Uri);
+        }
+        finally
+        {
+            lock (app.Store.Gate) app.Store.Orders.Add(order);
+        }
+
+        ctx.Go($"/pay/{order.Id}?sign=x&returnUrl=%2F%2Fexample.org%2Fpay");
+        cut.WaitForElement("iframe");
+        cut.FindAll("header button").First(b => b.InnerHtml.Contains("mdi-chevron-left")).Click();
+        Assert.StartsWith(nav.BaseUri, nav.Uri);
+    }
+
+    [Fact]
     public async Task An_order_whose_booking_waits_for_payment_has_no_application_the_pay_button_can_take()
     {
         var order = Book(app.Store, EnumTravelMode.因私, "CZ3100", 23, "Y");

@@ -57,9 +57,8 @@ public class ExternalAuthStateProvider(HttpClient httpClient, IServiceProvider s
             return;
         }
         UserName = user?.Name ?? "";
-        // Every signed-in user gets an "Admin" claim here. GetAuthenticationStateAsync does not
-        // add it.
-        var authenticatedUser = Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(new List<Claim> { new Claim(ClaimTypes.Name, UserName), new Claim("Admin", "Admin") }, "apiauth"))));
+        // The signed-in user carries only their name, as GetAuthenticationStateAsync gives it.
+        var authenticatedUser = Task.FromResult(new AuthenticationState(new ClaimsPrincipal(new ClaimsIdentity(new List<Claim> { new Claim(ClaimTypes.Name, UserName) }, "apiauth"))));
         NotifyAuthenticationStateChanged(authenticatedUser);
     }
 

@@ -48,7 +48,7 @@ namespace SyveNo.Services
                     {
                         // Users whose IsJob flag is false are logged out and get null. This
                         // assumes the registered provider is an ExternalAuthStateProvider;
-                        // otherwise the cast throws and the catch returns null.
+                        // otherwise the cast throws and the catch returns the cached profile.
                         if (responseUser.Dto != null && responseUser.Dto.IsJob == false)
                         {
                             ((ExternalAuthStateProvider)_AuthenticationStateProvider).Logout();
@@ -82,7 +82,8 @@ namespace SyveNo.Services
                 }
                 catch
                 {
-                    return null;
+                    // A refresh that throws keeps the cached profile, as a failed response does.
+                    return PreferencesHelper.GetObj<ModelUserInfo>("user_info");
                 }
             }
             return userinfo;

@@ -88,8 +88,8 @@ public class DialogArticle : ComponentBase, IDisposable
                     main.AddAttribute(32, "style", "height:100%;width:100%;border:0;" + (!iframeLoaded ? "display:none" : ""));
                     main.AddAttribute(33, "onload", EventCallback.Factory.Create<ProgressEventArgs>(this, IFrameLoaded));
                     main.CloseElement();
-                    // The loading indicator is shown only until the first onload; iframeLoaded is
-                    // never reset by Show, so a later article opens without it.
+                    // The loading indicator is shown until the frame's onload; Show resets
+                    // iframeLoaded only for another address, whose frame loads again.
                     if (!iframeLoaded)
                     {
                         main.OpenComponent<ComLoading>(34);
@@ -111,6 +111,8 @@ public class DialogArticle : ComponentBase, IDisposable
     {
         Dialog = true;
         Title = title;
+        // Another article loads anew, so its frame waits for its own onload.
+        if (Url != url) iframeLoaded = false;
         Url = url;
         StateHasChanged();
     }

@@ -256,7 +256,9 @@ public class Login : ComponentBase, IDisposable
                 {
                     await ClientCodeChange(obj.clientCode);
                 }
-                // 版本更新检测
+                // 版本更新检测: yields once first, so the first render has captured the dialog's
+                // reference even when every call above completed at once.
+                await Task.Yield();
                 await refComDialogUpgrade.GetVersionNew(false);
                 // Hides a progress indicator that may still be showing when this page opens.
                 _popSvc.HideProgressCircular();

@@ -50,15 +50,19 @@ namespace SyveNo.Components.Pages
         protected override Task OnParametersSetAsync()
         {
             sign = _navManager.QueryString("sign");
-            // The returnUrl query value is prefixed with a slash, so it is expected without a
-            // leading slash; an absent value gives the root path.
-            returnUrl = @"/" + _navManager.QueryString("returnUrl");
-            // This runs on every parameter set, so a parameter change adds another handler and
-            // each tick then queries payment that many times.
-            timer.Elapsed += async (object? sender, System.Timers.ElapsedEventArgs eventArgs) => await mRefreshPayState();
+            // The returnUrl query value is prefixed with a slash, so leading slashes of its own are
+            // dropped and it stays a path of this app; an absent value gives the root path.
+            returnUrl = @"/" + _navManager.QueryString("returnUrl")?.TrimStart('/', '\\');
             timer.Start();
             return base.OnParametersSetAsync();
         }
+
+        /// <summary>
+        /// The handler is added once, so each tick queries payment once however often the
+        /// parameters are set.
+        /// </summary>
+        protected override void OnInitialized() => timer!.Elapsed += async (object? sender, System.Timers.ElapsedEventArgs eventArgs) => await mRefreshPayState();
+
         private async Task mRefreshPayState()
         {
             // Timer ticks arrive off the renderer's thread, so the check runs through InvokeAsync

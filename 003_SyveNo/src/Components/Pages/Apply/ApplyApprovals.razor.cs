@@ -17,7 +17,7 @@ namespace SyveNo.Components.Pages.Apply;
 
 [Authorize]
 [Route("/approval/{type?}")]
-public class ApplyApprovals : ComponentBase
+public class ApplyApprovals : ComponentBase, IDisposable
 {
     /// <summary>
     /// Null when the route has no segment; OnParametersSetAsync replaces it with "my".
@@ -117,4 +117,9 @@ public class ApplyApprovals : ComponentBase
     {
         _navManager.NavigateTo("/", false, false);
     }
+
+    /// <summary>
+    /// Releases the reference handed to the page script, so the script no longer keeps this page.
+    /// </summary>
+    public void Dispose() => _dotNetRef?.Dispose();
 }

@@ -16,7 +16,7 @@ namespace SyveNo.Components.Pages.Apply;
 
 [Authorize]
 [Route("/apply/index")]
-public class Applys : ComponentBase
+public class Applys : ComponentBase, IDisposable
 {
     [Inject]
     private NavigationManager _navManager { get; set; }
@@ -123,4 +123,9 @@ public class Applys : ComponentBase
     {
         _navManager.NavigateTo("/", false, false);
     }
+
+    /// <summary>
+    /// Releases the reference handed to the page script, so the script no longer keeps this page.
+    /// </summary>
+    public void Dispose() => _dotNetRef?.Dispose();
 }

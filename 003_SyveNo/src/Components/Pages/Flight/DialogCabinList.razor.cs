@@ -587,10 +587,9 @@ public class DialogCabinList : ComponentBase, IDisposable
                     // 重导向回来时需要重请求
                     var resCabin = await _flightApi.GetFlightDetail(key);
 
-                    // A failed request leaves route as it was. Only a successful response replaces
-                    // it.
-                    if(resCabin.Success )
-                        this.route = resCabin.Dto;
+                    // A failed request clears the route, so the previous route's fares are not shown
+                    // and the warning below is given.
+                    this.route = resCabin.Success ? resCabin.Dto : null;
                 }
                 else
                 {
@@ -602,7 +601,7 @@ public class DialogCabinList : ComponentBase, IDisposable
 
                 // This is the lowest TotalAmount among this route's fares, for example 980 from
                 // fares of 980, 1200 and 3500. A null route gives 0. An empty Fares list makes Min
-                // throw; the catch below then closes the dialog without a toast.
+                // throw; the catch below then closes the dialog and shows the error.
                 flightLowAmount = this.route?.Fares.Min(q => q.TotalAmount) ?? 0;
 
 
@@ -643,11 +642,12 @@ public class DialogCabinList : ComponentBase, IDisposable
                
 
             }
-            catch
+            catch (Exception ex)
             {
-                // Any exception while loading closes the dialog, and nothing else is reported.
+                // Any exception while loading closes the dialog and is shown as a toast.
                 dialog = false;
                 loading = false;
+                await _popSvc.ShowToast(ex.Message, AlertTypes.Warning);
             }
             finally
             {
@@ -858,10 +858,10 @@ public class DialogCabinList : ComponentBase, IDisposable
                         var result = await _popSvc.ConfirmAsync(param =>
                         {
                             param.Title = "超标可预订提醒";
-                            // "部分" compares an item count with a passenger count. For example, 2
-                            // passengers with one warning-only item gives 1 - 0 < 2, which shows
-                            // "部分".
-                            param.Content = $"{(selectedFare.OverStandards.Count - notAllowBookPassengerCount < selectedFare.PassengerCount ? "部分" : "")}人员超标,是否继续预订";
+                            // "部分" compares the number of passengers with items with the passenger
+                            // count. For example, 2 passengers and one of them with two warning-only
+                            // items gives 1 < 2, which shows "部分".
+                            param.Content = $"{(selectedFare.OverStandards.Select(q => q.PassengerRph).Distinct().Count() < selectedFare.PassengerCount ? "部分" : "")}人员超标,是否继续预订";
                             param.OkText = "放弃";
                             param.CancelText = "继续预订";
                         });
@@ -905,7 +905,7 @@ public class DialogCabinList : ComponentBase, IDisposable
                         var result = await _popSvc.ConfirmAsync(param =>
                         {
                             param.Title = "超标可预订提醒";
-                            param.Content = $"{(selectedFare.OverStandards.Count - notAllowBookPassengerCount < selectedFare.PassengerCount ? "部分" : "")}人员超标,是否继续预订";
+                            param.Content = $"{(selectedFare.OverStandards.Select(q => q.PassengerRph).Distinct().Count() < selectedFare.PassengerCount ? "部分" : "")}人员超标,是否继续预订";
                             param.OkText = "放弃";
                             param.CancelText = "继续预订";
                         });

@@ -430,10 +430,10 @@ namespace SyveNo.Components.Pages.Flight
                 });
             }
 
-            // Waits at most 20 seconds for all lookups together. It returns false if any lookup is
-            // still running, and the search is then cancelled. If a task throws, WaitAll raises an
-            // AggregateException, which this method does not catch.
-            if (!Task.WaitAll(tasks.ToArray(), millisecondsTimeout: 20 * 1000))
+            // Waits at most 20 seconds for all lookups together without blocking the renderer. If
+            // any lookup is still running then, or one has thrown, the search is cancelled.
+            var lookups = Task.WhenAll(tasks);
+            if (await Task.WhenAny(lookups, Task.Delay(20 * 1000)) != lookups || lookups.IsFaulted)
             {
                 await _popSvc.ShowToast("未能成功获取所有人员的差旅标准，查询被终止，请稍候再试 ", AlertTypes.Warning);
                 return;

@@ -1092,9 +1092,10 @@ namespace SyveNo.Components.Pages.Flight
                     if (passenger.FlightStandards == null || passenger.FlightStandards.Count == 0)
                     {
                         // One lookup per business-mode passenger whose standards are still empty,
-                        // run in parallel on the thread pool. A passenger without a selected
+                        // run in parallel on the renderer's dispatcher, so the passengers are only
+                        // written where the page reads them. A passenger without a selected
                         // organization is skipped and keeps empty standards.
-                        tasks.Add(Task.Run(async () =>
+                        tasks.Add(InvokeAsync(async () =>
                         {
                             //查询人员标准
                             if (passenger.SelectedOrganization?.Id != null)
@@ -1109,10 +1110,13 @@ namespace SyveNo.Components.Pages.Flight
                     }
                 });
 
-                // Waits at most 20000 ms, about 20 seconds, for all standard lookups. WaitAll
-                // returns false on timeout, and the warning is only shown, not returned. Lookups
-                // that are still running can set FlightStandards later.
-                if (!Task.WaitAll(tasks.ToArray(), 20000))
+                // Waits at most 20000 ms, about 20 seconds, for all standard lookups without blocking
+                // the renderer. On a timeout or a failed lookup the warning is shown and taskSuccess
+                // makes mValid refuse the booking. Lookups that are still running can set
+                // FlightStandards later.
+                var lookups = Task.WhenAll(tasks);
+                taskSuccess = await Task.WhenAny(lookups, Task.Delay(20000)) == lookups && !lookups.IsFaulted;
+                if (!taskSuccess)
                 {
                     await _popSvc.ShowToast("未能成功获取所有人员的差旅标准,预订无法继续,请稍候再试 ", AlertTypes.Warning);
                 }

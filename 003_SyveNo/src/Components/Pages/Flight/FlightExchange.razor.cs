@@ -164,6 +164,14 @@ namespace SyveNo.Components.Pages.Flight
                         // a query value.
                         _navManager.NavigateTo($"/order-flight-details/{r3.Dto.OrderId}?defaultApplyId={r3.Dto.Id}&backType=home",false,false);
                     }
+                    else
+                    {
+                        await _popSvc.ShowToast(r3.Message, AlertTypes.Warning);
+                    }
+                }
+                else
+                {
+                    await _popSvc.ShowToast(sign.Message, AlertTypes.Warning);
                 }
             }
         }

@@ -972,6 +972,8 @@ namespace SyveNo.Components.Pages.Flight
                 // again before reading.
                 if (flightState.SearchRss != null && flightState.SearchRss.Count > routeIndex)
                 {
+                    // The date of the results shown is what a cancelled date dialog returns to.
+                    this.prevDate = flightState.SearchRss[routeIndex].DepartureDate;
                     flightState.SearchRss[routeIndex].Rets?.ForEach(ret =>
                     {
                         if (ret.Flights != null && ret.Flights.Count > 0)
@@ -1073,16 +1075,16 @@ namespace SyveNo.Components.Pages.Flight
                         }
                         flightState.SearchRss[routeIndex].TimeStamp = DateTime.Now;
                     }
-                    // Min throws on an empty list. The catch below then leaves dayLowAmount at its
-                    // previous value. A null Rets gives 0.
-                    dayLowAmount = flightState.SearchRss[routeIndex].Rets?.Min(q => q.Amount) ?? 0;
+                    // An empty or null Rets gives 0, so no earlier day's low price stays.
+                    dayLowAmount = flightState.SearchRss[routeIndex].Rets?.Select(q => q.Amount).DefaultIfEmpty().Min() ?? 0;
                 }
             }
             catch (Exception ex)
             {
-                // Any failure, including the navigation case, is only written to the console. The
-                // page then shows whatever Rets holds.
+                // Any failure is written to the console and shown as a toast. The page then shows
+                // whatever Rets holds.
                 Console.WriteLine(ex.Message);
+                await _popSvc.ShowToast(ex.Message, AlertTypes.Warning);
             }
         }
 
@@ -1130,12 +1132,13 @@ namespace SyveNo.Components.Pages.Flight
                     flightState.SearchRss[routeIndex].Rets = res.Dto?.FlightExchangeRoutes ?? [];
                 }
                 flightState.SearchRss[routeIndex].TimeStamp = DateTime.Now;
-                dayLowAmount = flightState.SearchRss[routeIndex].Rets?.Min(q => q.Amount) ?? 0;
+                dayLowAmount = flightState.SearchRss[routeIndex].Rets?.Select(q => q.Amount).DefaultIfEmpty().Min() ?? 0;
 
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                await _popSvc.ShowToast(ex.Message, AlertTypes.Warning);
             }
         }
 
@@ -1178,7 +1181,7 @@ namespace SyveNo.Components.Pages.Flight
         /// </summary>
         string sortType = "time";
         /// <summary>
-        /// Routes with IsDirectly false sort before those with true, then by price or departure
+        /// Routes with IsDirectly true sort before those with false, then by price or departure
         /// time. Any type other than "amount" sorts by time.
         /// </summary>
         public void mSortFlight(string type = "")
@@ -1187,12 +1190,12 @@ namespace SyveNo.Components.Pages.Flight
             {
                 sortType = "amount";
 
-                flightState.SearchRss[routeIndex].Rets = flightState.SearchRss[routeIndex].Rets?.OrderBy(q => q.IsDirectly).ThenBy(q => q.Amount).ToList();
+                flightState.SearchRss[routeIndex].Rets = flightState.SearchRss[routeIndex].Rets?.OrderByDescending(q => q.IsDirectly).ThenBy(q => q.Amount).ToList();
             }
             else
             {
                 sortType = "time";
-                flightState.SearchRss[routeIndex].Rets = flightState.SearchRss[routeIndex].Rets?.OrderBy(q => q.IsDirectly).ThenBy(q => q.DepartureTime).ToList();
+                flightState.SearchRss[routeIndex].Rets = flightState.SearchRss[routeIndex].Rets?.OrderByDescending(q => q.IsDirectly).ThenBy(q => q.DepartureTime).ToList();
             }
         }
 

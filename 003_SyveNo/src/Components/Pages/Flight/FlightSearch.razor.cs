@@ -724,14 +724,16 @@ namespace SyveNo.Components.Pages.Flight
                                                });
                     }
 
-                    // This waits up to 20 seconds for all standards, then aborts the search. If
-                    // any lookup throws, the wait rethrows the error and the catch below shows the
-                    // generic message.
-                    if (!Task.WaitAll(tasks.ToArray(), 20000))
+                    // This waits up to 20 seconds for all standards without blocking the renderer, then
+                    // aborts the search. If any lookup throws, awaiting it rethrows the error and the
+                    // catch below shows the generic message.
+                    var lookups = Task.WhenAll(tasks);
+                    if (await Task.WhenAny(lookups, Task.Delay(20000)) != lookups)
                     {
                         await IPopupServiceExt.ShowToast(_popSvc, $"未能成功获取所有人员的差旅标准，查询被终止，请稍候再试 ", AlertTypes.Warning);
                         return;
                     }
+                    await lookups;
 
                     // This check applies only to business travel when the config forbids booking
                     // without a standard. Every passenger with a null or empty standard is named

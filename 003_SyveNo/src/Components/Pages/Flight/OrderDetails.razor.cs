@@ -111,15 +111,17 @@ public partial class OrderDetails : ComponentBase, IDisposable
             if (res.Success)
             {
                 model = res.Dto?.ToModel();
-                if (model?.HandleType == EnumHandleType.Increment)
-                {
-                    timer?.Start();
-                }
             }
         }
         finally
         {
             _popSvc.HideProgressCircular();
+            // Restarted while the order shown is still Increment, also after a failed or thrown
+            // refresh, so a later tick tries again.
+            if (model?.HandleType == EnumHandleType.Increment)
+            {
+                timer?.Start();
+            }
         }
 
 
@@ -131,25 +133,25 @@ public partial class OrderDetails : ComponentBase, IDisposable
     private bool eye = false;
 
     /// <summary>
-    /// Runs on a thread-pool thread, not the renderer: the reload is awaited with Wait() so the
-    /// state check below sees the new model, and the re-render is marshalled through InvokeAsync.
+    /// Ticks arrive on a thread-pool thread, so the reload and the re-render run through
+    /// InvokeAsync on the renderer, like the page's other reloads.
     /// </summary>
     private void mRefreshState(object source, ElapsedEventArgs e)
     {
-        // 增量刷新额时候
-        if (model?.HandleType == EnumHandleType.Increment)
+        InvokeAsync(async () =>
         {
-            // mGetDto stops the timer and only restarts it while the order is still Increment, so
-            // ticks do not pile up during a slow request.
-            mGetDto().Wait();
-            if (model?.HandleType != EnumHandleType.Increment)
+            // 增量刷新额时候
+            if (model?.HandleType == EnumHandleType.Increment)
             {
-                timer?.Stop();
+                // mGetDto stops the timer and only restarts it while the order is still Increment,
+                // so ticks do not pile up during a slow request.
+                await mGetDto();
+                if (model?.HandleType != EnumHandleType.Increment)
+                {
+                    timer?.Stop();
+                }
             }
-        }
 
-        InvokeAsync(() =>
-        {
             StateHasChanged();
         });
     }

@@ -131,10 +131,9 @@ namespace SyveNo.Components.Pages.Flight
                     filterRequest.PageNum = filterRequest.PageNum + 1;
                 }
             }
-            catch (Exception e)
+            catch
             {
                 args.Status = InfiniteScrollLoadStatus.Error;
-                throw new TimeoutException("Mock error");
             }
         }
 

@@ -125,15 +125,22 @@ public class OrderHotel : ComponentBase
 
     /// <summary>
     /// Sets Empty once a load returns no rows so the infinite scroll stops asking; rows are
-    /// appended only after the status is set.
+    /// appended only after the status is set. A failed load sets Error, so the user can retry.
     /// </summary>
     private async Task OnLoad(InfiniteScrollLoadEventArgs args)
     {
-        var data = await MockRequest();
-        args.Status = data.Count == 0
-            ? InfiniteScrollLoadStatus.Empty
-            : InfiniteScrollLoadStatus.Ok;
-        _items.AddRange(data);
+        try
+        {
+            var data = await MockRequest();
+            args.Status = data.Count == 0
+                ? InfiniteScrollLoadStatus.Empty
+                : InfiniteScrollLoadStatus.Ok;
+            _items.AddRange(data);
+        }
+        catch
+        {
+            args.Status = InfiniteScrollLoadStatus.Error;
+        }
     }
 
     /// <summary>

@@ -24,10 +24,10 @@ public partial class MeInfo : ComponentBase
     private ModelUserInfo model = new ModelUserInfo();
 
     /// <summary>
-    /// Async void: the first render happens before GetUserInfo returns, so StateHasChanged below is
-    /// what shows the loaded data.
+    /// The first render happens before GetUserInfo returns, so StateHasChanged below is what shows
+    /// the loaded data. A failed load reaches the renderer through the returned task.
     /// </summary>
-    protected override async void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
         StatusBarHelper.SetGrayBar();
         model = await _userSvc.GetUserInfo(false);
@@ -87,7 +87,7 @@ public partial class MeInfo : ComponentBase
             // gender; an unloaded model sends Unknow.
             dtoRequest.Gender = this.model?.Gender ?? EnumGenderType.Unknow;
             var res = await _userApi.UpdateMyUser(dtoRequest);
-            // Needs res.Dto to be true as well as Success; the gender update checks only Success.
+            // Needs res.Dto to be true as well as Success, like the gender update.
             if (res.Success && res.Dto && model != null)
             {
                 model.Email = dtoRequest.Email;
@@ -118,7 +118,8 @@ public partial class MeInfo : ComponentBase
         dtoRequest.Phone = this?.model?.Phone ?? "";
         dtoRequest.Gender = gender;
         var res = await _userApi.UpdateMyUser(dtoRequest);
-        if (res.Success && model != null)
+        // Needs res.Dto to be true as well as Success, like the contact save.
+        if (res.Success && res.Dto && model != null)
         {
             model.Gender = dtoRequest.Gender;
             await _userSvc.GetUserInfo(true);

@@ -490,6 +490,7 @@ namespace SyveNo.Components.Shared.Approval
         IDisposable? registration;
         public void Dispose()
         {
+            registration?.Dispose();
         }
     }
 }

@@ -114,6 +114,8 @@ namespace SyveNo.Components.Shared.Com
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                // The list shows its error and retry state.
+                args.Status = InfiniteScrollLoadStatus.Error;
             }
             
         }

@@ -500,28 +500,32 @@ namespace SyveNo.Components.Shared.Com
 
         /// <summary>
         /// A blank keyword sends no request and keeps the previous results. A failed response also
-        /// leaves the old results in place. The finally block clears the spinner even when the call
-        /// throws.
+        /// leaves the old results in place, and so does the answer to a keyword that has since
+        /// changed. The spinner stays until the last running request ends, even when one throws.
         /// </summary>
         private async Task mQuery()
         {
             if (!string.IsNullOrWhiteSpace(query))
             {
+                var keyword = query;
                 try
                 {
+                    runningQueries++;
                     queryLoading = true;
-                    var response = await _regionApi.GetDestinationCitiesAndAirportsAsync(query);
-                    if (response.Success)
+                    var response = await _regionApi.GetDestinationCitiesAndAirportsAsync(keyword);
+                    if (response.Success && keyword == query)
                     {
                         queryedCitiesAndAirports = response.Dto;
                     }
                 }
                 finally
                 {
-                    queryLoading = false;
+                    queryLoading = --runningQueries > 0;
                 }
             }
         }
+
+        private int runningQueries;
 
         /// <summary>
         /// ConfigureAwait(false) may resume off the renderer's context, so the re-render is
@@ -675,32 +679,39 @@ namespace SyveNo.Components.Shared.Com
         private async Task mOpen()
         {
             _popSvc.ShowProgressCircular();
-            if (
-                flightState?.SearchRq?.Approval != null &&
-                flightState?.ControlInfo?.BusinessTripControlTripPlace == true
-            )
+            try
             {
-                this.bottomSheet = true;
-                this.dialog = false;
-                // A null CityId becomes an empty string, so the joined list can contain empty
-                // entries between commas.
-                var ApprovalCities = flightState?.SearchRq?.Approval?.CityList?.Select(q => q.CityId?.ToString() ?? "").ToList();
-                // The approval city ids are sent as one comma-separated keyword to the same search
-                // endpoint used for free text. With no approval cities, an empty string is sent.
-                // The sheet is already open while this request runs, so it may first show the
-                // previous results.
-                var response = await _regionApi.GetDestinationCitiesAndAirportsAsync(string.Join(',', ApprovalCities ?? new List<string>()));
-                if (response.Success)
+                if (
+                    flightState?.SearchRq?.Approval != null &&
+                    flightState?.ControlInfo?.BusinessTripControlTripPlace == true
+                )
                 {
-                    queryedCitiesAndAirports = response.Dto;
+                    this.bottomSheet = true;
+                    this.dialog = false;
+                    // A null CityId becomes an empty string, so the joined list can contain empty
+                    // entries between commas.
+                    var ApprovalCities = flightState?.SearchRq?.Approval?.CityList?.Select(q => q.CityId?.ToString() ?? "").ToList();
+                    // The approval city ids are sent as one comma-separated keyword to the same search
+                    // endpoint used for free text. With no approval cities, an empty string is sent.
+                    // The sheet is already open while this request runs, so it may first show the
+                    // previous results.
+                    var response = await _regionApi.GetDestinationCitiesAndAirportsAsync(string.Join(',', ApprovalCities ?? new List<string>()));
+                    if (response.Success)
+                    {
+                        queryedCitiesAndAirports = response.Dto;
+                    }
+                }
+                else
+                {
+                    dialog = true;
+                    bottomSheet = false;
                 }
             }
-            else
+            finally
             {
-                dialog = true;
-                bottomSheet = false;
+                // Hidden on every path, also when the approval-city lookup throws.
+                _popSvc.HideProgressCircular();
             }
-            _popSvc.HideProgressCircular();
         }
     }
 }

@@ -134,6 +134,8 @@ public class ComDialogUpgrade : ComponentBase
             }
             catch
             {
+                // A failed download must not leave the persistent progress dialog open.
+                _updateDialog = false;
                 await _popService.ShowToast("获取软件新版本时报错");
             }
         }

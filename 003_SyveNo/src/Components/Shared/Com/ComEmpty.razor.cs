@@ -44,6 +44,10 @@ public class ComEmpty : ComponentBase
             card.AddAttribute(17, "style", "margin-top:20px; text-align:center;");
             card.AddContent(18, Title);
             card.CloseElement();
+            card.OpenElement(19, "div");
+            card.AddAttribute(20, "style", "text-align:center;");
+            card.AddContent(21, Description);
+            card.CloseElement();
         }));
         builder.CloseComponent();
         builder.AddMarkupContent(19, "<div style=\"width:100%;\"></div>");

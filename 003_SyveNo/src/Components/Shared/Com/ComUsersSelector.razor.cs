@@ -217,8 +217,8 @@ public partial class ComUsersSelector:IDisposable
             if (items != null)
             {
                 // A page shorter than the page size of 10 is taken as the last one and reported as
-                // Error instead of Ok.
-                args.Status = items?.Count < 10 ? InfiniteScrollLoadStatus.Error : InfiniteScrollLoadStatus.Ok;
+                // Empty instead of Ok.
+                args.Status = items?.Count < 10 ? InfiniteScrollLoadStatus.Empty : InfiniteScrollLoadStatus.Ok;
                 if (items != null)
                 {
                     dialogUsers.AddRange(items);
@@ -245,7 +245,7 @@ public partial class ComUsersSelector:IDisposable
             if (items != null)
             {
                 // Same last-page rule as the colleague list.
-                args.Status = items?.Count < 10 ? InfiniteScrollLoadStatus.Error : InfiniteScrollLoadStatus.Ok;
+                args.Status = items?.Count < 10 ? InfiniteScrollLoadStatus.Empty : InfiniteScrollLoadStatus.Ok;
                 if (items != null)
                 {
                     dialogCLKs.AddRange(items);

@@ -71,7 +71,7 @@ namespace SyveNo.Components.Shared.Form
                 builder.AddAttribute(17, "class", "touch");
                 // This looks for an option whose Value equals the current value. If none matches,
                 // the raw value's text is shown, so a value outside the list still shows.
-                var selected = options.Find(q => q.Value != null && q.Value.Equals(value));
+                var selected = options?.Find(q => q.Value != null && q.Value.Equals(value));
                 builder.AddContent(18, selected != null ? selected.Title : (object)value);
                 builder.CloseElement();
             }

@@ -59,9 +59,15 @@ namespace SyveNo.Components.Pages.Flight.Com
                                 CheckedApplyId = null;
                         }
                     }
+                    else if (ApplyId == null)
+                    {
+                        // Without a loaded order there is no request to choose or pay.
+                        await _popSvc.ShowToast(res?.Message ?? "", AlertTypes.Warning);
+                        return;
+                    }
                     // Reached with an empty list only when the detail call failed or returned no
-                    // Dto, since an empty successful load already returned. With ApplyId set, the
-                    // sheet is skipped and that request is paid directly.
+                    // Dto while ApplyId is set, since an empty successful load already returned.
+                    // With ApplyId set, the sheet is skipped and that request is paid directly.
                     if (applyOptions.Count == 0 || ApplyId != null)
                     {
                         //前往支付页面

@@ -400,10 +400,8 @@ namespace SyveNo.Components.Pages.Flight.Com
                     form.HolderNationality = "CN";
                 }
                 var apiCredentialList = await _userApi.GetCredentialsList(userInfo?.Id, form.Key);
-                if (apiCredentialList.Success)
-                {
-                    credentials = apiCredentialList.Dto.List;
-                }
+                // A failed request leaves no credentials, so another passenger's cannot fill this form.
+                credentials = apiCredentialList.Success ? apiCredentialList.Dto.List : new List<DtoUserCredential>();
                 // 根据类型筛选证件
                 credentialOptions = credentials.Where(q => q.IdType == form.IdType).OrderByDescending(q => q.ExpireDate).Select(q => new ModelSelectOption<Guid?>
                 {
@@ -415,9 +413,12 @@ namespace SyveNo.Components.Pages.Flight.Com
             }
             else
             {
-                // With no passenger the form is treated as an outside user and keeps its previous
-                // instance, which is a fresh one after a successful save.
-                form.IsOutUser = true;
+                // With no passenger a fresh form is started for an outside user, so nothing of a
+                // passenger opened earlier (its key, credentials or picker options) is kept.
+                currentPassenger = new ModelFlightPassenger();
+                form = new ModelPassengerEdit { IsOutUser = true };
+                credentials = new List<DtoUserCredential>();
+                credentialOptions = new List<ModelSelectOption<Guid?>>();
             }
             form.UserId = userInfo?.Id;
 
@@ -434,6 +435,7 @@ namespace SyveNo.Components.Pages.Flight.Com
 
             if (newCredentials.Count == 0)
             {
+                credentialOptions = new List<ModelSelectOption<Guid?>>();
                 form.CredentialId = null;
                 form.IdNO = "";
                 form.ExpireDate = null;

@@ -100,8 +100,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         // Whole calendar days between today's date and the departure date; the
                         // time of day is dropped by formatting both to yyyy-MM-dd. A flight
                         // tomorrow at 08:00 checked today at 23:00 counts as 1 day, so with Day =
-                        // 3 it is flagged.
-                        if ((DateTime.Parse(route.DepartureTime.ToString("yyyy-MM-dd")) - DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd"))).Days < s.BookedInAdvanceConfig.Day)
+                        // 3 it is flagged. With no route there is no departure to check.
+                        if (route != null && (DateTime.Parse(route.DepartureTime.ToString("yyyy-MM-dd")) - DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd"))).Days < s.BookedInAdvanceConfig.Day)
                         {
                             // A discount of zero or less means any booking made inside the window
                             // is a violation. A positive discount means a late booking is allowed

@@ -66,9 +66,10 @@ public static class ModelFlightGoToRefundOrExchangeExtension
             }
             else
             {
-                // A merged leg only extends the arrival city name. ArrivalCityCode, FlightNO and
-                // DepartureTime stay those of the first leg.
+                // A merged leg extends the arrival city name and code. FlightNO and DepartureTime
+                // stay those of the first leg.
                 model.Trips[model.Trips.Count - 1].ArrivalCityName = trip.Extended?.ArrivalCityName ?? "";
+                model.Trips[model.Trips.Count - 1].ArrivalCityCode = trip.ArrivalAirport;
                 // Segment ids are joined with no separator, so two legs with ids A and B give the
                 // key "AB".
                 model.Trips[model.Trips.Count - 1].SegmentKey += trip.Id.ToString();

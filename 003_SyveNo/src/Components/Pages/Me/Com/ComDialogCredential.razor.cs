@@ -429,8 +429,8 @@ namespace SyveNo.Components.Pages.Me.Com
                     form.Key = data.Key;
                     form.Surname = data.Surname;
                     form.Phone = data.Phone;
-                    // UserId is taken from data.Id here, not from the signed-in user.
-                    form.UserId = data.Id;
+                    // The credential stays the signed-in user's, as a new one is.
+                    form.UserId = userInfo?.Id;
                     form.Username = data?.InternalUser?.UserName ?? "";
                 }
             }

@@ -284,8 +284,8 @@ namespace SyveNo.Components.Pages.Me.Setting
         {
             try
             {
-                // User info is loaded before the confirmation. Any exception here or later falls
-                // into the empty catch, so the page does nothing and shows nothing.
+                // User info is loaded before the confirmation. Any exception here or later is
+                // shown as a toast.
                 var userInfo = await _userSvc.GetUserInfo(false);
                 if (await _popSvc.ConfirmAsync("删除账号警示", "删除后将无法使用当前账号登录系统，您确认继续删除账号吗？"))
                 {
@@ -323,8 +323,9 @@ namespace SyveNo.Components.Pages.Me.Setting
                     ((Libraries.ExternalAuthStateProvider)AuthenticationStateProvider).Logout();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                await _popSvc.ShowToast(ex.Message, BlazorComponent.AlertTypes.Warning);
             }
         }
 
