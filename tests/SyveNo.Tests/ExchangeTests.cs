@@ -65,10 +65,10 @@ public class ExchangeTests(AppHarness app)
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
         OpenSheet(ctx, cut, RoundTrip);
-        cut.FindAll(".oneTicket")[0].Click();
-        cut.FindAll(".oneTicket")[2].Click();
+        ClickAt(cut, ".oneTicket", 0);
+        ClickAt(cut, ".oneTicket", 2);
         cut.WaitForText("相同行程方可一起改签");
-        cut.FindAll(".oneTicket")[1].Click();
+        ClickAt(cut, ".oneTicket", 1);
         ButtonOf(cut, "下一步").Click();
         cut.WaitForText("选择改期日期和原因");
         Assert.Equal(2, FlightSteps.State(ctx).ExchangeRq.CheckedTickets.Count);
@@ -141,7 +141,7 @@ public class ExchangeTests(AppHarness app)
     static void ChangeTo(BunitContext ctx, IRenderedComponent<Routes> cut, Guid orderId, DateOnly day, string cabin)
     {
         OpenSheet(ctx, cut, orderId);
-        cut.FindAll(".oneTicket")[0].Click();
+        ClickAt(cut, ".oneTicket", 0);
         ButtonOf(cut, "下一步").Click();
         cut.WaitForText("选择改期日期和原因");
         cut.Find("div[style*='min-width:140px']").Click();

@@ -74,6 +74,10 @@ static class FlightSteps
     public static AngleSharp.Dom.IElement ButtonOf(IRenderedComponent<Routes> cut, string text) =>
         cut.WaitForElements("button").Last(b => b.TextContent.Trim() == text);
 
+    /// <summary>Finds and clicks the element in one step of the renderer, so no render comes in between.</summary>
+    public static void ClickAt(IRenderedComponent<Routes> cut, string selector, int index) =>
+        cut.InvokeAsync(() => cut.FindAll(selector)[index].Click()).GetAwaiter().GetResult();
+
     public static void ClickText(IRenderedComponent<Routes> cut, string selector, string text) =>
         cut.WaitForAssertion(() => cut.FindAll(selector).Last(e => e.TextContent.Contains(text)).Click(), TimeSpan.FromSeconds(10));
 
@@ -116,5 +120,8 @@ static class FlightSteps
         cut.WaitForText("舱位选择");
         cut.WaitForAssertion(() => cut.FindAll(".oneCabin").Single(c => Regex.Replace(c.TextContent, @"\s", "").Contains(cabin + "/"))
             .QuerySelector(".btnBookFlight")!.Click(), TimeSpan.FromSeconds(10));
+        // A departure within six hours (tomorrow's morning flights, late in the day) is booked after its reminder.
+        if (cut.Markup.Contains("临近航班起飞时间预订提醒"))
+            ButtonOf(cut, "已知晓并确认预订").Click();
     }
 }

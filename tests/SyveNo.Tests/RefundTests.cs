@@ -22,10 +22,10 @@ public class RefundTests(AppHarness app)
         ButtonOf(cut, "取消").Click();
         cut.WaitForText("选择退票行程");
 
-        cut.FindAll(".oneTicket")[0].Click();
-        cut.FindAll(".oneTicket")[2].Click();
+        ClickAt(cut, ".oneTicket", 0);
+        ClickAt(cut, ".oneTicket", 2);
         cut.WaitForText("相同行程方可一起退票");
-        cut.FindAll(".oneTicket")[1].Click();
+        ClickAt(cut, ".oneTicket", 1);
         ButtonOf(cut, "下一步").Click();
         cut.WaitForText("退票申请确认");
         var outbound = order.FlightTickets.Where(t => t.State == EnumOrderFlightTicketState.已出票).Take(2).ToList();
