@@ -17,8 +17,7 @@ public class ApprovalTests(AppHarness app)
         var (order, change) = Changed(app.Store, needApprove: true);
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText(change.ApplyNo);
 
         ButtonOf(cut, "送审").Click();
@@ -42,8 +41,7 @@ public class ApprovalTests(AppHarness app)
         var record = Assert.Single(app.Store.Approvals, r => r.Key == order.Id);
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText("待审批");
 
         cut.Find(".SStemCard").Click();
@@ -64,8 +62,7 @@ public class ApprovalTests(AppHarness app)
         var (id, _) = app.Store.CreateApproval(me, Request(app.Store, me, order, EnumApprovalOrderType.国内机票改签, change.Id));
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText(change.ApplyNo);
 
         cut.Find(".flightTripSampleCard").Click();

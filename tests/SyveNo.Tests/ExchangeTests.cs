@@ -163,8 +163,7 @@ public class ExchangeTests(AppHarness app)
     /// <summary>The order's details, reached from the order list, and the exchange button's sheet of its tickets.</summary>
     static void OpenSheet(BunitContext ctx, IRenderedComponent<Routes> cut, Guid orderId)
     {
-        OrderTestBookings.OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{orderId}");
+        OrderTestBookings.OpenDetails(ctx, cut, orderId);
         cut.WaitForText("线下退票");
         ButtonOf(cut, "改签").Click();
         cut.WaitForText("选择改签行程");

@@ -35,8 +35,7 @@ public class OrderTests(AppHarness app)
         var order = Book(app.Store, EnumTravelMode.因私, "CZ3100", 21, "Y");
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText(order.OrderNo);
         Assert.Contains("CZ3100", cut.Markup);
         Assert.Contains("110***********1231", cut.Markup);
@@ -57,8 +56,7 @@ public class OrderTests(AppHarness app)
         var (order, change) = Changed(app.Store, needApprove: false);
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText(change.ApplyNo);
 
         cut.Find(".flightTripSampleCard").Click();
@@ -75,8 +73,7 @@ public class OrderTests(AppHarness app)
         var order = Book(app.Store, EnumTravelMode.因公, "CA1831", 25, "B");
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText("请关注后续出票结果");
         // A refresh that fails once leaves the timer running.
         lock (app.Store.Gate) app.Store.Orders.Remove(order);
@@ -149,6 +146,13 @@ static class OrderTestBookings
         cut.WaitForText("机票订单");
         ctx.Go("/order-flight/index");
         cut.WaitForText("mdi-filter");
+    }
+
+    /// <summary>An order's details, reached through the flight order list.</summary>
+    public static void OpenDetails(BunitContext ctx, IRenderedComponent<Routes> cut, Guid orderId)
+    {
+        OpenOrders(ctx, cut);
+        ctx.Go($"/order-flight-details/{orderId}");
     }
 
     /// <summary>The last button with this text (a sheet's or dialog's, over the page's).</summary>

@@ -15,8 +15,7 @@ public class PayTests(AppHarness app)
         var (order, change) = Changed(app.Store, needApprove: false);
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText(order.OrderNo);
 
         ButtonOf(cut, "去支付").Click();
@@ -48,8 +47,7 @@ public class PayTests(AppHarness app)
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
         var nav = ctx.Services.GetRequiredService<Microsoft.AspNetCore.Components.NavigationManager>();
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText(order.OrderNo);
         lock (app.Store.Gate) app.Store.Orders.Remove(order);
         try
@@ -75,8 +73,7 @@ public class PayTests(AppHarness app)
         var order = Book(app.Store, EnumTravelMode.因私, "CZ3100", 23, "Y");
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OpenDetails(ctx, cut, order.Id);
         cut.WaitForText("等待您的支付");
         ButtonOf(cut, "去支付").Click();
         cut.WaitForText("未查询到可支付的申请");

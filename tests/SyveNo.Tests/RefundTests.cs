@@ -14,8 +14,7 @@ public class RefundTests(AppHarness app)
         var order = app.Store.VisibleOrder(app.Store.UserByName("zhangwei")!, Guid.Parse("5f000000-0000-4000-8000-000000000502"))!;
         using var ctx = app.NewApp();
         var cut = await app.SignIn(ctx);
-        OrderTestBookings.OpenOrders(ctx, cut);
-        ctx.Go($"/order-flight-details/{order.Id}");
+        OrderTestBookings.OpenDetails(ctx, cut, order.Id);
         cut.WaitForText("线下退票");
         ButtonOf(cut, "线下退票").Click();
         cut.WaitForText("暂不支持线上退票");
