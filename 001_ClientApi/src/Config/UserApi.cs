@@ -35,7 +35,7 @@ public class UserApi
     }
     public async Task<DtoRes<DtoUserCredential>> GetCredential(Guid id)
     {
-        return await _client.GetObjAsync<DtoUserCredential>("/Config/User/GetUserCredentials?id=" + id.ToString());
+        return await _client.GetObjAsync<DtoUserCredential>("/Config/User/GetUserCredentials?id=" + id);
     }
     public async Task<DtoRes<Guid>> SetCredential(Guid? id, DtoSetUserCredential dto)
     {
@@ -46,10 +46,10 @@ public class UserApi
     public async Task<DtoRes<bool>> DeleteCredential(Guid id)
     {
         // Uses the DELETE verb, unlike the other calls in this class, which use GET or POST.
-        return await _client.DeleteObjAsync<bool>("/Config/User/DeleteUserCredentials?id=" + id.ToString());
+        return await _client.DeleteObjAsync<bool>("/Config/User/DeleteUserCredentials?id=" + id);
     }
-    public async Task<DtoRes<bool>> UpdateMyUser(DtoUpdateMyUserRequest dtoRquest)
+    public async Task<DtoRes<bool>> UpdateMyUser(DtoUpdateMyUserRequest request)
     {
-        return await _client.PostObjAsync<bool>("/Config/User/UpdateMyUser", dtoRquest);
+        return await _client.PostObjAsync<bool>("/Config/User/UpdateMyUser", request);
     }
 }

@@ -21,7 +21,7 @@ public class ApprovalApi
 
     public async Task<DtoRes<DtoPageList<DtoApproval>>> GetApprovalList(DtoApprovalsReq request)
     {
-        return await _client.PostObjAsync<DtoPageList<DtoApproval>>($"/Order/Approval/GetBusinessTripList", request);
+        return await _client.PostObjAsync<DtoPageList<DtoApproval>>("/Order/Approval/GetBusinessTripList", request);
     }
     public async Task<DtoRes<DtoApproval>> GetApproval(Guid approvalId)
     {
@@ -31,7 +31,7 @@ public class ApprovalApi
     {
         // Without a type the query string ends in a bare "?", which still yields a valid request
         // with no filter.
-        return await _client.GetObjAsync<int>($"/Order/Approval/GetPendingApprovalCount?" + (type.HasValue ? $"type={(int)type.Value}" : ""));
+        return await _client.GetObjAsync<int>("/Order/Approval/GetPendingApprovalCount?" + (type.HasValue ? $"type={(int)type.Value}" : ""));
     }
     public async Task<DtoRes<GetApproverRuleRes>> GetApproverRule(EnumApprovalOrderType type, Guid userOrganizationId)
     {
@@ -39,7 +39,7 @@ public class ApprovalApi
     }
     public async Task<DtoRes<Guid>> CreateApprovalOrder(DtoCreateApprovalOrder req)
     {
-        return await _client.PostObjAsync<Guid>($"/Order/Approval/CreateApprovalOrder", req);
+        return await _client.PostObjAsync<Guid>("/Order/Approval/CreateApprovalOrder", req);
     }
     public async Task<DtoRes<DtoApprovalOrderDetailRes>> GetApprovalOrder(Guid? approvalOrderId, Guid? key, Guid? applicationId)
     {
@@ -49,6 +49,6 @@ public class ApprovalApi
     }
     public async Task<DtoRes<bool>> CancelApprovalOrder(DtoCancelApprovalOrder req)
     {
-        return await _client.PostObjAsync<bool>($"/Order/Approval/CancelApprovalOrder", req);
+        return await _client.PostObjAsync<bool>("/Order/Approval/CancelApprovalOrder", req);
     }
 }

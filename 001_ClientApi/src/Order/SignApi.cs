@@ -18,7 +18,7 @@ public class SignApi
 
     public async Task<DtoRes<string>> BookOrderSign(DtoBookOrderRequest request)
     {
-        return await _client.PostObjAsync<string>($"/Order/Sign/BookOrderSign", request);
+        return await _client.PostObjAsync<string>("/Order/Sign/BookOrderSign", request);
     }
     public async Task<DtoRes<string>> CreateExchangeApplySign(DtoCreateTicketExchangeApplyReq request)
     {
