@@ -37,8 +37,8 @@ namespace MiroNex.Order
         /// <returns>机票申请详情</returns>
         public async Task<DtoRes<DtoTicketApplyDetail>> GetTicketApplyDetail(Guid id)
         {
-            // id.ToString() gives the hyphenated 36-character form.
-            return await HttpHelper.GetObjAsync<DtoTicketApplyDetail>(_client, "/Order/FlightTicketApply/GetTicketApplyDetail?id=" + id.ToString());
+            // The Guid is written in its hyphenated 36-character form.
+            return await HttpHelper.GetObjAsync<DtoTicketApplyDetail>(_client, "/Order/FlightTicketApply/GetTicketApplyDetail?id=" + id);
         }
 
         /// <summary>

@@ -35,13 +35,13 @@ public class FlightApi
     /// <summary>
     /// 获取航班路线详情
     /// </summary>
-    /// <param name="RouteKey">航班路线标识</param>
+    /// <param name="routeKey">航班路线标识</param>
     /// <returns></returns>
-    public async Task<DtoRes<ModelOneFlightRoute>> GetFlightDetail(string RouteKey)
+    public async Task<DtoRes<ModelOneFlightRoute>> GetFlightDetail(string routeKey)
     {
-        // RouteKey is appended to the query without encoding, so it must already be in a form a
+        // routeKey is appended to the query without encoding, so it must already be in a form a
         // URL can carry.
-        return await HttpHelper.GetObjAsync<ModelOneFlightRoute>(_client, "/Provider/Flight/GetFlightDetail?RouteKey=" + RouteKey);
+        return await HttpHelper.GetObjAsync<ModelOneFlightRoute>(_client, "/Provider/Flight/GetFlightDetail?RouteKey=" + routeKey);
     }
 
 
