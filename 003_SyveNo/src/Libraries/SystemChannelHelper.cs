@@ -9,7 +9,7 @@ namespace SyveNo.Libraries
         /// </summary>
         public static EnumOrderChannel GetChannel()
         {
-            return DeviceInfo.Current.Platform == DevicePlatform.Android ? EnumOrderChannel.Android : EnumOrderChannel.Website;
+            return DeviceInfo.Current.Platform == DevicePlatform.Android ? EnumOrderChannel.安卓 : EnumOrderChannel.网站;
         }
     }
 }

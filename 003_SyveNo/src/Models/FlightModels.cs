@@ -14,7 +14,7 @@ namespace SyveNo.Models
     public class FlightSearchRqModel
     {
         public DtoApproval? Approval { get; set; }
-        public EnumTravelMode TravelMode { get; set; } = EnumTravelMode.OneWay;
+        public EnumTravelMode TravelMode { get; set; } = EnumTravelMode.因公;
         public List<ModelFlightPassenger> Passengers { get; set; } = [];
         public ModelSelectedRegion? Departure { get; set; }
         public ModelSelectedRegion? Arrival { get; set; }
@@ -37,14 +37,14 @@ namespace SyveNo.Models
         public string Username { get; set; } = "";
         public string EmployeeName { get; set; } = "";
         /// <summary>
-        /// Type comes from age: 3 or under is INF, 4 to 11 is CHD, otherwise ADT. With no birth
-        /// date, an age of 18 is assumed, giving ADT.
+        /// Type comes from age: 3 or under is 婴儿, 4 to 11 is 儿童, otherwise 成人. With no birth
+        /// date, an age of 18 is assumed, giving 成人.
         /// </summary>
         public EnumPassengerType PassengerType => PersonHelper.GetAgeByBirthdate(Identity?.BirthDate ?? DateOnly.FromDateTime(DateTime.Now.AddYears(-18))) switch
         {
-            <= 3 => EnumPassengerType.INF,
-            > 3 and < 12 => EnumPassengerType.CHD,
-            _ => EnumPassengerType.ADT
+            <= 3 => EnumPassengerType.婴儿,
+            > 3 and < 12 => EnumPassengerType.儿童,
+            _ => EnumPassengerType.成人
         };
         public bool IsOutUser { get; set; }
         public Guid? UserId { get; set; }
@@ -63,7 +63,7 @@ namespace SyveNo.Models
         /// <summary>
         /// The default ID type is exempt from the expiry-date check in Valid.
         /// </summary>
-        public EnumIDType IdType { get; set; } = EnumIDType.HKMOPermit;
+        public EnumIDType IdType { get; set; } = EnumIDType.身份证;
         public string IdNO { get; set; } = "";
         public EnumGenderType? Gender { get; set; }
         public string? CostCenter { get; set; } = "";
@@ -76,7 +76,7 @@ namespace SyveNo.Models
         public List<DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem> OverStandards { get; set; } = [];
         public bool IsValid { get; set; }
         /// <summary>
-        /// Sets IsValid to false at the first missing field. A null Gender passes; only Unknown
+        /// Sets IsValid to false at the first missing field. A null Gender passes; only 未知
         /// fails.
         /// </summary>
         public void Valid()
@@ -119,12 +119,12 @@ namespace SyveNo.Models
 
             // Identity cannot be null here, because the birth-date check above returned when it
             // was.
-            if (this.IdType != EnumIDType.HKMOPermit && this.Identity.ExpireDate == null)
+            if (this.IdType != EnumIDType.身份证 && this.Identity.ExpireDate == null)
             {
                 IsValid = false;
                 return;
             }
-            if (this.Gender == EnumGenderType.Unknown)
+            if (this.Gender == EnumGenderType.未知)
             {
                 IsValid = false;
                 return;

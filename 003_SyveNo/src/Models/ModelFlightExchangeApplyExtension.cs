@@ -15,7 +15,7 @@ namespace SyveNo.Models
             var dto = new DtoCreateTicketExchangeApplyReq
             {
                 OrderId = flightState.ExchangeRq.OrderId,
-                Type = EnumTicketApplyType.Exchange,
+                Type = EnumTicketApplyType.改签,
             };
             // Each checked ticket adds its TicketId here and its Key to the travel entries below,
             // so both lists follow the order of CheckedTickets.

@@ -43,20 +43,20 @@ public class ModelFlightOrderBook
     /// BookClientNumber - 需同步 - 非必须，0-不需要，1-需要
     /// </summary>
     public bool NeedApprove { get; set; } = true;
-    public EnumOrderLevel Level { get; set; } = EnumOrderLevel.OrderLevel1;
+    public EnumOrderLevel Level { get; set; } = EnumOrderLevel.自助预订;
 
     /// <summary>
     /// BookInformation - 预定信息 - 出行方式
     /// </summary>
-    public EnumTravelMode TravelMode { get; set; } = EnumTravelMode.Business;
+    public EnumTravelMode TravelMode { get; set; } = EnumTravelMode.因公;
     /// <summary>
     /// BookInformation - 预定信息 - 订单来源
     /// </summary>
-    public EnumOrderChannel Channel { get; set; } = EnumOrderChannel.Android;
+    public EnumOrderChannel Channel { get; set; } = EnumOrderChannel.安卓;
     /// <summary>
     /// BookInformation - 预定信息 - 订单类型
     /// </summary>
-    public EnumOrderType OrderType { get; set; } = EnumOrderType.OfficialBusiness;
+    public EnumOrderType OrderType { get; set; } = EnumOrderType.机票;
 
     /// <summary>
     /// Contact预定人联系方式 - 联系方式 - 联系人
@@ -122,7 +122,7 @@ public class ModelFlightOrderBook
         dto.BookInformation.OrderType = OrderType;
         // Only personal payment is allowed when the trip is personal or the booker's organization
         // has corporate payment turned off.
-        dto.BookInformation.IsOnlyIndividualPay = TravelMode == EnumTravelMode.Personal || booker.CurrentOrganization.isCorporatePayment == false;
+        dto.BookInformation.IsOnlyIndividualPay = TravelMode == EnumTravelMode.因私 || booker.CurrentOrganization.isCorporatePayment == false;
 
         dto.Contact.Email = ContactEmail;
         dto.Contact.Name = ContactName;
@@ -137,14 +137,14 @@ public class ModelFlightOrderBook
             var passenger = new DtoBookOrderRequest.DtoPassenger
             {
                 Rph = p.Rph,
-                Gender = p.Gender ?? EnumGenderType.Male,
+                Gender = p.Gender ?? EnumGenderType.男,
                 IDNumber = p.IdNO,
                 IDType = p.IdType,
                 Mobile = p.Mobile,
                 Identity = p.Identity,
                 Travel = TravelMode switch
                 {
-                    not EnumTravelMode.Business => null,
+                    not EnumTravelMode.因公 => null,
                     _ => p.IsOutUser ? new DtoBookOrderRequest.DtoPassenger.DtoTravel
                     {
                         UserId = null,

@@ -23,13 +23,13 @@ public class ModelPassengerEdit
     {
         get
         {
-            if (!BirthDate.HasValue) return EnumPassengerType.Adult;
+            if (!BirthDate.HasValue) return EnumPassengerType.成人;
             // Age bands are 12 and over adult, 2 to 11 child, under 2 infant, e.g. a traveller
             // aged 11 is a child and one aged 12 an adult.
             var age = DateTimeHelper.GetAge(BirthDate.Value);
-            if (age >= 12) return EnumPassengerType.Adult;
-            if (age >= 2 && age < 12) return EnumPassengerType.Child;
-            return EnumPassengerType.Infant;
+            if (age >= 12) return EnumPassengerType.成人;
+            if (age >= 2 && age < 12) return EnumPassengerType.儿童;
+            return EnumPassengerType.婴儿;
         }
     }
     /// <summary>
@@ -74,7 +74,7 @@ public class ModelPassengerEdit
     /// <summary>
     /// 证件类型
     /// </summary>
-    public EnumIDType IdType { get; set; } = EnumIDType.NationIDCard;
+    public EnumIDType IdType { get; set; } = EnumIDType.身份证;
     /// <summary>
     /// 证件号
     /// </summary>

@@ -398,17 +398,17 @@ public class DtoBookOrderRequest
 
         /// <summary>
         /// Defaults describe an ordinary corporate-paid business flight booked on the website
-        /// through the Bsp supplier.
+        /// through the BSP supplier.
         /// </summary>
-        public EnumOrderLevel Level { get; set; } = EnumOrderLevel.Normal;
+        public EnumOrderLevel Level { get; set; } = EnumOrderLevel.普通;
 
-        public EnumOrderType OrderType { get; set; } = EnumOrderType.Flight;
+        public EnumOrderType OrderType { get; set; } = EnumOrderType.机票;
         public EnumTravelMode TravelMode { get; set; } = EnumTravelMode.因公;
 
-        public EnumOrderPaymentType PaymentType { get; set; } = EnumOrderPaymentType.Corporate;
-        public EnumOrderChannel Channel { get; set; } = EnumOrderChannel.Website;
+        public EnumOrderPaymentType PaymentType { get; set; } = EnumOrderPaymentType.公司支付;
+        public EnumOrderChannel Channel { get; set; } = EnumOrderChannel.网站;
 
-        public EnumFlightSupplier Supplier { get; set; } = EnumFlightSupplier.Bsp;
+        public EnumFlightSupplier Supplier { get; set; } = EnumFlightSupplier.BSP;
 
 
         /// <summary>

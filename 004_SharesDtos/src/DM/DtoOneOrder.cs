@@ -28,7 +28,7 @@ public class DtoOneOrder
     /// <summary>
     /// <br><see cref="EnumPaidState.未支付"/> = 0
     /// <br><see cref="EnumPaidState.部分支付"/> = 1
-    /// <br><see cref="EnumPaidState.完全支付"/> = 3
+    /// <br><see cref="EnumPaidState.已支付"/> = 3
     /// </summary>
     public EnumPaidState PaidState { get; set; }
     /// <summary>

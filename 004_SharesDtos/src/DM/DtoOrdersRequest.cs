@@ -18,7 +18,7 @@ public class DtoOrdersRequest
     /// Nullable filters; the default limits results to flight orders, while a null value is
     /// available to mean no filter.
     /// </summary>
-    public EnumOrderType? OrderType { get; set; } = EnumOrderType.Flight;
+    public EnumOrderType? OrderType { get; set; } = EnumOrderType.机票;
 
     public EnumTravelMode? TravelMode { get; set; }
     /// <summary>

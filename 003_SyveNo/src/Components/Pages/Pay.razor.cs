@@ -72,7 +72,7 @@ namespace SyveNo.Components.Pages
                 var res = await _orderApi.OrderCanPay(this.id, this.applyId);
                 if (res.Success)
                 {
-                    if (res.Dto != null && res.Dto.PaidState == EnumPaidState.Paid)
+                    if (res.Dto != null && res.Dto.PaidState == EnumPaidState.已支付)
                     {
                         result = res.Dto;
                         // Stopped before the toast and navigation so a later tick cannot report

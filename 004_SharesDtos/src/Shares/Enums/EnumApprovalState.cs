@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 差旅审批（出差申请）状态。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumApprovalState
     {
@@ -13,7 +12,6 @@ namespace Shares.Enums
 
         [Description("已通过")]
         已通过 = 1,
-        已办 = 已通过,
 
         [Description("已拒绝")]
         已拒绝 = 2,

@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 审批类型。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumApproveType
     {

@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 目的地选择范围。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumCitySelectType
     {
@@ -12,7 +11,6 @@ namespace Shares.Enums
         仅城市 = 0,
 
         [Description("城市和机场")]
-        城市和机场 = 1,
-        CityAndAirport = 城市和机场
+        城市和机场 = 1
     }
 }

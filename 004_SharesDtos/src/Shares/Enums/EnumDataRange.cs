@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 数据范围：全部(平台数据)、本人(自己)、本组织(自己下级)、本单位(自己同级)。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumDataRange
     {

@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 运价类型。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumFareType
     {
@@ -12,7 +11,6 @@ namespace Shares.Enums
         普通 = 0,
 
         [Description("组合运价")]
-        组合 = 1,
-        Combination = 组合
+        组合 = 1
     }
 }

@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 机票状态。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumOrderFlightTicketState
     {
@@ -13,14 +12,9 @@ namespace Shares.Enums
 
         [Description("已出票")]
         已出票 = 1,
-        正常 = 已出票,
-        ticket = 已出票,
-        Flowning = 已出票,
 
         [Description("已改签")]
         已改签 = 2,
-        join = 已改签,
-        RefundSuccess = 已改签,
 
         [Description("已退票")]
         已退票 = 3,

@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 预订范围。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumOrderScope
     {

@@ -4,7 +4,6 @@ namespace Shares.Enums
 {
     /// <summary>
     /// 机票申请状态。
-    /// Aliases share the value of the name above them; ToString gives the first (Chinese) name.
     /// </summary>
     public enum EnumTicketApplyState
     {

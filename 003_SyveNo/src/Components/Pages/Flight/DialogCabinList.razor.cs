@@ -816,8 +816,8 @@ public class DialogCabinList : ComponentBase, IDisposable
             // 4.是否有不可预订超标项判断
             if (selectedFare.OverStandards.Count > 0)
             {
-                // A passenger counts as blocked when any of their items is RestraintNotAllow or
-                // Inhibit. Items are grouped by PassengerRph, so a passenger with several such
+                // A passenger counts as blocked when any of their items is 不允许预订 or
+                // 需审批. Items are grouped by PassengerRph, so a passenger with several such
                 // items counts once. For example, 3 passengers with two blocked gives 2.
                 int notAllowBookPassengerCount = 0;
                 if (IsBookOperate)
@@ -828,7 +828,7 @@ public class DialogCabinList : ComponentBase, IDisposable
                     // 超标不可预订人员数量， 此数据在每次点击舱位按钮后都会进行更新
                     notAllowBookPassengerCount = selectedFare.OverStandards
                                                     .GroupBy(q => q.PassengerRph)
-                                                    .Where(t => t.Any(q => q.Method == EnumControlMethod.RestraintNotAllow || q.Method == EnumControlMethod.Inhibit))
+                                                    .Where(t => t.Any(q => q.Method == EnumControlMethod.不允许预订 || q.Method == EnumControlMethod.需审批))
                                                     .Count();
 
 
@@ -880,7 +880,7 @@ public class DialogCabinList : ComponentBase, IDisposable
                     // 超标不可预订人员数量， 此数据在每次点击舱位按钮后都会进行更新
                     notAllowBookPassengerCount = selectedFare.OverStandards
                                                     .GroupBy(q => q.PassengerRph)
-                                                    .Where(t => t.Any(q => q.Method == EnumControlMethod.RestraintNotAllow || q.Method == EnumControlMethod.Inhibit))
+                                                    .Where(t => t.Any(q => q.Method == EnumControlMethod.不允许预订 || q.Method == EnumControlMethod.需审批))
                                                     .Count();
 
 

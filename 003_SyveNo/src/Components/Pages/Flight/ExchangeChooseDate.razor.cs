@@ -351,7 +351,7 @@ namespace SyveNo.Components.Pages.Flight
                 // makes sense after this assignment has run.
                 flightState.ControlInfo = resConfigControl.Dto.Config;
 
-                var resApproverRule = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.Travel, userInfo.CurrentOrganization.Id);
+                var resApproverRule = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.出差申请, userInfo.CurrentOrganization.Id);
                 // A failed approver rule lookup only shows a warning. Unlike the checks above, it
                 // leaves the search button enabled.
                 if (!resApproverRule.Success)
@@ -402,9 +402,9 @@ namespace SyveNo.Components.Pages.Flight
 
             List<Task> tasks = new();
 
-            // Per-traveller standards are fetched only for Ota orders. For other modes the task
+            // Per-traveller standards are fetched only for 因公 orders. For other modes the task
             // list stays empty, and the wait below returns true at once.
-            if (flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.Ota)
+            if (flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
                 flightState.ExchangeRq.CheckedTickets.ForEach(checkedTicket =>
                 {
@@ -439,10 +439,10 @@ namespace SyveNo.Components.Pages.Flight
                 return;
             }
 
-            // Only Ota orders are blocked, and only when NoStandardBooking is false. In that case
+            // Only 因公 orders are blocked, and only when NoStandardBooking is false. In that case
             // every checked ticket must have at least one standard. For example, with three
             // travellers and one empty list, the reschedule is refused.
-            if (flightState.ExchangeRq?.TravelMode == Shares.Enums.EnumTravelMode.Ota && flightState?.ControlInfo.NoStandardBooking == false && flightState.ExchangeRq.CheckedTickets.Any(q => q.FlightStandards == null || q.FlightStandards.Count == 0))
+            if (flightState.ExchangeRq?.TravelMode == Shares.Enums.EnumTravelMode.因公 && flightState?.ControlInfo.NoStandardBooking == false && flightState.ExchangeRq.CheckedTickets.Any(q => q.FlightStandards == null || q.FlightStandards.Count == 0))
             {
                 await _popSvc.ShowToast("部分出行人员未获取到差旅标准，不允许改期，请先联系管理员补齐出行人差旅标准 ", AlertTypes.Warning);
                 return;

@@ -71,7 +71,7 @@ namespace SyveNo.Components.Pages.Flight
                 decimal t = 0;
                 flightState.SearchRss?.ForEach(rs =>
                 {
-                    t += ((rs.SelectedRouteAndFare?.SelectedFare?.TotalAmount ?? 0) + (rs.SelectedRouteAndFare?.SelectedFare?.TotalTaxes?.Where(q => q.Code == "CN")?.FirstOrDefault()?.Amount ?? 0) + (rs.SelectedRouteAndFare?.SelectedFare?.TotalTaxes?.Where(q => q.Code == "YQ")?.FirstOrDefault()?.Amount ?? 0) + (rs.SelectedRouteAndFare?.SelectedFare?.ServiceFee ?? 0)) * flightState.SearchRq.Passengers.Where(q => q.PassengerType == EnumPassengerType.Adult).Count();
+                    t += ((rs.SelectedRouteAndFare?.SelectedFare?.TotalAmount ?? 0) + (rs.SelectedRouteAndFare?.SelectedFare?.TotalTaxes?.Where(q => q.Code == "CN")?.FirstOrDefault()?.Amount ?? 0) + (rs.SelectedRouteAndFare?.SelectedFare?.TotalTaxes?.Where(q => q.Code == "YQ")?.FirstOrDefault()?.Amount ?? 0) + (rs.SelectedRouteAndFare?.SelectedFare?.ServiceFee ?? 0)) * flightState.SearchRq.Passengers.Where(q => q.PassengerType == EnumPassengerType.成人).Count();
                 });
                 return t;
 
@@ -237,14 +237,14 @@ namespace SyveNo.Components.Pages.Flight
                 return;
             }
 
-            if (flightState.SearchRq.TravelMode == EnumTravelMode.Business)
+            if (flightState.SearchRq.TravelMode == EnumTravelMode.因公)
             {
                 // Same rule as mApprovalRequired plus the business-mode test. The number is
                 // required only when the field is displayed and one of two cases holds. Either it
                 // is required for everyone (required and not limited to designated users), or it
                 // is limited to designated users, the booker's control demands it, and at least
                 // one passenger has no control data or has a control that demands it.
-                bool approvalNoRequired = flightState.SearchRq.TravelMode == EnumTravelMode.Business && flightState.ControlInfo.businessTripNumberDisplay &&
+                bool approvalNoRequired = flightState.SearchRq.TravelMode == EnumTravelMode.因公 && flightState.ControlInfo.businessTripNumberDisplay &&
                                     (flightState.ControlInfo.BusinessTripNumberRequired && !flightState.ControlInfo.BusinessTripRequiredDesignateUser
                                     || (flightState.ControlInfo.BusinessTripNumberRequired && flightState.ControlInfo.BusinessTripRequiredDesignateUser &&
                                     userInfo.UserControl.BookerRequiredBusinessTrip && flightState.SearchRq.Passengers.Any(q => q.UserControl == null || q.UserControl.TravelerRequiredBusinessTrip)));
@@ -980,10 +980,10 @@ namespace SyveNo.Components.Pages.Flight
             }
             
             
-            form.Level = EnumOrderLevel.SelfBook;
+            form.Level = EnumOrderLevel.自助预订;
             form.TravelMode = flightState.SearchRq.TravelMode;
-            form.Channel = EnumOrderChannel.DiyBook;
-            form.OrderType = EnumOrderType.Flight;
+            form.Channel = EnumOrderChannel.安卓;
+            form.OrderType = EnumOrderType.机票;
             // OnParametersSetAsync can run more than once, so the fares are rebuilt from scratch.
             // This keeps exactly one entry per route, in the order of SearchRss.
             form.Fares.Clear();
@@ -1085,7 +1085,7 @@ namespace SyveNo.Components.Pages.Flight
             List<Task> tasks = new List<Task>();
             // Standards are looked up only for business trips; other modes leave passengers as
             // they are.
-            if (flightState?.SearchRq?.TravelMode == EnumTravelMode.Business)
+            if (flightState?.SearchRq?.TravelMode == EnumTravelMode.因公)
             {
                 flightState.SearchRq.Passengers.ForEach(passenger =>
                 {
@@ -1148,7 +1148,7 @@ namespace SyveNo.Components.Pages.Flight
             }
 
             // Only adults can be booked online, which matches total counting adults only.
-            if (flightState.SearchRq.Passengers.Any(q => q.PassengerType != EnumPassengerType.Adult))
+            if (flightState.SearchRq.Passengers.Any(q => q.PassengerType != EnumPassengerType.成人))
             {
                 await _popSvc.ShowToast("暂不支持非成人线上预订，可电话4000000000线下预订", AlertTypes.Warning);
                 return false;
@@ -1160,7 +1160,7 @@ namespace SyveNo.Components.Pages.Flight
                 return false;
             }
 
-            if (flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.Business)
+            if (flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
                 if (taskSuccess == false)
                 {
@@ -1178,11 +1178,11 @@ namespace SyveNo.Components.Pages.Flight
                 }
 
                 // When BusinessTripReadStandardHeight is false, the booking is blocked if any
-                // single passenger has an over-standard item whose method is BusinessTrip,
-                // ApprovalRequired or NoBookingAllowed.
+                // single passenger has an over-standard item whose method is 需审批 or
+                // 不允许预订.
                 if (flightState.ControlInfo.BusinessTripReadStandardHeight == false)
                 {
-                    if (flightState.SearchRq.Passengers.Any(p => p.OverStandards.Any(os => os.Method == EnumControlMethod.BusinessTrip || os.Method == EnumControlMethod.ApprovalRequired || os.Method == EnumControlMethod.NoBookingAllowed)))
+                    if (flightState.SearchRq.Passengers.Any(p => p.OverStandards.Any(os => os.Method == EnumControlMethod.需审批 || os.Method == EnumControlMethod.不允许预订)))
                     {
                         await _popSvc.ShowToast("根据差旅标准管控,不能预订", AlertTypes.Warning);
                         return false;
@@ -1193,7 +1193,7 @@ namespace SyveNo.Components.Pages.Flight
                 // free of them, this check passes.
                 if (flightState.ControlInfo.BusinessTripReadStandardHeight)
                 {
-                    if (flightState.SearchRq.Passengers.All(p => p.OverStandards.Any(os => os.Method == EnumControlMethod.BusinessTrip || os.Method == EnumControlMethod.ApprovalRequired || os.Method == EnumControlMethod.NoBookingAllowed)))
+                    if (flightState.SearchRq.Passengers.All(p => p.OverStandards.Any(os => os.Method == EnumControlMethod.需审批 || os.Method == EnumControlMethod.不允许预订)))
                     {
                         await _popSvc.ShowToast("根据差旅标准管控,不能预订", AlertTypes.Warning);
                         return false;
@@ -1246,12 +1246,12 @@ namespace SyveNo.Components.Pages.Flight
                     fare.PassengerRphs.AddRange(flightState.SearchRq.Passengers.Select(q => q.Rph).ToList());
                 });
 
-                if (form.TravelMode == EnumTravelMode.Business)
+                if (form.TravelMode == EnumTravelMode.因公)
                 {
                     // The rule is fetched for the booker's current organization. Only an explicit
                     // IsNeedApproval == false turns approval off; a null Dto also leaves
                     // NeedApprove set to true.
-                    var approvalRule = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.Flight, this.userInfo.CurrentOrganization.Id);
+                    var approvalRule = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.国内机票, this.userInfo.CurrentOrganization.Id);
                     if (approvalRule == null)
                     {
                         await _popSvc.ShowToast("未获取到审批信息", AlertTypes.None);

@@ -109,9 +109,9 @@ namespace SyveNo.Components.Pages.Flight
             // The request is built before the approval check so NeedApprove can be set on it
             // afterwards.
             var req = form.ToDto(userInfo, flightState);
-            if (flightState.ExchangeRq.TravelMode == EnumTravelMode.差旅)
+            if (flightState.ExchangeRq.TravelMode == EnumTravelMode.因公)
             {
-                var r = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.改签申请, userInfo.CurrentOrganization.Id);
+                var r = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.国内机票改签, userInfo.CurrentOrganization.Id);
                 if (r == null)
                 {
                     await _popSvc.ShowToast("未获取到审批信息");

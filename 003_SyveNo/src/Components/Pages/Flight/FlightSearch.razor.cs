@@ -519,7 +519,7 @@ namespace SyveNo.Components.Pages.Flight
                 flightState.ControlInfo = flightControlApi.Dto.Config;
 
 
-                var res = await _approvalApi.GetApproverRule(EnumApprovalOrderType.Flight, userInfo.CurrentOrganization.Id);
+                var res = await _approvalApi.GetApproverRule(EnumApprovalOrderType.国内机票, userInfo.CurrentOrganization.Id);
                 if (!res.Success)
                 {
                     await IPopupServiceExt.ShowToast(_popSvc, res.Message, AlertTypes.Warning);

@@ -76,9 +76,9 @@ public partial class OrderDetails : ComponentBase, IDisposable
 
         }
 
-        // The timer only exists when the first load returns an Increment order; an order that
-        // becomes Increment later gets no polling.
-        if (model?.HandleType == EnumHandleType.Increment)
+        // The timer only exists when the first load returns a 处理中 order; an order that
+        // becomes 处理中 later gets no polling.
+        if (model?.HandleType == EnumHandleType.处理中)
         {
             timer = new System.Timers.Timer(5000);//实例化Timer类，设置间隔时间为5000毫秒（5s）；   
             timer.Enabled = true;
@@ -116,9 +116,9 @@ public partial class OrderDetails : ComponentBase, IDisposable
         finally
         {
             _popSvc.HideProgressCircular();
-            // Restarted while the order shown is still Increment, also after a failed or thrown
+            // Restarted while the order shown is still 处理中, also after a failed or thrown
             // refresh, so a later tick tries again.
-            if (model?.HandleType == EnumHandleType.Increment)
+            if (model?.HandleType == EnumHandleType.处理中)
             {
                 timer?.Start();
             }
@@ -141,12 +141,12 @@ public partial class OrderDetails : ComponentBase, IDisposable
         InvokeAsync(async () =>
         {
             // 增量刷新额时候
-            if (model?.HandleType == EnumHandleType.Increment)
+            if (model?.HandleType == EnumHandleType.处理中)
             {
-                // mGetDto stops the timer and only restarts it while the order is still Increment,
+                // mGetDto stops the timer and only restarts it while the order is still 处理中,
                 // so ticks do not pile up during a slow request.
                 await mGetDto();
-                if (model?.HandleType != EnumHandleType.Increment)
+                if (model?.HandleType != EnumHandleType.处理中)
                 {
                     timer?.Stop();
                 }
@@ -190,9 +190,9 @@ public partial class OrderDetails : ComponentBase, IDisposable
     protected override void OnAfterRender(bool firstRender)
     {
         // Runs after every render because the approval component instance can change when the
-        // order state moves to or from Payed, since the markup holds a separate instance for each
-        // case. The approval shown is always the original apply, whose Type is None.
-        refComApprovalSample?.Init(orderId: model?.Id, applyId: model?.Applys?.FirstOrDefault(q => q.DtoApply?.Type == EnumTicketApplyType.None)?.DtoApply?.Id);
+        // order state moves to or from 已订座, since the markup holds a separate instance for each
+        // case. The approval shown is always the original apply, whose Type is 出票.
+        refComApprovalSample?.Init(orderId: model?.Id, applyId: model?.Applys?.FirstOrDefault(q => q.DtoApply?.Type == EnumTicketApplyType.出票)?.DtoApply?.Id);
 
         if (firstRender)
         {

@@ -294,7 +294,7 @@ namespace SyveNo.Components.Pages.Me
             {
               // ID cards show no type prefix. Other types show the enum name followed by " :"
               // before the number.
-              subtitle.AddContent(23, credential.IdType != EnumIDType.IdCard ? credential.IdType.ToString() + " :" : "");
+              subtitle.AddContent(23, credential.IdType != EnumIDType.身份证 ? credential.IdType.ToString() + " :" : "");
               subtitle.AddContent(24, "  ");
               subtitle.OpenComponent<ComPartHidden>(25);
               // The number is not printed directly. ComPartHidden is given the number and shows it
@@ -325,8 +325,8 @@ namespace SyveNo.Components.Pages.Me
     {
       // ID card and passport have their own icons. Every other type falls back to a generic person
       // icon.
-      var icon = idType == EnumIDType.IdCard ? "mdi-card-account-details"
-        : idType == EnumIDType.Passport ? "mdi-passport"
+      var icon = idType == EnumIDType.身份证 ? "mdi-card-account-details"
+        : idType == EnumIDType.护照 ? "mdi-passport"
         : "mdi-account-outline";
       avatar.OpenComponent<MIcon>(0);
       avatar.AddComponentParameter(1, "Class", "grey lighten-1");

@@ -198,14 +198,14 @@ public class Me : ComponentBase, IDisposable
     private string AvatarColor()
     {
         string resultValue = "";
-        // A null model or any gender other than Female falls to the default and gets the same
-        // color as Male.
+        // A null model or any gender other than 女 falls to the default and gets the same
+        // color as 男.
         switch (model?.Gender)
         {
-            case Shares.Enums.EnumGenderType.Male:
+            case Shares.Enums.EnumGenderType.男:
                 resultValue = "primary";
                 break;
-            case Shares.Enums.EnumGenderType.Female:
+            case Shares.Enums.EnumGenderType.女:
                 resultValue = "red";
                 break;
             default:

@@ -40,11 +40,11 @@ public partial class MeInfo : ComponentBase
         var color = "";
         switch (model?.Gender)
         {
-            case EnumGenderType.Man:
+            case EnumGenderType.男:
                 color = "primary";
                 break;
 
-            case EnumGenderType.Woman:
+            case EnumGenderType.女:
                 color = "red";
                 break;
 
@@ -84,8 +84,8 @@ public partial class MeInfo : ComponentBase
             dtoRequest.Email = contactEditObj.email;
             dtoRequest.Phone = contactEditObj.phone;
             // The gender is sent with the contact fields, so a contact save keeps the current
-            // gender; an unloaded model sends Unknow.
-            dtoRequest.Gender = this.model?.Gender ?? EnumGenderType.Unknow;
+            // gender; an unloaded model sends 未知.
+            dtoRequest.Gender = this.model?.Gender ?? EnumGenderType.未知;
             var res = await _userApi.UpdateMyUser(dtoRequest);
             // Needs res.Dto to be true as well as Success, like the gender update.
             if (res.Success && res.Dto && model != null)

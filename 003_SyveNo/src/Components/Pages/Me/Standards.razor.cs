@@ -193,9 +193,8 @@ namespace SyveNo.Components.Pages.Me
                     {
                         text.AddMarkupContent(0, "仅能预订 ");
                         // Cabins are listed by the enum's ToString names joined with commas, e.g.
-                        // "Economy,Business" if those are the member names. A null
-                        // AllowedCabinList throws here, and an empty one shows "仅能预订 " with
-                        // nothing after it.
+                        // "经济舱,公务舱". A null AllowedCabinList throws here, and an empty one
+                        // shows "仅能预订 " with nothing after it.
                         text.AddContent(1, string.Join(",", s.ClassesAllowedConfig.AllowedCabinList.Select(q => q.ToString()).ToList()));
                         text.AddMarkupContent(2, "<br>\r\n超标管控方式：");
                         text.AddContent(3, s.ClassesAllowedConfig.ControlMethod);
@@ -215,9 +214,9 @@ namespace SyveNo.Components.Pages.Me
             }
             if (s.LowPriceControlConfig != null)
             {
-                // Only AllDay and Flight produce a card. Any other LowPriceType value renders
+                // Only 全天最低价 and 航班最低价 produce a card. Any other LowPriceType value renders
                 // nothing for this section.
-                if (s.LowPriceControlConfig.LowPriceType == EnumLowPriceType.AllDay)
+                if (s.LowPriceControlConfig.LowPriceType == EnumLowPriceType.全天最低价)
                 {
                     AddCard(builder, 6,
                         title => title.AddMarkupContent(0, "全天最低价管控"),
@@ -227,7 +226,7 @@ namespace SyveNo.Components.Pages.Me
                             text.AddContent(1, s.LowPriceControlConfig.ControlMethod);
                         });
                 }
-                else if (s.LowPriceControlConfig.LowPriceType == EnumLowPriceType.Flight)
+                else if (s.LowPriceControlConfig.LowPriceType == EnumLowPriceType.航班最低价)
                 {
                     AddCard(builder, 7,
                         title => title.AddMarkupContent(0, "航班最低价管控"),

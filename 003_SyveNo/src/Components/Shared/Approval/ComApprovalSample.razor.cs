@@ -30,7 +30,7 @@ namespace SyveNo.Components.Shared.Approval
         ApprovalApi approvalApi { get; set; }
 
         [Parameter]
-        public EnumTicketApplyType ApplyType { get; set; } = EnumTicketApplyType.Half;
+        public EnumTicketApplyType ApplyType { get; set; } = EnumTicketApplyType.出票;
 
         [Parameter]
         public bool Dense { get; set; } = false;
@@ -70,7 +70,7 @@ namespace SyveNo.Components.Shared.Approval
                 return;
             }
 
-            // There are three layouts. Not dense shows the step card. Dense with Half shows a form
+            // There are three layouts. Not dense shows the step card. Dense with 出票 shows a form
             // row. Any other dense type shows plain text, which cannot open the sheet.
             if (!Dense)
             {
@@ -86,19 +86,19 @@ namespace SyveNo.Components.Shared.Approval
                     RenderStep(card, 8, "Divider Active", "primary", "mdi-alpha-a-circle", "审批中", true);
                     // The third step depends on the state. A state value not listed here shows
                     // only the first two steps.
-                    if (approvalOrder.State == EnumApprovalOrderState.Pending)
+                    if (approvalOrder.State == EnumApprovalOrderState.待审批)
                     {
                         RenderStep(card, 9, "Divider", "grey", "mdi-alpha-w-circle", "待审批", false);
                     }
-                    else if (approvalOrder.State == EnumApprovalOrderState.Canceled)
+                    else if (approvalOrder.State == EnumApprovalOrderState.已取消)
                     {
                         RenderStep(card, 10, "Divider Active", "error", "mdi-cancel", "已取消", false);
                     }
-                    else if (approvalOrder.State == EnumApprovalOrderState.Passed)
+                    else if (approvalOrder.State == EnumApprovalOrderState.已通过)
                     {
                         RenderStep(card, 11, "Divider Active", "green", "mdi-check-decagram", "已通过", false);
                     }
-                    else if (approvalOrder.State == EnumApprovalOrderState.Rejected)
+                    else if (approvalOrder.State == EnumApprovalOrderState.已拒绝)
                     {
                         RenderStep(card, 12, "Divider Active", "error", "mdi-close-circle", "已拒绝", false);
                     }
@@ -106,7 +106,7 @@ namespace SyveNo.Components.Shared.Approval
                 }));
                 builder.CloseComponent();
             }
-            else if (ApplyType == EnumTicketApplyType.Half)
+            else if (ApplyType == EnumTicketApplyType.出票)
             {
                 builder.OpenComponent<SFormRow>(13);
                 builder.AddAttribute(14, "label", "审批");
@@ -286,7 +286,7 @@ namespace SyveNo.Components.Shared.Approval
                 sheet.CloseElement();
 
                 // Withdrawal is offered only while the whole order is still pending.
-                if (approvalOrder.State == EnumApprovalOrderState.Pending)
+                if (approvalOrder.State == EnumApprovalOrderState.待审批)
                 {
                     sheet.OpenComponent<MFooter>(89);
                     sheet.AddAttribute(90, "ChildContent", (RenderFragment)(footer =>
@@ -431,7 +431,7 @@ namespace SyveNo.Components.Shared.Approval
                         // This waits five seconds before reloading.
                         await Task.Delay(5000);
                         // The reload looks up the order by its id only, with the order and apply
-                        // ids left as default. If the reload fails, the old data, still Pending,
+                        // ids left as default. If the reload fails, the old data, still 待审批,
                         // stays on screen.
                         await this.Init(this.approvalOrder?.Id, default, default);
                         // The parent is told only after the reload, so it sees the updated state.

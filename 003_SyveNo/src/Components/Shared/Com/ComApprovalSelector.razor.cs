@@ -53,7 +53,7 @@ namespace SyveNo.Components.Shared.Com
             {
                 var res = await _approvalApi.GetApprovalList(new DtoApprovalsReq
                 {
-                    State = EnumApprovalState.已办,
+                    State = EnumApprovalState.已通过,
                     PageNum = pageNum,
                     Number= tempQuery
                 });

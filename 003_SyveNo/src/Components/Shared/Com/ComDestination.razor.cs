@@ -62,10 +62,10 @@ namespace SyveNo.Components.Shared.Com
         public ModelSelectedRegion Value { get; set; } = new ModelSelectedRegion();
         
         /// <summary>
-        /// Anything other than CityAndAirport renders only the toolbar in the dialog, with no
+        /// Anything other than 城市和机场 renders only the toolbar in the dialog, with no
         /// search or index.
         /// </summary>
-        public EnumCitySelectType SelectType { get; set; } = EnumCitySelectType.CityAndAirport;
+        public EnumCitySelectType SelectType { get; set; } = EnumCitySelectType.城市和机场;
 
         string query = "";
         List<DtoDestinationCity> queryedCitiesAndAirports = new List<DtoDestinationCity>();
@@ -148,7 +148,7 @@ namespace SyveNo.Components.Shared.Com
                 card.OpenRegion(2);
                 RenderDialogToolbar(card);
                 card.CloseRegion();
-                if (SelectType == EnumCitySelectType.CityAndAirport)
+                if (SelectType == EnumCitySelectType.城市和机场)
                 {
                     card.OpenElement(3, "div");
                     card.OpenRegion(4);

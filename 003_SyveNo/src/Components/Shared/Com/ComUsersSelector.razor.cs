@@ -90,7 +90,7 @@ public partial class ComUsersSelector:IDisposable
         }
 
         // Private trips show only the frequent-traveller tab.
-        if (travelMode == EnumTravelMode.Private)
+        if (travelMode == EnumTravelMode.因私)
         {
             tabs = "CLK";
         }

@@ -51,7 +51,7 @@ namespace SyveNo.Components.Shared.Form
             {
                 Title = "男",
                 SubTitle = "Male",
-                Value = EnumGenderType.Male,
+                Value = EnumGenderType.男,
                 Icon = "mdi-gender-male"
             });
 
@@ -59,7 +59,7 @@ namespace SyveNo.Components.Shared.Form
             {
                 Title = "女",
                 SubTitle = "Female",
-                Value = EnumGenderType.Female,
+                Value = EnumGenderType.女,
                 Icon = "mdi-gender-female"
             });
 

@@ -69,9 +69,9 @@ namespace SyveNo.Components.Shared.Form
 
             builder.OpenComponent<MButton>(11);
             builder.AddComponentParameter(12, "Icon", true);
-            builder.AddComponentParameter(13, "Color", value == EnumGenderType.Male ? "#003a8f" : "#999");
+            builder.AddComponentParameter(13, "Color", value == EnumGenderType.男 ? "#003a8f" : "#999");
             builder.AddComponentParameter(14, "onclick",
-                EventCallback.Factory.Create<MouseEventArgs>(this, () => mClick(EnumGenderType.Male)));
+                EventCallback.Factory.Create<MouseEventArgs>(this, () => mClick(EnumGenderType.男)));
             builder.AddComponentParameter(15, "Class", "mx-5");
             builder.AddAttribute(16, "ChildContent", (RenderFragment)(button =>
             {
@@ -85,9 +85,9 @@ namespace SyveNo.Components.Shared.Form
 
             builder.OpenComponent<MButton>(21);
             builder.AddComponentParameter(22, "Icon", true);
-            builder.AddComponentParameter(23, "Color", value == EnumGenderType.Female ? "red" : "#999");
+            builder.AddComponentParameter(23, "Color", value == EnumGenderType.女 ? "red" : "#999");
             builder.AddComponentParameter(24, "onclick",
-                EventCallback.Factory.Create<MouseEventArgs>(this, () => mClick(EnumGenderType.Female)));
+                EventCallback.Factory.Create<MouseEventArgs>(this, () => mClick(EnumGenderType.女)));
             builder.AddComponentParameter(25, "Class", "mx-5");
             builder.AddAttribute(26, "ChildContent", (RenderFragment)(button =>
             {

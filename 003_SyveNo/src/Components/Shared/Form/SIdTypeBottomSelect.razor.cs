@@ -47,14 +47,14 @@ namespace SyveNo.Components.Shared.Form
             {
                 Title = "身份证",
                 SubTitle = "",
-                Value = EnumIDType.IDentity,
+                Value = EnumIDType.身份证,
                 Icon = "mdi-card-account-details"
             });
             options.Add(new()
             {
                 Title = "护照",
                 SubTitle = "",
-                Value = EnumIDType.Passport,
+                Value = EnumIDType.护照,
                 Icon = "mdi-passport"
             });
 

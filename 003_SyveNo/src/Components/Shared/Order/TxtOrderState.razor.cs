@@ -19,7 +19,7 @@ namespace SyveNo.Components.Shared.Order
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            if (orderState == EnumOrderState.Cancelled)
+            if (orderState == EnumOrderState.已取消)
             {
                 builder.OpenElement(0, "strong");
                 builder.AddAttribute(1, "class", "text-decoration-line-through grey--text lighten-2");
@@ -28,7 +28,7 @@ namespace SyveNo.Components.Shared.Order
                 return;
             }
 
-            if (orderState == EnumOrderState.Completed || orderState == EnumOrderState.Confirmed)
+            if (orderState == EnumOrderState.已出票)
             {
                 builder.OpenElement(3, "strong");
                 builder.AddAttribute(4, "class", "green--text");
@@ -37,7 +37,7 @@ namespace SyveNo.Components.Shared.Order
                 return;
             }
 
-            if (orderState == EnumOrderState.Shipping || orderState == EnumOrderState.Pending)
+            if (orderState == EnumOrderState.出票中)
             {
                 builder.OpenElement(6, "strong");
                 builder.AddAttribute(7, "class", "orange--text");

@@ -19,7 +19,7 @@ namespace SyveNo.Components.Shared.Pay
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            if (paidState == EnumPaidState.Paid)
+            if (paidState == EnumPaidState.已支付)
             {
                 builder.OpenElement(0, "div");
                 builder.AddAttribute(1, "class", "grey--text lighten-2");

@@ -118,7 +118,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                         list.AddMarkupContent(45, "申请： ");
                         // Refund applications show the order number, and every other type shows
                         // the application's own number.
-                        list.AddContent(46, apply.Type == EnumTicketApplyType.退票_机票 ? OrderNo : apply.NO);
+                        list.AddContent(46, apply.Type == EnumTicketApplyType.退票 ? OrderNo : apply.NO);
                         list.AddMarkupContent(47, "<br>");
                         list.OpenElement(48, "span");
                         list.AddAttribute(49, "class", "ticketNo");
@@ -397,9 +397,9 @@ namespace SyveNo.Components.Pages.Flight.Com
                 // Only refund, change and offline-operation applications map to an approval type.
                 // Any other type gives null and stops with a toast.
                 var type = CheckedApply.Type switch {
-                    EnumTicketApplyType.退票_机票 => EnumApprovalOrderType.DomesticAirTicketRefund,
-                    EnumTicketApplyType.改签_机票 => EnumApprovalOrderType.DomesticAirTicketChangeAgreement,
-                    EnumTicketApplyType.线下操作_机票 => EnumApprovalOrderType.DomesticAirTicketOfflineOperation,
+                    EnumTicketApplyType.退票 => EnumApprovalOrderType.国内机票退票,
+                    EnumTicketApplyType.改签 => EnumApprovalOrderType.国内机票改签,
+                    EnumTicketApplyType.线下操作 => EnumApprovalOrderType.国内机票线下操作,
                     _ => null as EnumApprovalOrderType?
                 };
                 if (type == null) {
@@ -440,9 +440,9 @@ namespace SyveNo.Components.Pages.Flight.Com
                 var user = await _userSvc.GetUserInfo();
                 var CheckedApply = applyOptions.Find(q => q.Id == CheckedApplyId);
                 var type = CheckedApply.Type switch {
-                    EnumTicketApplyType.退票_机票 => EnumApprovalOrderType.DomesticAirTicketRefund,
-                    EnumTicketApplyType.改签_机票 => EnumApprovalOrderType.DomesticAirTicketChangeAgreement,
-                    EnumTicketApplyType.线下操作_机票 => EnumApprovalOrderType.DomesticAirTicketOfflineOperation,
+                    EnumTicketApplyType.退票 => EnumApprovalOrderType.国内机票退票,
+                    EnumTicketApplyType.改签 => EnumApprovalOrderType.国内机票改签,
+                    EnumTicketApplyType.线下操作 => EnumApprovalOrderType.国内机票线下操作,
                     _ => null as EnumApprovalOrderType?
                 };
                 if (type == null) {

@@ -367,8 +367,8 @@ namespace SyveNo.Components.Pages.Flight.Com
                     SourceDepartureTime = CheckedRoute.DepartureTime
                 };
 
-                // For travel modes other than BusinessTrip this returns true without loading
-                // ControlInfo. The window check below reads ControlInfo only for BusinessTrip.
+                // For travel modes other than 因公 this returns true without loading
+                // ControlInfo. The window check below reads ControlInfo only for 因公.
                 var controlFlag = await GetControls();
                 if (!controlFlag)
                 {
@@ -378,7 +378,7 @@ namespace SyveNo.Components.Pages.Flight.Com
 
                 // The date window is applied only when the trip is a business trip and both the
                 // trip-date and change controls are on.
-                if (flightState.ExchangeRq.TravelMode == EnumTravelMode.BusinessTrip && flightState.ControlInfo.BusinessTripControlTripDate && flightState.ControlInfo.IsChangeControl)//开启公出行时间必须在申请单选定的时间段内配置  且 开启改签管控
+                if (flightState.ExchangeRq.TravelMode == EnumTravelMode.因公 && flightState.ControlInfo.BusinessTripControlTripDate && flightState.ControlInfo.IsChangeControl)//开启公出行时间必须在申请单选定的时间段内配置  且 开启改签管控
                 {//改签到行程时间的管控并不能保证改签的行程在申请单设定的范围内 需要用户选择的时候去保证
                     // Only the first checked ticket's approval sets the window for the whole
                     // selection. With no approval id, no window is set and the defaults further
@@ -463,7 +463,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                     return false;
                 }
 
-                if (model?.TravelMode == EnumTravelMode.BusinessTrip)//公出行 国内机票管控配置
+                if (model?.TravelMode == EnumTravelMode.因公)//公出行 国内机票管控配置
                 {
                     // Search state is reset before the business-trip controls are loaded.
                     flightState.SearchRq = new FlightSearchRqModel();

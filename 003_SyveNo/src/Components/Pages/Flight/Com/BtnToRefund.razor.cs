@@ -439,7 +439,7 @@ public class BtnToRefund : ComponentBase, IDisposable
             return false;
         }
 
-        if (model != null && model.TravelMode == EnumTravelMode.国内机票出行)
+        if (model != null && model.TravelMode == EnumTravelMode.因公)
         {
             // The previous search request and results are cleared before the control config is
             // fetched, even if the fetch then fails.

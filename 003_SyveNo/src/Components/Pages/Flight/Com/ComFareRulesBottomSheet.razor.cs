@@ -179,7 +179,7 @@ namespace SyveNo.Components.Pages.Flight.Com
 
                 builder.CloseElement();
             }
-            else if (currentFare.DtoFare.FareType == EnumFareType.Combination && string.IsNullOrWhiteSpace(farebasis.DtoFareBasis.Code))
+            else if (currentFare.DtoFare.FareType == EnumFareType.组合 && string.IsNullOrWhiteSpace(farebasis.DtoFareBasis.Code))
             {
                 builder.AddMarkupContent(20, $"<tr><td colspan=\"3\">{partialUseText}</td></tr>");
             }

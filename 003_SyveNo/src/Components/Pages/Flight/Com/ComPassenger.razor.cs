@@ -191,11 +191,11 @@ namespace SyveNo.Components.Pages.Flight.Com
                 b.AddAttribute(1, "ChildContent", (RenderFragment)(r =>
                 {
                     r.OpenComponent<MCol>(0);
-                    r.AddAttribute(1, "ChildContent", mInput(form.IdType == EnumIDType.Default ? "中文姓" : "英文姓/Surname", null,
+                    r.AddAttribute(1, "ChildContent", mInput(form.IdType == EnumIDType.身份证 ? "中文姓" : "英文姓/Surname", null,
                         form.Surname, v => form.Surname = v, () => form.Surname));
                     r.CloseComponent();
                     r.OpenComponent<MCol>(2);
-                    r.AddAttribute(3, "ChildContent", mInput(form.IdType == EnumIDType.Default ? "中文名" : "英文名/GivenName", null,
+                    r.AddAttribute(3, "ChildContent", mInput(form.IdType == EnumIDType.身份证 ? "中文名" : "英文名/GivenName", null,
                         form.GivenName, v => form.GivenName = v, () => form.GivenName));
                     r.CloseComponent();
                 }));
@@ -209,15 +209,15 @@ namespace SyveNo.Components.Pages.Flight.Com
             builder.AddAttribute(25, "ChildContent", mInput("请输入证件号码", "18", form.IdNO, e =>
             {
                 form.IdNO = e;
-                // This runs on every edit of the number, so for the Default type a valid number
+                // This runs on every edit of the number, so for the 身份证 type a valid number
                 // overwrites any birth date or gender the user picked by hand.
                 mIdNOChange();
             }, () => form.IdNO));
             builder.CloseComponent();
 
-            // Only non-Default types ask for nationality, issue country, expiry and gender. For
-            // the Default type, birth date and gender come from the ID number.
-            if (form.IdType != EnumIDType.Default)
+            // Only non-身份证 types ask for nationality, issue country, expiry and gender. For
+            // the 身份证 type, birth date and gender come from the ID number.
+            if (form.IdType != EnumIDType.身份证)
             {
                 builder.OpenComponent<SNationalityBottomSelect>(26);
                 builder.AddAttribute(27, "label", "国家/地区");
@@ -371,31 +371,31 @@ namespace SyveNo.Components.Pages.Flight.Com
                     ExpireDate = currentPassenger.Identity?.ExpireDate,
                     Surname = currentPassenger.Identity?.Surname ?? "",
                     GivenName = currentPassenger.Identity?.GivenName ?? "",
-                    Gender = currentPassenger.Gender ?? EnumGenderType.Male,
+                    Gender = currentPassenger.Gender ?? EnumGenderType.男,
                     HolderNationality = currentPassenger.Identity?.Nationality ?? "",
                     IdType = currentPassenger.IdType,
                     IssueCountry = currentPassenger.Identity?.IssuingCountry ?? "",
                     Phone = currentPassenger.Mobile,
 
                 };
-                // For the Default type with empty name parts, the employee name is split when it
+                // For the 身份证 type with empty name parts, the employee name is split when it
                 // is all Chinese. A three-character name gives its first character as Surname and
                 // the other two as GivenName.
-                if (form.IdType == EnumIDType.Default && string.IsNullOrWhiteSpace(form.Surname) && form.EmployeeName.IsAllCN())
+                if (form.IdType == EnumIDType.身份证 && string.IsNullOrWhiteSpace(form.Surname) && form.EmployeeName.IsAllCN())
                 {
                     form.Surname = form.EmployeeName.Substring(0, 1);
                 }
-                if (form.IdType == EnumIDType.Default && string.IsNullOrWhiteSpace(form.GivenName) && form.EmployeeName.IsAllCN())
+                if (form.IdType == EnumIDType.身份证 && string.IsNullOrWhiteSpace(form.GivenName) && form.EmployeeName.IsAllCN())
                 {
                     form.GivenName = form.EmployeeName.Substring(1, form.EmployeeName.Length - 1);
                 }
-                // The Default type falls back to "CN" for the issue country and nationality when
+                // The 身份证 type falls back to "CN" for the issue country and nationality when
                 // the passenger has none.
-                if (form.IdType == EnumIDType.Default && string.IsNullOrWhiteSpace(form.IssueCountry))
+                if (form.IdType == EnumIDType.身份证 && string.IsNullOrWhiteSpace(form.IssueCountry))
                 {
                     form.IssueCountry = "CN";
                 }
-                if (form.IdType == EnumIDType.Default && string.IsNullOrWhiteSpace(form.HolderNationality))
+                if (form.IdType == EnumIDType.身份证 && string.IsNullOrWhiteSpace(form.HolderNationality))
                 {
                     form.HolderNationality = "CN";
                 }
@@ -439,11 +439,11 @@ namespace SyveNo.Components.Pages.Flight.Com
                 form.CredentialId = null;
                 form.IdNO = "";
                 form.ExpireDate = null;
-                if (form.IdType == EnumIDType.Default)
+                if (form.IdType == EnumIDType.身份证)
                 {
                     // A name part is refilled from EmployeeName only when it is empty or has no
                     // Chinese. After that, any part that is still not all Chinese is blanked,
-                    // because the Default type expects Chinese names.
+                    // because the 身份证 type expects Chinese names.
                     if (form.Surname == "" || !form.Surname.IsContainsCN())
                     {
                         if (!string.IsNullOrWhiteSpace(form.EmployeeName) && form.EmployeeName.IsAllCN())
@@ -472,7 +472,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                 else
                 {
                     // The check runs on the joined name, so Chinese in either part clears both
-                    // parts. Non-Default types then start with no name.
+                    // parts. Non-身份证 types then start with no name.
                     if (StringHelper.IsContainsCN(form.Surname + form.GivenName))
                     {
                         form.Surname = "";
@@ -517,7 +517,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                 form.IdType = this.currentPassenger.IdType;
                 form.IdNO = this.currentPassenger.IdNO;
                 form.BirthDate = currentPassenger.Identity?.BirthDate ?? DateOnly.MinValue;
-                form.Gender = currentPassenger.Gender ?? EnumGenderType.Male;
+                form.Gender = currentPassenger.Gender ?? EnumGenderType.男;
                 form.ExpireDate = currentPassenger.Identity?.ExpireDate ?? DateOnly.MinValue;
                 form.GivenName = currentPassenger.Identity?.GivenName ?? "";
                 form.Surname = currentPassenger.Identity?.Surname ?? "";
@@ -553,12 +553,12 @@ namespace SyveNo.Components.Pages.Flight.Com
         /// </summary>
         private void mIdNOChange()
         {
-            if (form.IdType == EnumIDType.Default)
+            if (form.IdType == EnumIDType.身份证)
             {
                 // The Substring calls below need at least 17 characters, so they rely on IdVerify
                 // having accepted the number. Characters 7 to 14 are read as year, month and day,
                 // so "19850312" becomes "1985/03/12". The parity of the 17th character (index 16)
-                // sets the gender: even gives Female and odd gives Male.
+                // sets the gender: even gives 女 and odd gives 男.
                 if (StringHelper.IdVerify(form.IdNO))
                 {
                     //根据身份证计算生日
@@ -567,7 +567,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                         form.BirthDate = dt;
                     }
                     //根据身份证计算性别
-                    var sex = int.Parse(form.IdNO.Substring(16, 1)) % 2 == 0 ? EnumGenderType.Female : EnumGenderType.Male;
+                    var sex = int.Parse(form.IdNO.Substring(16, 1)) % 2 == 0 ? EnumGenderType.女 : EnumGenderType.男;
                     form.Gender = sex;
                 }
             }

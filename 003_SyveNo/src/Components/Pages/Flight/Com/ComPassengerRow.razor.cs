@@ -57,7 +57,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                         if (passenger.CredentialId.HasValue)
                             item = items.Where(q => q.Id == passenger.CredentialId).FirstOrDefault();
                         if (item is null)
-                            item = items.Where(q => q.IdType == EnumIDType.居民身份证).FirstOrDefault();
+                            item = items.Where(q => q.IdType == EnumIDType.身份证).FirstOrDefault();
                         if (item is null)
                             item = items.Where(q => q.IdType == EnumIDType.护照)
                                 .OrderByDescending(q => q.ExpireDate).FirstOrDefault();

@@ -26,10 +26,10 @@ namespace SyveNo.Components.Pages.Flight.Com
         [Inject] IPopupService _popSvc { get; set; } = default!;
 
         /// <summary>
-        /// Defaults to 出行人, which the markup draws in the primary colour; every other type is drawn
+        /// Defaults to 成人, which the markup draws in the primary colour; every other type is drawn
         /// as a warning.
         /// </summary>
-        [Parameter] public EnumPassengerType Type { get; set; }=  EnumPassengerType.出行人;
+        [Parameter] public EnumPassengerType Type { get; set; }=  EnumPassengerType.成人;
 
         [Parameter] public string Class { get; set; } = "";
     }

@@ -18,7 +18,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
         public static void mCabinStandard(bool IsBookOperate, FlightStateContainer flightState, Shares.Dtos.DM.DtoFlightRouteRet route, Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare fare,
             decimal dayLowAmount, decimal flightLowAmount)
         {
-            if (IsBookOperate && flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.Domestic)
+            if (IsBookOperate && flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
                 foreach (var p in flightState.SearchRq.Passengers)
                 {
@@ -29,7 +29,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                     mCabinStandardSubFun(IsBookOperate,p.Rph,p.DisplayName,FlightStandards,route,fare,dayLowAmount,flightLowAmount);
                 }
             }
-            else if (!IsBookOperate && flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.Domestic)
+            else if (!IsBookOperate && flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
                 int i = 0;
                 foreach (var r in flightState.ExchangeRq.CheckedTickets)
@@ -164,7 +164,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                     {
                         // The two low-price kinds are exclusive. A fare equal to the reference
                         // amount passes; only a strictly higher TotalAmount is flagged.
-                        if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.DayLowPice && fare.TotalAmount > dayLowAmount)
+                        if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.全天最低价 && fare.TotalAmount > dayLowAmount)
                         {
                             fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
@@ -173,7 +173,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                 Method = s.LowPriceControlConfig.ControlMethod
                             });
                         }
-                        else if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.FlightLowPice && fare.TotalAmount >flightLowAmount)
+                        else if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.航班最低价 && fare.TotalAmount >flightLowAmount)
                         {
                             fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
@@ -193,7 +193,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
         public static void mPassengerStandard(FlightStateContainer flightState)
         {
             flightState.SearchRq.Passengers.ForEach(p => {  p.OverStandards.Clear();});
-            if (flightState.SearchRss != null && flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.Domestic)
+            if (flightState.SearchRss != null && flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
                 // FareRouteIndex is the 1-based position in SearchRss. It advances even for
                 // segments that have no selection, so the indexes stay aligned with SearchRss.
@@ -223,7 +223,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
         public static void mTicketStandard(FlightStateContainer flightState)
         {
             flightState.ExchangeRq.CheckedTickets.ForEach(t => { t.OverStandards.Clear(); });
-            if (flightState.SearchRss != null && flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.Domestic)
+            if (flightState.SearchRss != null && flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
                 int j = 1;
                 foreach (var r in flightState.SearchRss)
@@ -362,7 +362,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                     if (s.LowPriceControlConfig != null)
                     {
                         // The day and flight low amounts are those stored with this selection.
-                        if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.DayLowPice && fare.TotalAmount > selectedRouteAndFare.DayLowAmount)
+                        if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.全天最低价 && fare.TotalAmount > selectedRouteAndFare.DayLowAmount)
                         {
                             overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
@@ -373,7 +373,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                 Method = s.LowPriceControlConfig.ControlMethod
                             });
                         }
-                        else if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.FlightLowPice && fare.TotalAmount >selectedRouteAndFare.FlightLowAmount)
+                        else if (s.LowPriceControlConfig.LowPriceType == Shares.Enums.EnumLowPriceType.航班最低价 && fare.TotalAmount >selectedRouteAndFare.FlightLowAmount)
                         {
                             overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {

@@ -18,14 +18,14 @@ public static class ModelFlightGoToApprovalApplyExt
     public static List<ModelFlightGoToPayOneApply> ToGoToApprovalApplysModel(this DtoClientOrderDetail dto)
     {
         var applys = new List<ModelFlightGoToPayOneApply>();
-        // Only refund, date-change and change requests qualify; other apply types are skipped even
+        // Only refund and change requests qualify; other apply types are skipped even
         // when pending.
-        var types = new List<EnumTicketApplyType> { EnumTicketApplyType.退票, EnumTicketApplyType.改期, EnumTicketApplyType.变更 };
+        var types = new List<EnumTicketApplyType> { EnumTicketApplyType.退票, EnumTicketApplyType.改签 };
 
         // Passengers and trips are matched through the apply's ticket ids, so a ticket missing
         // from FlightTickets drops its passenger and trip silently.
         return dto.FlightTicketApplies?
-            .Where(q => q.HandleType == EnumHandleType.待定 && types.Contains(q.Type)).Select(apply => new ModelFlightGoToPayOneApply
+            .Where(q => q.HandleType == EnumHandleType.需审批 && types.Contains(q.Type)).Select(apply => new ModelFlightGoToPayOneApply
             {
                 Id = apply.Id,
                 NO = apply.ApplyNo,

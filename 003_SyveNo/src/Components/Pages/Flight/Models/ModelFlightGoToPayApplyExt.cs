@@ -29,11 +29,11 @@ namespace SyveNo.Components.Pages.Flight.Models
             {
                  EnumTicketApplyType.退票,
                  EnumTicketApplyType.改签,
-                 EnumTicketApplyType.签转,
+                 EnumTicketApplyType.改签,
              };
 
             // If FlightTicketApplies is null, the method returns an empty list.
-            var list = dto.FlightTicketApplies?.Where(q => q.HandleType == EnumHandleType.用户操作 && payApplyTypes.Contains(q.Type)).Select(apply =>
+            var list = dto.FlightTicketApplies?.Where(q => q.HandleType == EnumHandleType.需支付 && payApplyTypes.Contains(q.Type)).Select(apply =>
             {
                 return new ModelFlightGoToPayOneApply()
                 {

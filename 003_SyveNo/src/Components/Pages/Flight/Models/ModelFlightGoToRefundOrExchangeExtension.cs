@@ -15,9 +15,9 @@ public static class ModelFlightGoToRefundOrExchangeExtension
             ApprovalId = dto.Travels?.FirstOrDefault()?.ApprovalId,
             TravelMode = dto.TravelMode,
         };
-        // Only tickets in the Flowning or RefundSuccess state are offered; tickets in any other
+        // Only tickets in the 已出票 or 已改签 state are offered; tickets in any other
         // state, and the legs they cover, are left out of the model.
-        var availableTickets = dto.FlightTickets.Where(q => q.State is EnumOrderFlightTicketState.Flowning or EnumOrderFlightTicketState.RefundSuccess).ToList();
+        var availableTickets = dto.FlightTickets.Where(q => q.State is EnumOrderFlightTicketState.已出票 or EnumOrderFlightTicketState.已改签).ToList();
         var availableKeys = availableTickets.Select(q => q.Key).ToList();
         // Legs are kept by matching the ticket Key, so a leg appears only when at least one
         // available ticket shares its Key. An empty ticket list gives a model with no trips.
@@ -102,7 +102,7 @@ public static class ModelFlightGoToRefundOrExchangeExtension
             DepartureAirport = q.DepartureAirport,
             DepartureTime = q.DepartureTime,
             NeedChange = true,
-            Type = EnumSegmentType.Domestic
+            Type = EnumSegmentType.国内
         }).ToList());
         return model;
     }

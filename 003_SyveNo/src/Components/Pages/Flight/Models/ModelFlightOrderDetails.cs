@@ -40,10 +40,10 @@ public class ModelFlightOrderDetails
     {
         get
         {
-            if(HandleType == EnumHandleType.Ticket 
-                || HandleType == EnumHandleType.ApplyFirstTicket 
-                || State == EnumOrderState.Cancelled 
-                || State == EnumOrderState.Abadon)
+            if(HandleType == EnumHandleType.已出票 
+                || HandleType == EnumHandleType.需支付 
+                || State == EnumOrderState.已取消 
+                || State == EnumOrderState.已作废)
                 return true;
 
             return false;
@@ -115,8 +115,8 @@ public static class ModelFlightOrderDetailsExt
         model.ContactMobile = dto.ContactExtended?.Mobile ?? "";
         model.ContactName = dto.ContactExtended?.Name ?? "";
         model.HandleType = dto.HandleType;
-        // True when at least one ticket is in the join or ticket state.
-        model.IsShowExchangeAndRefundButton = model.IsShowExchangeAndRefundButton = dto.FlightTickets.Any(q => q.State == EnumOrderFlightTicketState.join || q.State == EnumOrderFlightTicketState.ticket);
+        // True when at least one ticket is in the 已改签 or 已出票 state.
+        model.IsShowExchangeAndRefundButton = dto.FlightTickets.Any(q => q.State == EnumOrderFlightTicketState.已改签 || q.State == EnumOrderFlightTicketState.已出票);
         model.OrderNo = dto.OrderNo;
         model.OwnerCode = dto.NumberExtended?.OwnerCode ?? "";
         model.OwnerName = dto.NumberExtended?.OwnerName ?? "";
@@ -136,7 +136,7 @@ public static class ModelFlightOrderDetailsExt
             // Without apply records, one first-ticket apply is built holding every ticket of the
             // order, so the steps below have a single apply to fill. It has no Id, which makes
             // IsIssuePre true.
-            applyModel.DtoApply = new DtoFlightTicketApply() { TicketIds = dto.FlightTickets.Select(ticket => ticket.Id).ToList(), Type = EnumTicketApplyType.firstTicket };
+            applyModel.DtoApply = new DtoFlightTicketApply() { TicketIds = dto.FlightTickets.Select(ticket => ticket.Id).ToList(), Type = EnumTicketApplyType.出票 };
             model.Applys.Add(applyModel);
         }
         else
