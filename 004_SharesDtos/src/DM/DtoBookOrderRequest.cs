@@ -240,10 +240,9 @@ public class DtoBookOrderRequest
             }
         }
         /// <summary>
-        /// Backing store for Gender; unlike the other backing fields it is an auto-property and
-        /// starts at the enum's default value.
+        /// Backing field for Gender; it starts at the enum's default value.
         /// </summary>
-        EnumGenderType gender { get; set; }
+        EnumGenderType gender;
         public EnumGenderType Gender
         {
             get

@@ -1,6 +1,5 @@
 using Shares.Enums;
 using System.Text.Json.Serialization;
-using static Shares.Dtos.DM.DtoOneOrder;
 
 namespace Shares.Dtos.DM;
 
