@@ -40,11 +40,11 @@ public class Login : ComponentBase, IDisposable
     [Inject] EnvironmentApi _envApi { get; set; } = null!;
     [Inject] AuthenticationStateProvider AuthenticationStateProvider { get; set; } = null!;
     [Inject] NavigationManager _navManager { get; set; } = null!;
-    bool show1;
+    bool showPassword;
     bool _valid = false; //校验状态
 
     //参数
-    GetTokenModel obj = new GetTokenModel();
+    GetTokenModel loginForm = new GetTokenModel();
     string verifyCodeUrl = "";
     Masa.Blazor.MForm refForm;
     DialogArticle refDialogArticle;
@@ -80,7 +80,7 @@ public class Login : ComponentBase, IDisposable
                     __builder4.CloseComponent();
                     __builder4.AddMarkupContent(18, "\r\n        ");
                     __builder4.OpenComponent<Masa.Blazor.MForm>(19);
-                    __builder4.AddComponentParameter(20, "Model", (object)obj);
+                    __builder4.AddComponentParameter(20, "Model", loginForm);
                     __builder4.AddComponentParameter(21, "EnableValidation", true);
                     __builder4.AddComponentParameter(22, "Class", "mt-5");
                     __builder4.AddComponentParameter(23, "OnValidSubmit", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, mLogin));
@@ -98,7 +98,7 @@ public class Login : ComponentBase, IDisposable
                                 // and with the code column's 5 the row adds up to 12.
                                 __builder6.AddComponentParameter(29, "Cols", (StringNumber)(tab == 0 ? 7 : 12));
                                 __builder6.AddAttribute(30, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
-                                    __Blazor.SyveNo.Components.Pages.Login.TypeInference.CreateMTextField_0(__builder7, 31, 32, true, 33, true, 34, true, 35, "工号", 36, "请输入工号", 37, true, 38, "MTextFieldLowerCase", 39, obj.userName, 40, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => obj.userName = __value, obj.userName)), 41, () => obj.userName);
+                                    __Blazor.SyveNo.Components.Pages.Login.TypeInference.CreateMTextField_0(__builder7, 31, 32, true, 33, true, 34, true, 35, "工号", 36, "请输入工号", 37, true, 38, "MTextFieldLowerCase", 39, loginForm.userName, 40, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => loginForm.userName = __value, loginForm.userName)), 41, () => loginForm.userName);
                                 }
                                 ));
                                 __builder6.CloseComponent();
@@ -106,7 +106,7 @@ public class Login : ComponentBase, IDisposable
                                 __builder6.OpenComponent<Masa.Blazor.MCol>(43);
                                 __builder6.AddComponentParameter(44, "Cols", (StringNumber)5);
                                 __builder6.AddAttribute(45, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder7) => {
-                                    __Blazor.SyveNo.Components.Pages.Login.TypeInference.CreateMTextField_1(__builder7, 46, 47, obj.clientCode, 48, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, async (e) =>
+                                    __Blazor.SyveNo.Components.Pages.Login.TypeInference.CreateMTextField_1(__builder7, 46, 47, loginForm.clientCode, 48, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, async (e) =>
                                     {
                                         // Each change of the company code triggers a server lookup
                                         // and a new picture.
@@ -120,9 +120,9 @@ public class Login : ComponentBase, IDisposable
                             ));
                             __builder5.CloseComponent();
                         }
-                        // The eye icon toggles show1, which switches the field between plain text
+                        // The eye icon toggles showPassword, which switches the field between plain text
                         // and password input.
-                        __Blazor.SyveNo.Components.Pages.Login.TypeInference.CreateMTextField_2(__builder5, 55, 56, show1 ? "text" : "password", 57, true, 58, true, 59, "密码", 60, true, 61, "请输入密码", 62, true, 63, show1 ? "mdi-eye" : "mdi-eye-off", 64, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => show1 = !show1), 65, obj.passWord, 66, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => obj.passWord = __value, obj.passWord)), 67, () => obj.passWord, 68, (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
+                        __Blazor.SyveNo.Components.Pages.Login.TypeInference.CreateMTextField_2(__builder5, 55, 56, showPassword ? "text" : "password", 57, true, 58, true, 59, "密码", 60, true, 61, "请输入密码", 62, true, 63, showPassword ? "mdi-eye" : "mdi-eye-off", 64, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => showPassword = !showPassword), 65, loginForm.passWord, 66, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => loginForm.passWord = __value, loginForm.passWord)), 67, () => loginForm.passWord, 68, (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
                             __builder6.AddMarkupContent(69, ">");
                         }
                         ));
@@ -133,7 +133,7 @@ public class Login : ComponentBase, IDisposable
                         {
                             prop.HideControl = true;
                         }
-                        ), 80, obj.verifyCode, 81, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => obj.verifyCode = __value, obj.verifyCode)), 82, () => obj.verifyCode, 83, (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
+                        ), 80, loginForm.verifyCode, 81, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.String>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => loginForm.verifyCode = __value, loginForm.verifyCode)), 82, () => loginForm.verifyCode, 83, (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
                             // The picture is shown only when a service domain exists, since its
                             // URL is built from that domain. Clicking it calls mNewVerifyImg for a
                             // new one.
@@ -180,8 +180,8 @@ public class Login : ComponentBase, IDisposable
                         __builder5.AddMarkupContent(109, "\r\n          ");
                         __builder5.OpenComponent<SyveNo.Components.Shared.Form.SCheck>(110);
                         __builder5.AddComponentParameter(111, "Class", "mt-10");
-                        __builder5.AddComponentParameter(112, "value", obj.Agree);
-                        __builder5.AddComponentParameter(113, "valueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => obj.Agree = __value, obj.Agree)));
+                        __builder5.AddComponentParameter(112, "value", loginForm.Agree);
+                        __builder5.AddComponentParameter(113, "valueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => loginForm.Agree = __value, loginForm.Agree)));
                         __builder5.AddAttribute(114, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) => {
                             __builder6.AddMarkupContent(115, "\r\n                        我已阅读并同意 ");
                             __builder6.OpenElement(116, "a");
@@ -246,15 +246,13 @@ public class Login : ComponentBase, IDisposable
                 // Runs before the stored company code is looked up. If the domain is still unknown
                 // at this point, the picture is produced later by ClientCodeChange.
                 mNewVerifyImg();
-                string username = await _localStorage.GetItemAsync<string>("username");
-                string clientcode = await _localStorage.GetItemAsync<string>("clientcode");
-                obj.userName = username;
-                obj.clientCode = clientcode;
+                loginForm.userName = await _localStorage.GetItemAsync<string>("username");
+                loginForm.clientCode = await _localStorage.GetItemAsync<string>("clientcode");
                 // The server lookup runs only when a company code was restored and no service
                 // domain is known yet. A domain already in clientInfo is reused as it is.
-                if (!string.IsNullOrWhiteSpace(obj.clientCode) && string.IsNullOrWhiteSpace(clientInfo.ServiceDomain))
+                if (!string.IsNullOrWhiteSpace(loginForm.clientCode) && string.IsNullOrWhiteSpace(clientInfo.ServiceDomain))
                 {
-                    await ClientCodeChange(obj.clientCode);
+                    await ClientCodeChange(loginForm.clientCode);
                 }
                 // 版本更新检测: yields once first, so the first render has captured the dialog's
                 // reference even when every call above completed at once.
@@ -277,13 +275,13 @@ public class Login : ComponentBase, IDisposable
             if (!string.IsNullOrWhiteSpace(clientInfo.ServiceDomain))
             {
                 // A new GUID ties the picture request to this attempt. The same verifyCodeSign
-                // stays in obj and goes out with the login request. Clearing verifyCode keeps an
+                // stays in loginForm and goes out with the login request. Clearing verifyCode keeps an
                 // old answer from being sent with a new picture.
-                obj.verifyCodeSign = Guid.NewGuid().ToString();
-                obj.verifyCode = "";
+                loginForm.verifyCodeSign = Guid.NewGuid().ToString();
+                loginForm.verifyCode = "";
                 // Built only when a service domain is known. Otherwise verifyCodeUrl keeps its
                 // previous value.
-                verifyCodeUrl = "https://" + clientInfo.ServiceDomain + "/Basic/Base/GetVerifyCode?sign=" + obj.verifyCodeSign;
+                verifyCodeUrl = "https://" + clientInfo.ServiceDomain + "/Basic/Base/GetVerifyCode?sign=" + loginForm.verifyCodeSign;
             }
         }
         /// <summary>
@@ -295,22 +293,22 @@ public class Login : ComponentBase, IDisposable
             // Order matters here. The code is set, then the domain is resolved, then the picture
             // is refreshed, because the picture URL is built from the domain the lookup just
             // returned.
-            obj.clientCode = value;
-            await ClientCodeChangeNOValue();
+            loginForm.clientCode = value;
+            await CheckClientCode();
             mNewVerifyImg();
         }
         /// <summary>
         /// 检查当前code的相关服务域名
         /// </summary>
         /// <returns>true：检查正常</returns>
-        private async Task<bool> ClientCodeChangeNOValue()
+        private async Task<bool> CheckClientCode()
         {
-            if (!string.IsNullOrWhiteSpace(obj.clientCode))
+            if (!string.IsNullOrWhiteSpace(loginForm.clientCode))
             {
-                var dtoRes = await _envApi.GetEnvironment(null, obj.clientCode);
+                var dtoRes = await _envApi.GetEnvironment(null, loginForm.clientCode);
                 // The code is recorded even when the lookup fails, so clientInfo always holds the
                 // last code that was tried.
-                clientInfo.Code = obj.clientCode;
+                clientInfo.Code = loginForm.clientCode;
                 if (dtoRes.Success && dtoRes.Dto != null)
                 {
                     clientInfo.PCDomain = dtoRes.Dto.DomainName;
@@ -350,7 +348,7 @@ public class Login : ComponentBase, IDisposable
                 await _popSvc.ShowToast("请先完成信息填写", AlertTypes.None);
                 return;
             }
-            if (!obj.Agree)
+            if (!loginForm.Agree)
             {
                 await _popSvc.ShowToast("请先阅读并同意隐私政策", AlertTypes.None);
                 return;
@@ -360,30 +358,30 @@ public class Login : ComponentBase, IDisposable
                 // The server lookup is repeated right before sign-in so the domains in clientInfo
                 // match the company code now in the form. A failed lookup stops here and also
                 // clears the stored domains.
-                if (!await ClientCodeChangeNOValue())
+                if (!await CheckClientCode())
                 {
                     await _popSvc.ShowToast("企业编号有误，请检查后重新输入", AlertTypes.None);
                     return;
                 }
-                var DestoryAccounts = await _localStorage.GetItemAsync<List<DestoryAccount>>("DestoryAccounts");
+                var destroyedAccounts = await _localStorage.GetItemAsync<List<DestoryAccount>>("DestoryAccounts");
                 // Blocks a login for an account listed in local storage as destroyed less than one
                 // day ago. For example, an entry destroyed at 10:00 blocks logins until 10:00 the
                 // next day. The company code is compared upper-cased and the employee number
                 // lower-cased. Null storage, code or number skips the check.
-                if (DestoryAccounts != null && obj.clientCode != null && obj.userName != null && DestoryAccounts.Any(q => q.ClientCode == obj.clientCode.ToUpper() && q.UserName == obj.userName.ToLower() && q.DestoryTime.AddDays(1) > DateTime.Now))
+                if (destroyedAccounts != null && loginForm.clientCode != null && loginForm.userName != null && destroyedAccounts.Any(q => q.ClientCode == loginForm.clientCode.ToUpper() && q.UserName == loginForm.userName.ToLower() && q.DestoryTime.AddDays(1) > DateTime.Now))
                 {
                     await _popSvc.ShowToast("该账号已销毁,无法登录", AlertTypes.None);
                     return;
                 }
-                var _authorizeApi = _serviceProvider.GetService<AuthorizeApi>();
-                var _userSvc = _serviceProvider.GetService<UserService>();
-                var key = await _authorizeApi.GetPublicKey();
-                var v = obj.ToRequest();
+                var authorizeApi = _serviceProvider.GetService<AuthorizeApi>();
+                var userSvc = _serviceProvider.GetService<UserService>();
+                var publicKey = await authorizeApi.GetPublicKey();
+                var request = loginForm.ToRequest();
                 // The password is replaced by its RSA-encrypted form, using OAEP with SHA-256 and
                 // base64 output, before the request is sent. The public key is fetched on every
                 // attempt. A null key body is passed on as an empty string.
-                v.passWord = CryptoHelper.RSAEncrypt(key.Dto ?? "", v.passWord, "base64", RSAEncryptionPadding.OaepSHA256);
-                var res = await _authorizeApi.GetToken(v);
+                request.passWord = CryptoHelper.RSAEncrypt(publicKey.Dto ?? "", request.passWord, "base64", RSAEncryptionPadding.OaepSHA256);
+                var res = await authorizeApi.GetToken(request);
                 // A call that did not succeed shows nothing here and leaves the user on the page.
                 // Only the finally block runs.
                 if (res.Success)
@@ -392,12 +390,12 @@ public class Login : ComponentBase, IDisposable
                     // switched. Storing it later would change the order in which those steps see
                     // it.
                     PreferencesHelper.SetObj("oauth_token", res.Dto ?? "");
-                    await _userSvc.GetUserInfo(true);
+                    await userSvc.GetUserInfo(true);
                     await ((ExternalAuthStateProvider)AuthenticationStateProvider).LogInAsync();
                     // The employee number and company code are remembered only after a successful
                     // sign-in. OnParametersSetAsync reads them back into the form.
-                    await _localStorage.SetItemAsync("username", obj.userName);
-                    await _localStorage.SetItemAsync("clientcode", obj.clientCode);
+                    await _localStorage.SetItemAsync("username", loginForm.userName);
+                    await _localStorage.SetItemAsync("clientcode", loginForm.clientCode);
                     // "/" is the only target OnLocationChanging lets through, so this call is what
                     // leaves the page after sign-in.
                     _navManager.NavigateTo("/", false, false);
