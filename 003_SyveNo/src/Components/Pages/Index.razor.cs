@@ -39,7 +39,7 @@ namespace SyveNo.Components.Pages
         private NavigationManager _navManager { get; set; }
         private int pendingApprovalCount = 0;
         private ComDialogUpgrade refComDialogUpgrade;
-        private ModelUserInfo userInfoObj;
+        private ModelUserInfo userInfo;
 
         /// <summary>
         /// Resets the shared flight state before every parameter pass, so coming back home clears
@@ -68,7 +68,7 @@ namespace SyveNo.Components.Pages
 
             try
             {
-                userInfoObj = await _userSvc.GetUserInfo();
+                userInfo = await _userSvc.GetUserInfo();
                 var approvalCountRes = await _approvalApi.GetPendingApprovalCount(null);
                 pendingApprovalCount = approvalCountRes.Dto;
 
@@ -103,9 +103,9 @@ namespace SyveNo.Components.Pages
         {
             // Any target not in this exact, case-sensitive list is cancelled while this handler is
             // registered.
-            var undisposelist = new string[] {"/","/login", "/order-entrance", "/me" , "/flight-search" , "/apply/index" , "/approval/approval", "/approval/my", "/domainmessage" };
-            var isdisposed = undisposelist.Contains(context.TargetLocation);
-            if (!isdisposed)
+            var allowedTargets = new string[] {"/","/login", "/order-entrance", "/me" , "/flight-search" , "/apply/index" , "/approval/approval", "/approval/my", "/domainmessage" };
+            var isAllowed = allowedTargets.Contains(context.TargetLocation);
+            if (!isAllowed)
                 context.PreventNavigation();
 
             StateHasChanged();
