@@ -24,7 +24,6 @@ using Shares.Enums;
 namespace SyveNo.Components.Pages.Me
 {
   [Authorize]
-  [Authorize]
   [Route("/credentials")]
   public class Credentials : ComponentBase
   {
@@ -146,7 +145,7 @@ namespace SyveNo.Components.Pages.Me
                 // this MInfiniteScroll and build a fresh one, which clears its Empty state and
                 // starts loading again.
                 container.SetKey(myInfiniteScrollKey);
-                container.AddComponentReferenceCapture(125, value => _mMyScroll = (MInfiniteScroll)value);
+                container.AddComponentReferenceCapture(125, value => _myScroll = (MInfiniteScroll)value);
                 container.CloseComponent();
               }));
               card.AddComponentReferenceCapture(126, value => _myCredentialsContainer = (MContainer)value);
@@ -212,7 +211,7 @@ namespace SyveNo.Components.Pages.Me
                 container.AddAttribute(221, "LoadMoreContent", (RenderFragment<Func<Task>>)LoadMoreButton);
                 // Same reset rule as the own list, driven by clkFilter's timestamp.
                 container.SetKey(clkInfiniteScrollKey);
-                container.AddComponentReferenceCapture(227, value => _mCLKScroll = (MInfiniteScroll)value);
+                container.AddComponentReferenceCapture(227, value => _clkScroll = (MInfiniteScroll)value);
                 container.CloseComponent();
               }));
               card.AddComponentReferenceCapture(228, value => _clkCredentialsContainer = (MContainer)value);
@@ -373,9 +372,9 @@ namespace SyveNo.Components.Pages.Me
       base.OnInitialized();
     }
 
-    // ï¼ƒregion my CredentialList
+    #region my CredentialList
     MContainer _myCredentialsContainer = null;
-    MInfiniteScroll _mMyScroll = null;
+    MInfiniteScroll _myScroll = null;
     /// <summary>
     /// Loads the next page of 10 of the user's own documents. The user's id is passed as both the
     /// requester and the owner filter, with no search text. The page number only goes up after a
@@ -396,11 +395,11 @@ namespace SyveNo.Components.Pages.Me
       myCredentials.AddRange(list);
       myPageNum++;
     }
-    // ï¼ƒendregion
+    #endregion
 
-    // ï¼ƒregion Clk CredentialList
+    #region Clk CredentialList
     MContainer _clkCredentialsContainer = null;
-    MInfiniteScroll _mCLKScroll = null;
+    MInfiniteScroll _clkScroll = null;
     /// <summary>
     /// Loads the next page of 10 frequent-traveller documents. The owner filter is null and
     /// clkQuery is the search text, so changing the text only matters after clkFilter has reset the
@@ -417,7 +416,7 @@ namespace SyveNo.Components.Pages.Me
       clkCredentials.AddRange(list);
       clkPageNum++;
     }
-    // ï¼ƒendregion
+    #endregion
 
     private void mFormChange(ModelUserCredential model)
     {
@@ -425,23 +424,23 @@ namespace SyveNo.Components.Pages.Me
       // the frequent-traveller copy keeps its old values until the next reload.
       if (model.Id.HasValue)
       {
-      var tCredential = myCredentials.Where(q => q.Id == model.Id).FirstOrDefault();
-      if (tCredential != null)
+      var myCredential = myCredentials.Where(q => q.Id == model.Id).FirstOrDefault();
+      if (myCredential != null)
       {
-        tCredential.Surname = model.Surname;
-        tCredential.GivenName = model.GivenName;
-        tCredential.IdType = model.IdType;
-        tCredential.IdNo = model.IdNO;
-        tCredential.Name = model.Name;
+        myCredential.Surname = model.Surname;
+        myCredential.GivenName = model.GivenName;
+        myCredential.IdType = model.IdType;
+        myCredential.IdNo = model.IdNO;
+        myCredential.Name = model.Name;
       }else{
-        var tclkCredential = clkCredentials.Where(q => q.Id == model.Id).FirstOrDefault();
-        if (tclkCredential != null)
+        var clkCredential = clkCredentials.Where(q => q.Id == model.Id).FirstOrDefault();
+        if (clkCredential != null)
         {
-          tclkCredential.Surname = model.Surname;
-          tclkCredential.GivenName = model.GivenName;
-          tclkCredential.IdType = model.IdType;
-          tclkCredential.IdNo = model.IdNO;
-          tclkCredential.Name = model.Name;
+          clkCredential.Surname = model.Surname;
+          clkCredential.GivenName = model.GivenName;
+          clkCredential.IdType = model.IdType;
+          clkCredential.IdNo = model.IdNO;
+          clkCredential.Name = model.Name;
         }
       }
       }else{
