@@ -306,8 +306,8 @@ namespace SyveNo.Components.Pages.Me.Com
                 // to 20 years ahead, relative to the device clock at render time.
                 builder.AddComponentParameter(132, "defaultValue", DateOnly.FromDateTime(DateTime.Now.AddYears(1)));
                 builder.AddComponentParameter(133, "placeholder", "请选择证件有效期");
-                builder.AddComponentParameter(134, "min", (DateOnly?)DateOnly.FromDateTime(DateTime.Now.AddYears(-5)));
-                builder.AddComponentParameter(135, "max", (DateOnly?)DateOnly.FromDateTime(DateTime.Now.AddYears(20)));
+                builder.AddComponentParameter(134, "min", DateOnly.FromDateTime(DateTime.Now.AddYears(-5)));
+                builder.AddComponentParameter(135, "max", DateOnly.FromDateTime(DateTime.Now.AddYears(20)));
                 builder.AddComponentParameter(136, "value", form.ExpireDate);
                 builder.AddComponentParameter(137, "valueChanged", EventCallback.Factory.Create<DateOnly?>(this, value => { form.ExpireDate = value; }));
                 builder.AddComponentParameter(138, "ChildContent", (RenderFragment)(pickerBuilder => AddValidationMessage(pickerBuilder, 139, () => form.ExpireDate)));
@@ -320,8 +320,8 @@ namespace SyveNo.Components.Pages.Me.Com
                 // cannot be later than today.
                 builder.AddComponentParameter(145, "defaultValue", DateOnly.FromDateTime(DateTime.Now.AddYears(-30)));
                 builder.AddComponentParameter(146, "placeholder", "请选择出生日期");
-                builder.AddComponentParameter(147, "min", (DateOnly?)DateOnly.FromDateTime(DateTime.Now.AddYears(-100)));
-                builder.AddComponentParameter(148, "max", (DateOnly?)DateOnly.FromDateTime(DateTime.Now));
+                builder.AddComponentParameter(147, "min", DateOnly.FromDateTime(DateTime.Now.AddYears(-100)));
+                builder.AddComponentParameter(148, "max", DateOnly.FromDateTime(DateTime.Now));
                 builder.AddComponentParameter(149, "value", form.BirthDate);
                 builder.AddComponentParameter(150, "valueChanged", EventCallback.Factory.Create<DateOnly?>(this, value => { form.BirthDate = value; }));
                 builder.AddComponentParameter(151, "ChildContent", (RenderFragment)(pickerBuilder => AddValidationMessage(pickerBuilder, 152, () => form.BirthDate)));
@@ -427,7 +427,6 @@ namespace SyveNo.Components.Pages.Me.Com
                     form.InternalUser = data.InternalUser;
                     form.IssueCountry = data.IssueCountry ?? "";
                     form.Key = data.Key;
-                    form.Surname = data.Surname;
                     form.Phone = data.Phone;
                     // The credential stays the signed-in user's, as a new one is.
                     form.UserId = userInfo?.Id;
@@ -515,7 +514,6 @@ namespace SyveNo.Components.Pages.Me.Com
                     data.Key = form.Key;
                     // A null phone is sent as an empty string.
                     data.Phone = form.Phone ?? "";
-                    data.Surname = form.Surname;
                     data.UserId = form.UserId.Value;
 
                     Guid? guid;
@@ -576,7 +574,7 @@ namespace SyveNo.Components.Pages.Me.Com
             }
             catch (Exception ex)
             {
-                await CommunityToolkit.Maui.Alerts.Toast.Make($"{ex.Message}", CommunityToolkit.Maui.Core.ToastDuration.Short, 14).Show();
+                await CommunityToolkit.Maui.Alerts.Toast.Make(ex.Message, CommunityToolkit.Maui.Core.ToastDuration.Short, 14).Show();
             }
             finally
             {
