@@ -20,7 +20,6 @@ namespace SyveNo.Components.Pages.Me;
 /// </summary>
 
 [Authorize]
-[Authorize]
 [Route("/me")]
 public class Me : ComponentBase, IDisposable
 {

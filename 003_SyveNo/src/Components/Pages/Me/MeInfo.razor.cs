@@ -114,8 +114,8 @@ public partial class MeInfo : ComponentBase
     {
         DtoUpdateMyUserRequest dtoRequest = new DtoUpdateMyUserRequest();
         // Phone and e-mail go out unchanged with the new gender, empty when the model is null.
-        dtoRequest.Email = this?.model?.Email ?? "";
-        dtoRequest.Phone = this?.model?.Phone ?? "";
+        dtoRequest.Email = this.model?.Email ?? "";
+        dtoRequest.Phone = this.model?.Phone ?? "";
         dtoRequest.Gender = gender;
         var res = await _userApi.UpdateMyUser(dtoRequest);
         // Needs res.Dto to be true as well as Success, like the contact save.
