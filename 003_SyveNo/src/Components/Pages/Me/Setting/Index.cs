@@ -139,14 +139,14 @@ namespace SyveNo.Components.Pages.Me.Setting
                         if (isDark)
                         {
                             action.OpenComponent<MIcon>(0);
-                            action.AddComponentParameter(1, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(() => IsDarkChanged())));
+                            action.AddComponentParameter(1, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, IsDarkChanged));
                             action.AddComponentParameter(2, "ChildContent", Text("mdi-white-balance-sunny"));
                             action.CloseComponent();
                         }
                         else
                         {
                             action.OpenComponent<MIcon>(3);
-                            action.AddComponentParameter(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(() => IsDarkChanged())));
+                            action.AddComponentParameter(4, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, IsDarkChanged));
                             action.AddComponentParameter(5, "ChildContent", Text("mdi-weather-night"));
                             action.CloseComponent();
                         }
@@ -162,7 +162,7 @@ namespace SyveNo.Components.Pages.Me.Setting
             // The null-conditional call skips the click if the dialog reference has not been
             // captured yet.
             RenderListItem(group, "OnClick",
-                EventCallback.Factory.Create<MouseEventArgs>(this, new Action(() => { refDialogArticle?.Show("关于我们", "https://www.company.example/Info/corporation_introduction"); })),
+                EventCallback.Factory.Create<MouseEventArgs>(this, () => { refDialogArticle?.Show("关于我们", "https://www.company.example/Info/corporation_introduction"); }),
                 title =>
                 {
                     title.AddContent(0, "关于");
@@ -175,7 +175,7 @@ namespace SyveNo.Components.Pages.Me.Setting
             // Passing true asks the upgrade dialog to run its version check; what the flag does is
             // defined in that dialog.
             RenderListItem(group, "OnClick",
-                EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(() => refComDialogUpgrade.GetVersionNew(true))),
+                EventCallback.Factory.Create<MouseEventArgs>(this, () => refComDialogUpgrade.GetVersionNew(true)),
                 title =>
                 {
                     title.AddContent(0, "当前版本  ");
@@ -196,21 +196,21 @@ namespace SyveNo.Components.Pages.Me.Setting
 
             group.OpenRegion(5);
             RenderListItem(group, "onclick",
-                EventCallback.Factory.Create<MouseEventArgs>(this, new Action(() => { refDialogArticle.Show("隐私政策", _settings.PolicyPrivacyUrl); })),
+                EventCallback.Factory.Create<MouseEventArgs>(this, () => { refDialogArticle.Show("隐私政策", _settings.PolicyPrivacyUrl); }),
                 Text("隐私政策"),
                 true);
             group.CloseRegion();
 
             group.OpenRegion(6);
             RenderListItem(group, "OnClick",
-                EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ClearCache)),
+                EventCallback.Factory.Create<MouseEventArgs>(this, ClearCache),
                 Text("清理缓存"),
                 true);
             group.CloseRegion();
 
             group.OpenRegion(7);
             RenderListItem(group, "OnClick",
-                EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(Destroy)),
+                EventCallback.Factory.Create<MouseEventArgs>(this, Destroy),
                 Text("删除账户"),
                 true);
             group.CloseRegion();
