@@ -52,7 +52,7 @@ namespace SyveNo.Components.Pages
             sign = _navManager.QueryString("sign");
             // The returnUrl query value is prefixed with a slash, so leading slashes of its own are
             // dropped and it stays a path of this app; an absent value gives the root path.
-            returnUrl = @"/" + _navManager.QueryString("returnUrl")?.TrimStart('/', '\\');
+            returnUrl = "/" + _navManager.QueryString("returnUrl")?.TrimStart('/', '\\');
             timer.Start();
             return base.OnParametersSetAsync();
         }

@@ -22,7 +22,7 @@ namespace SyveNo.Components.Pages
             // only the first.
             await Task.Delay(2000);
             // Navigates without forcing a reload, keeping the app's client-side routing.
-            _navMagager.NavigateTo(@"/login", false, false);
+            _navMagager.NavigateTo("/login", false, false);
             base.OnAfterRender(firstRender);
         }
     }

@@ -67,7 +67,7 @@ public class DomainMessage : ComponentBase, IDisposable
     public async Task ShowMessage()
     {
         Console.WriteLine("Button clicked!");
-        await _popSvc.ShowToast($"iframe进来的消息,返回上一页");
+        await _popSvc.ShowToast("iframe进来的消息,返回上一页");
         _navManager.NavigateTo("/", false, false);
     }
 
