@@ -61,13 +61,13 @@ public class ComCabin : ComponentBase
         }
         // Counts distinct passengers (grouped by PassengerRph) that have at least one breach with
         // either of the two listed control methods; several breaches for one passenger count once.
-        var cntWyth = fare.OverStandards.GroupBy(q => q.PassengerRph).Where(t => {
+        var blockedPassengerCount = fare.OverStandards.GroupBy(q => q.PassengerRph).Where(t => {
             return t.Any(q => q.Method == EnumControlMethod.需审批 || q.Method == EnumControlMethod.不允许预订);
         }).Count();
         // When every passenger is blocked the fare cannot be booked, e.g. 2 passengers with 2 such
         // groups gives not bookable, 1 group gives bookable. A PassengerCount of 0 or less never
         // reaches this branch, so the fare stays bookable.
-        if (fare.PassengerCount > 0 && cntWyth >= fare.PassengerCount)
+        if (fare.PassengerCount > 0 && blockedPassengerCount >= fare.PassengerCount)
         {//不够人数
             OverStandardType = EnumOverStandardType.超标不可预订;
             return;
