@@ -60,7 +60,7 @@ public class ComDialogOverStandardItems : ComponentBase
                         text.OpenElement(16, "li");
                         text.AddContent(17, item.OverStandardTitle);
                         text.AddContent(18, " ");
-                        text.AddContent(19, (object)item.Method);
+                        text.AddContent(19, item.Method);
                         text.CloseElement();
                     }
                     text.CloseElement();

@@ -162,7 +162,7 @@ public class ComOneFlightTrip : ComponentBase
             builder.AddAttribute(73, "style", "margin-top:10px;");
             builder.OpenElement(74, "span");
             builder.AddAttribute(75, "class", "whiteTransparentBg");
-            builder.AddContent(76, (object?)extended?.Tpm);
+            builder.AddContent(76, extended?.Tpm);
             builder.AddMarkupContent(77, " 公里");
             builder.CloseElement();
             builder.CloseElement();
@@ -329,7 +329,7 @@ public class ComOneFlightTrip : ComponentBase
     private void RenderTripIndexLabel(RenderTreeBuilder builder)
     {
         builder.AddMarkupContent(23, "\r\n          中转 第");
-        builder.AddContent(24, (object?)flight.TripIndex);
+        builder.AddContent(24, flight.TripIndex);
         builder.AddMarkupContent(25, "段\r\n        ");
     }
 }

@@ -83,8 +83,8 @@ namespace SyveNo.Components.Pages.Flight.Com
                 // form is replaced in mInitModel and after a save, so code must not hold an old
                 // reference to it.
                 b.AddAttribute(7, "Model", form);
-                b.AddAttribute(8, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(mValidSubmit)));
-                b.AddAttribute(9, "OnInvalidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<Task>(mInvalidSubmit)));
+                b.AddAttribute(8, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, mValidSubmit));
+                b.AddAttribute(9, "OnInvalidSubmit", EventCallback.Factory.Create<EditContext>(this, mInvalidSubmit));
                 b.AddAttribute(10, "ChildContent", (RenderFragment<EditContext>)(context => mRenderForm));
                 b.CloseComponent();
             }));
@@ -250,8 +250,8 @@ namespace SyveNo.Components.Pages.Flight.Com
                 // The expiry window is five years back to twenty years ahead, defaulting to one
                 // year from today. All bounds come from the local clock at render time.
                 builder.AddAttribute(44, "defaultValue", DateOnly.FromDateTime(DateTime.Now.AddYears(1)));
-                builder.AddAttribute(45, "min", (DateOnly?)DateOnly.FromDateTime(DateTime.Now.AddYears(-5)));
-                builder.AddAttribute(46, "max", (DateOnly?)DateOnly.FromDateTime(DateTime.Now.AddYears(20)));
+                builder.AddAttribute(45, "min", DateOnly.FromDateTime(DateTime.Now.AddYears(-5)));
+                builder.AddAttribute(46, "max", DateOnly.FromDateTime(DateTime.Now.AddYears(20)));
                 builder.AddAttribute(47, "value", form.ExpireDate);
                 builder.AddAttribute(48, "valueChanged", EventCallback.Factory.Create<DateOnly?>(this, v => form.ExpireDate = v));
                 builder.AddAttribute(49, "ChildContent", mValidation(() => form.ExpireDate));
@@ -274,8 +274,8 @@ namespace SyveNo.Components.Pages.Flight.Com
             // Birth dates may run from 100 years ago to today. The picker defaults to 30 years
             // ago.
             builder.AddAttribute(61, "defaultValue", DateOnly.FromDateTime(DateTime.Now.AddYears(-30)));
-            builder.AddAttribute(62, "min", (DateOnly?)DateOnly.FromDateTime(DateTime.Now.AddYears(-100)));
-            builder.AddAttribute(63, "max", (DateOnly?)DateOnly.FromDateTime(DateTime.Now));
+            builder.AddAttribute(62, "min", DateOnly.FromDateTime(DateTime.Now.AddYears(-100)));
+            builder.AddAttribute(63, "max", DateOnly.FromDateTime(DateTime.Now));
             builder.AddAttribute(64, "value", form.BirthDate);
             builder.AddAttribute(65, "valueChanged", EventCallback.Factory.Create<DateOnly?>(this, v => form.BirthDate = v));
             builder.AddAttribute(66, "ChildContent", mValidation(() => form.BirthDate));
