@@ -49,7 +49,7 @@ namespace SyveNo.Components.Pages.Flight.Com
         private ModelUserInfo? userInfo;
 
 
-        ModelPassengerEdit form { get; set; } = new ModelPassengerEdit()!;
+        ModelPassengerEdit form { get; set; } = new ModelPassengerEdit();
 
         [Parameter] public EventCallback<ModelPassengerEdit> formChanged { get; set; }
 
@@ -567,8 +567,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                         form.BirthDate = dt;
                     }
                     //根据身份证计算性别
-                    var sex = int.Parse(form.IdNO.Substring(16, 1)) % 2 == 0 ? EnumGenderType.女 : EnumGenderType.男;
-                    form.Gender = sex;
+                    form.Gender = int.Parse(form.IdNO.Substring(16, 1)) % 2 == 0 ? EnumGenderType.女 : EnumGenderType.男;
                 }
             }
         }
@@ -640,8 +639,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                     await this.formChanged.InvokeAsync(form);
                     this.form = new ModelPassengerEdit();
                     await this.OnRefresh.InvokeAsync();
-                    if (credentialId != null)
-                        await this.SelectNewPassenger.InvokeAsync(credentialId.Value);
+                    await this.SelectNewPassenger.InvokeAsync(credentialId.Value);
                 }
                 this.StateHasChanged();
             }

@@ -66,7 +66,6 @@ namespace SyveNo.Components.Pages.Flight.Com
 
                         if (item is not null)
                         {
-                            passenger.EmployeeName = passenger.EmployeeName;
                             passenger.IdType = item.IdType;
                             passenger.IdNO = item.IdNo;
                             passenger.Gender = item.Gender;
