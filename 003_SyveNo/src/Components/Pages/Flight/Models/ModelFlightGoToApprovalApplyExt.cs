@@ -17,7 +17,6 @@ public static class ModelFlightGoToApprovalApplyExt
     /// </summary>
     public static List<ModelFlightGoToPayOneApply> ToGoToApprovalApplysModel(this DtoClientOrderDetail dto)
     {
-        var applys = new List<ModelFlightGoToPayOneApply>();
         // Only refund and change requests qualify; other apply types are skipped even
         // when pending.
         var types = new List<EnumTicketApplyType> { EnumTicketApplyType.退票, EnumTicketApplyType.改签 };

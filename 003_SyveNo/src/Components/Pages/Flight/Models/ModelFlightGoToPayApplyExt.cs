@@ -20,15 +20,14 @@ namespace SyveNo.Components.Pages.Flight.Models
     {
 
         /// <summary>
-        /// Builds the pending-payment list from the order's user-initiated refund (退票), change (改签)
-        /// and endorsement (签转) applications. Other types and other handle types are left out.
+        /// Builds the pending-payment list from the order's user-initiated refund (退票) and change (改签)
+        /// applications. Other types and other handle types are left out.
         /// </summary>
         public static List<ModelFlightGoToPayOneApply> ToGoToPayApplysModel(this DtoClientOrderDetail dto)
         {
             var payApplyTypes = new List<EnumTicketApplyType>()
             {
                  EnumTicketApplyType.退票,
-                 EnumTicketApplyType.改签,
                  EnumTicketApplyType.改签,
              };
 
