@@ -41,7 +41,6 @@ namespace SyveNo.Components.Pages.Flight.Helper
                     mCabinStandardSubFun(IsBookOperate, ++i, r.PassengerName, FlightStandards, route, fare, dayLowAmount, flightLowAmount);
                 }
             }
-            return;
         }
         //客票/舱位规则
         public static void mCabinStandardSubFun(bool IsBookOperate,int PassengerRph, string Name,List<Shares.Dtos.Client.DtoDomesticFlightStandardConfigInfo> flightStandards, Shares.Dtos.DM.DtoFlightRouteRet route, Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare fare, 
@@ -267,7 +266,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                 FareRouteIndex = FareRouteIndex,
                                 FareRouteKey = selectRoute?.Key??"",
                                 PassengerRph = rph,
-                                OverStandardTitle = $"违反了不允许预订机票的标准",
+                                OverStandardTitle = "违反了不允许预订机票的标准",
                                 Method = s.NotAllowedToFlyConfig.ControlMethod
                             });
                         }
@@ -336,7 +335,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                 FareRouteIndex = FareRouteIndex,
                                 FareRouteKey = selectRoute?.Key ?? "",
                                 PassengerRph = rph,
-                                OverStandardTitle = $"违反了舱位等级限制的标准",
+                                OverStandardTitle = "违反了舱位等级限制的标准",
                                 Method = s.ClassesAllowedConfig.ControlMethod
                             });
                         }
@@ -369,7 +368,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                 FareRouteIndex = FareRouteIndex,
                                 FareRouteKey = selectRoute?.Key ?? "",
                                 PassengerRph = rph,
-                                OverStandardTitle = $"违反了全天最低价的标准",
+                                OverStandardTitle = "违反了全天最低价的标准",
                                 Method = s.LowPriceControlConfig.ControlMethod
                             });
                         }
@@ -380,7 +379,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                 FareRouteIndex = FareRouteIndex,
                                 FareRouteKey = selectRoute?.Key ?? "",
                                 PassengerRph = rph,
-                                OverStandardTitle = $"违反了航班最低价的标准",
+                                OverStandardTitle = "违反了航班最低价的标准",
                                 Method = s.LowPriceControlConfig.ControlMethod
                             });
                         }
