@@ -12,38 +12,38 @@ namespace SyveNo.Components.Pages.Flight.Helper
     {
         /// <summary>
         /// Appends violations to fare.OverStandards for each traveller, from the booking request or
-        /// the exchange request depending on IsBookOperate. Nothing is cleared first, so calling
+        /// the exchange request depending on isBookOperate. Nothing is cleared first, so calling
         /// this twice on the same fare duplicates the items.
         /// </summary>
-        public static void mCabinStandard(bool IsBookOperate, FlightStateContainer flightState, Shares.Dtos.DM.DtoFlightRouteRet route, Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare fare,
+        public static void mCabinStandard(bool isBookOperate, FlightStateContainer flightState, Shares.Dtos.DM.DtoFlightRouteRet route, Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare fare,
             decimal dayLowAmount, decimal flightLowAmount)
         {
-            if (IsBookOperate && flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
+            if (isBookOperate && flightState.SearchRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
-                foreach (var p in flightState.SearchRq.Passengers)
+                foreach (var passenger in flightState.SearchRq.Passengers)
                 {
                    // Mileage filter. A standard with both bounds at 0 applies at any distance.
                    // Otherwise the summed Tpm of all legs must fall in [StartMileage, EndMileage).
                    // With bounds 0–800 and 500+400 = 900, the standard is skipped.
-                   var FlightStandards= p.FlightStandards?.Where(q => (q.StartMileage == 0 && q.EndMileage == 0) || (route != null && q.StartMileage <= route.Flights.Sum(r => r.Tpm) && q.EndMileage > route.Flights.Sum(r => r.Tpm))).ToList();
-                    mCabinStandardSubFun(IsBookOperate,p.Rph,p.DisplayName,FlightStandards,route,fare,dayLowAmount,flightLowAmount);
+                   var flightStandards= passenger.FlightStandards?.Where(q => (q.StartMileage == 0 && q.EndMileage == 0) || (route != null && q.StartMileage <= route.Flights.Sum(r => r.Tpm) && q.EndMileage > route.Flights.Sum(r => r.Tpm))).ToList();
+                    mCabinStandardSubFun(isBookOperate,passenger.Rph,passenger.DisplayName,flightStandards,route,fare,dayLowAmount,flightLowAmount);
                 }
             }
-            else if (!IsBookOperate && flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
+            else if (!isBookOperate && flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
                 int i = 0;
-                foreach (var r in flightState.ExchangeRq.CheckedTickets)
+                foreach (var ticket in flightState.ExchangeRq.CheckedTickets)
                 {
-                   var FlightStandards= r.FlightStandards?.Where(q => (q.StartMileage == 0 && q.EndMileage == 0) || (route != null && q.StartMileage <= route.Flights.Sum(r => r.Tpm) && q.EndMileage > route.Flights.Sum(r => r.Tpm))).ToList();
+                   var flightStandards= ticket.FlightStandards?.Where(q => (q.StartMileage == 0 && q.EndMileage == 0) || (route != null && q.StartMileage <= route.Flights.Sum(r => r.Tpm) && q.EndMileage > route.Flights.Sum(r => r.Tpm))).ToList();
                     // Exchanged tickets have no Rph of their own, so their 1-based position in
                     // CheckedTickets is used instead. mTicketStandard numbers them the same way,
                     // so the indexes line up.
-                    mCabinStandardSubFun(IsBookOperate, ++i, r.PassengerName, FlightStandards, route, fare, dayLowAmount, flightLowAmount);
+                    mCabinStandardSubFun(isBookOperate, ++i, ticket.PassengerName, flightStandards, route, fare, dayLowAmount, flightLowAmount);
                 }
             }
         }
         //客票/舱位规则
-        public static void mCabinStandardSubFun(bool IsBookOperate,int PassengerRph, string Name,List<Shares.Dtos.Client.DtoDomesticFlightStandardConfigInfo> flightStandards, Shares.Dtos.DM.DtoFlightRouteRet route, Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare fare, 
+        public static void mCabinStandardSubFun(bool isBookOperate,int passengerRph, string passengerName,List<Shares.Dtos.Client.DtoDomesticFlightStandardConfigInfo> flightStandards, Shares.Dtos.DM.DtoFlightRouteRet route, Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare fare, 
             decimal dayLowAmount,decimal flightLowAmount)
         {
             //客票/舱位规则
@@ -59,8 +59,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                PassengerRph = PassengerRph,
-                                OverStandardTitle = $"{Name}违反了不允许预订机票的标准",
+                                PassengerRph = passengerRph,
+                                OverStandardTitle = $"{passengerName}违反了不允许预订机票的标准",
                                 Method = s.NotAllowedToFlyConfig.ControlMethod
                             });
                         }
@@ -83,8 +83,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                     {
                                         fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                                         {
-                                            PassengerRph=PassengerRph,
-                                            OverStandardTitle=$"{Name}违反了{c.DepartureCity}-{c.ArrivalCity}航程不允许预订机票的标准",
+                                            PassengerRph=passengerRph,
+                                            OverStandardTitle=$"{passengerName}违反了{c.DepartureCity}-{c.ArrivalCity}航程不允许预订机票的标准",
                                             Method=s.NotAllowedToFlyConfig.ControlMethod
                                         });
                                     }
@@ -109,8 +109,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                             {
                                 fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                                 {
-                                    PassengerRph = PassengerRph,
-                                    OverStandardTitle = $"{Name}违反了提前{s.BookedInAdvanceConfig.Day}天预订的标准",
+                                    PassengerRph = passengerRph,
+                                    OverStandardTitle = $"{passengerName}违反了提前{s.BookedInAdvanceConfig.Day}天预订的标准",
                                     Method = s.BookedInAdvanceConfig.ControlMethod
                                 });
                             }
@@ -118,8 +118,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                             {
                                 fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                                 {
-                                    PassengerRph = PassengerRph,
-                                    OverStandardTitle = $"{Name}违反了未提前{s.BookedInAdvanceConfig.Day}天预订必须预订{s.BookedInAdvanceConfig.Discount}折以下舱位的标准",
+                                    PassengerRph = passengerRph,
+                                    OverStandardTitle = $"{passengerName}违反了未提前{s.BookedInAdvanceConfig.Day}天预订必须预订{s.BookedInAdvanceConfig.Discount}折以下舱位的标准",
                                     Method = s.BookedInAdvanceConfig.ControlMethod
                                 });
                             }
@@ -135,8 +135,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                PassengerRph = PassengerRph,
-                                OverStandardTitle = $"{Name}违反了舱位等级限制的标准",
+                                PassengerRph = passengerRph,
+                                OverStandardTitle = $"{passengerName}违反了舱位等级限制的标准",
                                 Method = s.ClassesAllowedConfig.ControlMethod
                             });
                         }
@@ -151,8 +151,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                PassengerRph = PassengerRph,
-                                OverStandardTitle = $"{Name}违反了普通经济舱只能预订{s.DiscountLimitConfig.Discount}折及以下的标准",
+                                PassengerRph = passengerRph,
+                                OverStandardTitle = $"{passengerName}违反了普通经济舱只能预订{s.DiscountLimitConfig.Discount}折及以下的标准",
                                 Method = s.DiscountLimitConfig.ControlMethod
                             });
                         }
@@ -167,8 +167,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                PassengerRph = PassengerRph,
-                                OverStandardTitle = $"{Name}违反了全天最低价的标准",
+                                PassengerRph = passengerRph,
+                                OverStandardTitle = $"{passengerName}违反了全天最低价的标准",
                                 Method = s.LowPriceControlConfig.ControlMethod
                             });
                         }
@@ -176,8 +176,8 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             fare.OverStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                PassengerRph = PassengerRph,
-                                OverStandardTitle = $"{Name}违反了航班最低价的标准",
+                                PassengerRph = passengerRph,
+                                OverStandardTitle = $"{passengerName}违反了航班最低价的标准",
                                 Method = s.LowPriceControlConfig.ControlMethod
                             });
                         }
@@ -196,21 +196,21 @@ namespace SyveNo.Components.Pages.Flight.Helper
             {
                 // FareRouteIndex is the 1-based position in SearchRss. It advances even for
                 // segments that have no selection, so the indexes stay aligned with SearchRss.
-                int j = 1;
-                foreach (var r in flightState.SearchRss)
+                int fareRouteIndex = 1;
+                foreach (var searchRs in flightState.SearchRss)
                 {
-                    var f = r.SelectedRouteAndFare;
-                    if (f != null && f.SelectedRoute != null && f.SelectedFare != null)
+                    var selection = searchRs.SelectedRouteAndFare;
+                    if (selection != null && selection.SelectedRoute != null && selection.SelectedFare != null)
                     {
-                        foreach(var p in flightState.SearchRq.Passengers)
+                        foreach(var passenger in flightState.SearchRq.Passengers)
                         {
                             // Each passenger is checked against the route already chosen for this
                             // segment. The low-price references come from that selection, not from
                             // parameters.
-                            FillOverStandards(p.Rph, p.FlightStandards, p.OverStandards,j, f);
+                            FillOverStandards(passenger.Rph, passenger.FlightStandards, passenger.OverStandards,fareRouteIndex, selection);
                         }
                     }
-                    j++;
+                    fareRouteIndex++;
                 }
             }
         }
@@ -224,19 +224,19 @@ namespace SyveNo.Components.Pages.Flight.Helper
             flightState.ExchangeRq.CheckedTickets.ForEach(t => { t.OverStandards.Clear(); });
             if (flightState.SearchRss != null && flightState.ExchangeRq.TravelMode == Shares.Enums.EnumTravelMode.因公)
             {
-                int j = 1;
-                foreach (var r in flightState.SearchRss)
+                int fareRouteIndex = 1;
+                foreach (var searchRs in flightState.SearchRss)
                 {
-                    var f = r.SelectedRouteAndFare;
-                    if (f != null && f.SelectedRoute != null && f.SelectedFare != null)
+                    var selection = searchRs.SelectedRouteAndFare;
+                    if (selection != null && selection.SelectedRoute != null && selection.SelectedFare != null)
                     {
                         int i = 0;
-                        foreach (var t in flightState.ExchangeRq.CheckedTickets)
+                        foreach (var ticket in flightState.ExchangeRq.CheckedTickets)
                         {
-                            FillOverStandards(++i, t.FlightStandards, t.OverStandards, j, f);
+                            FillOverStandards(++i, ticket.FlightStandards, ticket.OverStandards, fareRouteIndex, selection);
                         }
                     }
-                    j++;
+                    fareRouteIndex++;
                 }
             }
         }
@@ -246,7 +246,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
         /// with the segment index and route key, so one list can hold results for several segments.
         /// </summary>
         private static void FillOverStandards(int rph,List<Shares.Dtos.Client.DtoDomesticFlightStandardConfigInfo>? flightStandards, List<Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem>? overStandards,
-            int FareRouteIndex, SelectedRouteAndFare selectedRouteAndFare)
+            int fareRouteIndex, SelectedRouteAndFare selectedRouteAndFare)
         {
             var selectRoute = selectedRouteAndFare.SelectedRoute;
             var fare = selectedRouteAndFare.SelectedFare;
@@ -263,7 +263,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                FareRouteIndex = FareRouteIndex,
+                                FareRouteIndex = fareRouteIndex,
                                 FareRouteKey = selectRoute?.Key??"",
                                 PassengerRph = rph,
                                 OverStandardTitle = "违反了不允许预订机票的标准",
@@ -282,7 +282,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                                 {
                                     overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                                     {
-                                        FareRouteIndex= FareRouteIndex,
+                                        FareRouteIndex= fareRouteIndex,
                                         FareRouteKey = selectRoute?.Key ?? "",
                                         PassengerRph = rph,
                                         OverStandardTitle = $"违反了{c.DepartureCity}-{c.ArrivalCity}航程不允许预订机票的标准",
@@ -304,7 +304,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                             {
                                 overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                                 {
-                                    FareRouteIndex = FareRouteIndex,
+                                    FareRouteIndex = fareRouteIndex,
                                     FareRouteKey = selectRoute?.Key ?? "",
                                     PassengerRph = rph,
                                     OverStandardTitle = $"违反了提前{s.BookedInAdvanceConfig.Day}天预订的标准",
@@ -315,7 +315,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                             {
                                 overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                                 {
-                                    FareRouteIndex = FareRouteIndex,
+                                    FareRouteIndex = fareRouteIndex,
                                     FareRouteKey = selectRoute?.Key ?? "",
                                     PassengerRph = rph,
                                     OverStandardTitle = $"违反了未提前{s.BookedInAdvanceConfig.Day}天预订必须预订{s.BookedInAdvanceConfig.Discount}折以下舱位的标准",
@@ -332,7 +332,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                FareRouteIndex = FareRouteIndex,
+                                FareRouteIndex = fareRouteIndex,
                                 FareRouteKey = selectRoute?.Key ?? "",
                                 PassengerRph = rph,
                                 OverStandardTitle = "违反了舱位等级限制的标准",
@@ -348,7 +348,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                FareRouteIndex = FareRouteIndex,
+                                FareRouteIndex = fareRouteIndex,
                                 FareRouteKey = selectRoute?.Key ?? "",
                                 PassengerRph = rph,
                                 OverStandardTitle = $"违反了普通经济舱只能预订{s.DiscountLimitConfig.Discount}折及以下的标准",
@@ -365,7 +365,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                FareRouteIndex = FareRouteIndex,
+                                FareRouteIndex = fareRouteIndex,
                                 FareRouteKey = selectRoute?.Key ?? "",
                                 PassengerRph = rph,
                                 OverStandardTitle = "违反了全天最低价的标准",
@@ -376,7 +376,7 @@ namespace SyveNo.Components.Pages.Flight.Helper
                         {
                             overStandards.Add(new Shares.Dtos.DM.DtoFlightRouteRet.DtoFlightRouteFare.OverStandardItem()
                             {
-                                FareRouteIndex = FareRouteIndex,
+                                FareRouteIndex = fareRouteIndex,
                                 FareRouteKey = selectRoute?.Key ?? "",
                                 PassengerRph = rph,
                                 OverStandardTitle = "违反了航班最低价的标准",
