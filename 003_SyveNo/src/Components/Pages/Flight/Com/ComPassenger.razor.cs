@@ -320,12 +320,12 @@ namespace SyveNo.Components.Pages.Flight.Com
         /// end. userInfo must be loaded before mInitModel because the credential query and
         /// form.UserId both use its Id.
         /// </summary>
-        public async Task mOpen(ModelFlightPassenger p = null)
+        public async Task mOpen(ModelFlightPassenger passenger = null)
         {
             dialog = true;
-            form.CredentialId = p?.CredentialId;
+            form.CredentialId = passenger?.CredentialId;
             userInfo = await _userSvc.GetUserInfo();
-            await mInitModel(p);
+            await mInitModel(passenger);
             StateHasChanged();
         }
 
@@ -346,13 +346,13 @@ namespace SyveNo.Components.Pages.Flight.Com
         /// <summary>
         /// 初始化数据
         /// </summary>
-        /// <param name="p"></param>
+        /// <param name="passenger"></param>
         /// <returns></returns>
-        private async Task mInitModel(ModelFlightPassenger p)
+        private async Task mInitModel(ModelFlightPassenger passenger)
         {
-            if (p != null)
+            if (passenger != null)
             {
-                currentPassenger = p;
+                currentPassenger = passenger;
                 // This replaces the form instance instead of editing it. EditForm then builds a
                 // new EditContext, which clears the validation messages left from an earlier
                 // opening.
@@ -530,19 +530,19 @@ namespace SyveNo.Components.Pages.Flight.Com
 
             // When the id is not in credentials, only CredentialId changes and the other fields
             // keep their current values.
-            DtoUserCredential? newCredentials = credentials.Where(q => q.Id == credentialId).FirstOrDefault();
-            if (newCredentials is not null)
+            DtoUserCredential? newCredential = credentials.Where(q => q.Id == credentialId).FirstOrDefault();
+            if (newCredential is not null)
             {
-                form.IdType = newCredentials.IdType;
-                form.IdNO = newCredentials.IdNo;
-                form.BirthDate = newCredentials.BirthDate;
-                form.Gender = newCredentials.Gender;
-                form.ExpireDate = newCredentials.ExpireDate;
-                form.GivenName = newCredentials.GivenName;
-                form.Surname = newCredentials.Surname;
-                form.HolderNationality = newCredentials.HolderNationality ?? "";
-                form.IssueCountry = newCredentials.IssueCountry ?? "";
-                form.Phone = newCredentials.Phone;
+                form.IdType = newCredential.IdType;
+                form.IdNO = newCredential.IdNo;
+                form.BirthDate = newCredential.BirthDate;
+                form.Gender = newCredential.Gender;
+                form.ExpireDate = newCredential.ExpireDate;
+                form.GivenName = newCredential.GivenName;
+                form.Surname = newCredential.Surname;
+                form.HolderNationality = newCredential.HolderNationality ?? "";
+                form.IssueCountry = newCredential.IssueCountry ?? "";
+                form.Phone = newCredential.Phone;
             }
 
 
