@@ -366,9 +366,9 @@ namespace SyveNo.Components.Pages.Flight.Com
             }
             return ValueTask.CompletedTask;
         }
-        void mClickOption(Guid v)
+        void mClickOption(Guid applyId)
         {
-            CheckedApplyId = v;
+            CheckedApplyId = applyId;
         }
         //从申请列表发起审批
         public string OrderNo { get; set; } = "";
@@ -393,10 +393,10 @@ namespace SyveNo.Components.Pages.Flight.Com
             _popSvc.StartLoading();
             try {
                 var user = await _userSvc.GetUserInfo();
-                var CheckedApply = applyOptions.Find(q => q.Id == CheckedApplyId);
+                var checkedApply = applyOptions.Find(q => q.Id == CheckedApplyId);
                 // Only refund, change and offline-operation applications map to an approval type.
                 // Any other type gives null and stops with a toast.
-                var type = CheckedApply.Type switch {
+                var type = checkedApply.Type switch {
                     EnumTicketApplyType.退票 => EnumApprovalOrderType.国内机票退票,
                     EnumTicketApplyType.改签 => EnumApprovalOrderType.国内机票改签,
                     EnumTicketApplyType.线下操作 => EnumApprovalOrderType.国内机票线下操作,
@@ -438,8 +438,8 @@ namespace SyveNo.Components.Pages.Flight.Com
             _popSvc.StartLoading();
             try {
                 var user = await _userSvc.GetUserInfo();
-                var CheckedApply = applyOptions.Find(q => q.Id == CheckedApplyId);
-                var type = CheckedApply.Type switch {
+                var checkedApply = applyOptions.Find(q => q.Id == CheckedApplyId);
+                var type = checkedApply.Type switch {
                     EnumTicketApplyType.退票 => EnumApprovalOrderType.国内机票退票,
                     EnumTicketApplyType.改签 => EnumApprovalOrderType.国内机票改签,
                     EnumTicketApplyType.线下操作 => EnumApprovalOrderType.国内机票线下操作,
@@ -453,19 +453,19 @@ namespace SyveNo.Components.Pages.Flight.Com
                 // hold time. Exactly one application Id is sent, which matches the picker's
                 // one-at-a-time rule. For example, with trips A-B and B-C, the title joins them as
                 // "A-B、B-C".
-                var d = new DtoCreateApprovalOrder {
+                var approvalOrder = new DtoCreateApprovalOrder {
                     Type = type!.Value,
-                    ExpiredTime = CheckedApply!.HoldTime,
+                    ExpiredTime = checkedApply!.HoldTime,
                     Key = OrderId,
-                    Title = user.Name + "发起的" + string.Join("、", CheckedApply.Trips.Select(q => q.Extended?.DepartureCityName + "-" + q.Extended?.ArrivalCityName).ToList()) + "的" + CheckedApply.Type + "申请",
+                    Title = user.Name + "发起的" + string.Join("、", checkedApply.Trips.Select(q => q.Extended?.DepartureCityName + "-" + q.Extended?.ArrivalCityName).ToList()) + "的" + checkedApply.Type + "申请",
                     UserOrganizationId = user.CurrentOrganization.Id,
                     Extended = new ApprovalOrderExtended {
-                        ApplicationIdList = [CheckedApply.Id],
+                        ApplicationIdList = [checkedApply.Id],
                     },
                 };
-                var resRe = await _approvalApi.CreateApprovalOrder(d);
+                var createRes = await _approvalApi.CreateApprovalOrder(approvalOrder);
                 // A null response counts as failure, as does a response with Success false.
-                if (resRe?.Success == true) {
+                if (createRes?.Success == true) {
                     ruleBottomSheet = false;
                     applysBottomSheet = false;
                     // Hiding the button here means the next render drops the button and both
@@ -479,7 +479,7 @@ namespace SyveNo.Components.Pages.Flight.Com
                     await _popSvc.ShowToast("送审成功");
                 }
                 else {
-                    await _popSvc.ShowToast(resRe?.Message ?? "未知原因，请稍后再试", AlertTypes.None);
+                    await _popSvc.ShowToast(createRes?.Message ?? "未知原因，请稍后再试", AlertTypes.None);
                 }
 
             }
