@@ -116,9 +116,9 @@ namespace SyveNo.Components.Pages.Flight.Com
             }
         }
 
-        private void mClickOption(Guid v)
+        private void mClickOption(Guid applyId)
         {
-            CheckedApplyId = v;
+            CheckedApplyId = applyId;
         }
 
         //路由匹配

@@ -254,7 +254,7 @@ public class BtnToRefund : ComponentBase, IDisposable
     /// </summary>
     private async Task OpenBottomSheet()
     {
-        bool res = await _popSvc.ConfirmAsync(param =>
+        bool confirmed = await _popSvc.ConfirmAsync(param =>
         {
             param.Title = "线下退票提醒";
             param.Content = "暂不支持线上退票，请先通过示例服务热线4000000000申请线下退票";
@@ -262,7 +262,7 @@ public class BtnToRefund : ComponentBase, IDisposable
             param.CancelText = "取消";
         });
 
-        if (res == true)
+        if (confirmed == true)
         {
             PhoneHelper.Call();
         }
