@@ -36,7 +36,7 @@ namespace SyveNo.Components.Pages.Flight.Com
         /// 打开关闭底部票价表格
         /// </summary>
         /// <param name="ticket"></param>
-        void mToggleTicketBootmSheet(ModelFlightOrderDetailsTicket ticket)
+        void mToggleTicketBottomSheet(ModelFlightOrderDetailsTicket ticket)
         {
             // Flips visibility but always replaces the ticket, so tapping a second ticket while
             // the sheet is open closes it and leaves the second one current.
