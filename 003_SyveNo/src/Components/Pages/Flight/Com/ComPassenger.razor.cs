@@ -697,7 +697,7 @@ namespace SyveNo.Components.Pages.Flight.Com
 
 
 
-                if (!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>("oauth_token"))
+                if (!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>(PreferencesConst.TOKEN))
                     )
                 {
                     context.PreventNavigation();
