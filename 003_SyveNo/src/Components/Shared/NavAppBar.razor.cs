@@ -59,8 +59,8 @@ public class NavAppBar : ComponentBase
             card.OpenComponent<MSheet>(9);
             card.AddAttribute(10, "Class", "overflow-y-auto");
             card.AddAttribute(11, "Color", "white");
-            card.AddAttribute(12, "Elevation", (object)(StringNumber)1);
-            card.AddAttribute(13, "MaxHeight", (object)(StringNumber)600);
+            card.AddAttribute(12, "Elevation", (StringNumber)1);
+            card.AddAttribute(13, "MaxHeight", (StringNumber)600);
             card.AddAttribute(14, "Id", "scrolling-techniques-5");
             card.AddAttribute(15, "ChildContent", (RenderFragment)(sheet =>
             {

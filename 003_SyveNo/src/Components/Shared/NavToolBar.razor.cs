@@ -33,7 +33,7 @@ public class NavToolBar : ComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MToolbar>(0);
-        builder.AddAttribute(1, "MaxHeight", (object)(StringNumber)64);
+        builder.AddAttribute(1, "MaxHeight", (StringNumber)64);
         builder.AddAttribute(2, "Color", _color);
         builder.AddAttribute(3, "Dark", true);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(toolbar =>

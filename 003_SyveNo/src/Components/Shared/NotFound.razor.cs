@@ -17,7 +17,7 @@ public class NotFound : ComponentBase
         builder.OpenComponent<MAlert>(0);
         // The icon name is cast to StringBoolean because the Icon parameter accepts either a name
         // or a flag.
-        builder.AddAttribute(1, "Icon", (object)(StringBoolean)"mdi-shield-lock-outline");
+        builder.AddAttribute(1, "Icon", (StringBoolean)"mdi-shield-lock-outline");
         builder.AddAttribute(2, "Prominent", true);
         builder.AddAttribute(3, "Text", true);
         builder.AddAttribute(4, "Type", AlertTypes.None);
