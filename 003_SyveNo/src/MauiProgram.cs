@@ -129,7 +129,7 @@ public static class MauiProgram
         builder.Services.AddScoped(sp => new HttpClient(sp.GetRequiredService<HttpInterceptor>()) { BaseAddress = new Uri(baseAddress) });
         #endregion
         #region 动态httpclient
-        builder.Services.AddScoped<ClientInfo>(sp => PreferencesHelper.GetObj<ClientInfo>("client_info") ?? new ClientInfo());
+        builder.Services.AddScoped<ClientInfo>(sp => PreferencesHelper.GetObj<ClientInfo>(PreferencesConst.CLIENT_INFO) ?? new ClientInfo());
 
         builder.Services.AddScoped(sp => new Func<ClientInfo, HttpClient>((info) =>
         {

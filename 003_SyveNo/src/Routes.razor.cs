@@ -68,7 +68,7 @@ public class Routes : ComponentBase, IDisposable
 
     public override async Task SetParametersAsync(ParameterView parameters)
     {
-        if (!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>("oauth_token")))
+        if (!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>(PreferencesConst.TOKEN)))
             await ((ExternalAuthStateProvider)AuthenticationStateProvider).LogInAsync();
         await base.SetParametersAsync(parameters);
     }

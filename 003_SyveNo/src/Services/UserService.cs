@@ -31,7 +31,7 @@ namespace SyveNo.Services
 
         public async Task<ModelUserInfo?> GetUserInfo(bool? force = false)
         {
-            ModelUserInfo? userinfo = PreferencesHelper.GetObj<ModelUserInfo>("user_info");
+            ModelUserInfo? userinfo = PreferencesHelper.GetObj<ModelUserInfo>(PreferencesConst.USER_INFO);
             // Refreshes when there is no cache, when forced, or when the cached entry is older
             // than 10 minutes. For example, an entry stored 11 minutes ago is fetched again.
             if (userinfo == null || force == true || (DateTimeOffset.Now - userinfo.Timestamp).TotalMinutes > 10)
@@ -77,13 +77,13 @@ namespace SyveNo.Services
                         };
                         userinfo.UserControl = responseUser.Dto!.UserControl;
                         userinfo.OrganizationList = responseUser.Dto.OrganizationList;
-                        PreferencesHelper.SetObj("user_info", userinfo);
+                        PreferencesHelper.SetObj(PreferencesConst.USER_INFO, userinfo);
                     }
                 }
                 catch
                 {
                     // A refresh that throws keeps the cached profile, as a failed response does.
-                    return PreferencesHelper.GetObj<ModelUserInfo>("user_info");
+                    return PreferencesHelper.GetObj<ModelUserInfo>(PreferencesConst.USER_INFO);
                 }
             }
             return userinfo;

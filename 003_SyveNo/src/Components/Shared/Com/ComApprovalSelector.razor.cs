@@ -196,7 +196,7 @@ namespace SyveNo.Components.Shared.Com
             if (dialog)
             {
                 dialog = false;
-                if (!String.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>("oauth_token")))
+                if (!String.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>(PreferencesConst.TOKEN)))
                 {
                     context.PreventNavigation();
                 }

@@ -620,7 +620,7 @@ namespace SyveNo.Components.Shared.Com
             {
                 dialog = false;
                 bottomSheet = false;
-                if(!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>("oauth_token")))
+                if(!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>(PreferencesConst.TOKEN)))
                 {
                     context.PreventNavigation();
                 }

@@ -327,7 +327,7 @@ public partial class ComUsersSelector:IDisposable
         if (this.dialog)
         {
             this.dialog=false;
-            if (!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>("oauth_token")))
+            if (!string.IsNullOrWhiteSpace(PreferencesHelper.GetObj<string>(PreferencesConst.TOKEN)))
             {
                 context.PreventNavigation();
             }
