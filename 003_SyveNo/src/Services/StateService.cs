@@ -5,10 +5,10 @@ namespace SyveNo.Services
 {
     public class StateService
     {
-        private readonly FlightStateContainer fc;
-        public StateService(FlightStateContainer _flightState)
+        private readonly FlightStateContainer _flightState;
+        public StateService(FlightStateContainer flightState)
         {
-            fc = _flightState;
+            _flightState = flightState;
         }
         /// <summary>
         /// Resets the search request through its setter, which raises OnChange. Clearing the result
@@ -16,8 +16,8 @@ namespace SyveNo.Services
         /// </summary>
         public void Clear()
         {
-            fc.SearchRq = new FlightSearchRqModel();
-            fc.SearchRss?.Clear();
+            _flightState.SearchRq = new FlightSearchRqModel();
+            _flightState.SearchRss?.Clear();
         }
     }
 }

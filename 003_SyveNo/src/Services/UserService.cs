@@ -41,9 +41,9 @@ namespace SyveNo.Services
                     // The APIs are resolved on each refresh rather than injected, and both calls
                     // must succeed before the cache is replaced.
                     UserApi userApi = _sp.GetService<UserApi>()!;
-                    EnvironmentApi _envApi = _sp.GetService<EnvironmentApi>()!;
+                    EnvironmentApi envApi = _sp.GetService<EnvironmentApi>()!;
                     DtoRes<DtoUser> responseUser = await userApi.GetUser();
-                    DtoRes<DtoClientInfo> responseClient = await _envApi.GetClientInfoByToken();
+                    DtoRes<DtoClientInfo> responseClient = await envApi.GetClientInfoByToken();
                     if (responseUser.Success && responseClient.Success)
                     {
                         // Users whose IsJob flag is false are logged out and get null. This

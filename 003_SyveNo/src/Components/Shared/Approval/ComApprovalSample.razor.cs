@@ -413,9 +413,9 @@ namespace SyveNo.Components.Shared.Approval
 
         async Task CancelApprovalOrder()
         {
-            bool r = await _popSvc.ConfirmAsync("关闭送审", "您是否确认关闭送审？", AlertTypes.Warning);
+            bool confirmed = await _popSvc.ConfirmAsync("关闭送审", "您是否确认关闭送审？", AlertTypes.Warning);
             // Nothing is sent unless the user confirms and an order is loaded.
-            if (r && this.approvalOrder != null)
+            if (confirmed && this.approvalOrder != null)
             {
                 // The progress circle is shown here. The finally block hides it on every path,
                 // including exceptions.
