@@ -59,15 +59,15 @@ namespace SyveNo.Components.Shared.Com
                 });
                 if (res.Success)
                 {
-                    var List = res.Dto.List;
-                    if (List!= null)
+                    var list = res.Dto.List;
+                    if (list!= null)
                     {
                         // The page number moves on only when a list arrives, so a failed call asks
                         // for the same page again.
                         pageNum++;
                         // A page of fewer than 10 items ends the list. A last page of exactly 10
                         // costs one more request, which comes back short and sets Empty.
-                        if (List.Count < 10)
+                        if (list.Count < 10)
                         {
                             args.Status = InfiniteScrollLoadStatus.Empty;
                         }
@@ -76,7 +76,7 @@ namespace SyveNo.Components.Shared.Com
                             args.Status = InfiniteScrollLoadStatus.Ok;
                         }
 
-                        var newRes = List.Select(a => new ApprovalModel
+                        var newRes = list.Select(a => new ApprovalModel
                         {
                             ApprovalFlowSort = a.ApprovalFlowSort,
                             Budget = a.Budget,

@@ -566,15 +566,15 @@ namespace SyveNo.Components.Shared.Com
         }
 
         /// <summary>
-        /// CityIdInApproval is only non-null for nearby airports picked from the approval bottom
+        /// cityIdInApproval is only non-null for nearby airports picked from the approval bottom
         /// sheet.
         /// </summary>
-        private async Task mClickAirportWithCity(DtoDestinationAirport airport, string? CityIdInApproval = null)
+        private async Task mClickAirportWithCity(DtoDestinationAirport airport, string? cityIdInApproval = null)
         {
             _popSvc.ShowProgressCircular();
             this.Value = new ModelSelectedRegion()
             {
-                CityIdInApproval = CityIdInApproval,
+                CityIdInApproval = cityIdInApproval,
                 CityCode = airport.Code,
                 CityName = airport.CityName,
                 AirportCode = airport.Code,
@@ -690,12 +690,12 @@ namespace SyveNo.Components.Shared.Com
                     this.dialog = false;
                     // A null CityId becomes an empty string, so the joined list can contain empty
                     // entries between commas.
-                    var ApprovalCities = flightState?.SearchRq?.Approval?.CityList?.Select(q => q.CityId?.ToString() ?? "").ToList();
+                    var approvalCities = flightState?.SearchRq?.Approval?.CityList?.Select(q => q.CityId?.ToString() ?? "").ToList();
                     // The approval city ids are sent as one comma-separated keyword to the same search
                     // endpoint used for free text. With no approval cities, an empty string is sent.
                     // The sheet is already open while this request runs, so it may first show the
                     // previous results.
-                    var response = await _regionApi.GetDestinationCitiesAndAirportsAsync(string.Join(',', ApprovalCities ?? new List<string>()));
+                    var response = await _regionApi.GetDestinationCitiesAndAirportsAsync(string.Join(',', approvalCities ?? new List<string>()));
                     if (response.Success)
                     {
                         queryedCitiesAndAirports = response.Dto;

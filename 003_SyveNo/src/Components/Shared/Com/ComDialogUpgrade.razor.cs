@@ -21,7 +21,7 @@ public class ComDialogUpgrade : ComponentBase
 
     private bool _updateDialog = false;
 
-    private int Ps { get; set; } = 0;
+    private int ProgressPercentage { get; set; } = 0;
     private long TotalBytesToReceive { get; set; } = 0;
     private long BytesReceived { get; set; } = 0;
 
@@ -48,14 +48,14 @@ public class ComDialogUpgrade : ComponentBase
                 {
                     text.AddContent(16, $"{BytesReceived}KB/{TotalBytesToReceive}KB");
                     text.OpenComponent<MProgressLinear>(17);
-                    text.AddAttribute(18, "Value", (double)Ps);
+                    text.AddAttribute(18, "Value", (double)ProgressPercentage);
                     text.AddAttribute(19, "Striped", true);
                     text.AddAttribute(20, "Height", (StringNumber)15);
                     text.AddAttribute(21, "Color", "light-blue");
                     text.AddAttribute(22, "ChildContent", (RenderFragment<double>)(progress => bar =>
                     {
                         bar.OpenElement(23, "strong");
-                        bar.AddContent(24, Ps);
+                        bar.AddContent(24, ProgressPercentage);
                         bar.AddContent(25, " %");
                         bar.CloseElement();
                     }));
@@ -153,11 +153,11 @@ public class ComDialogUpgrade : ComponentBase
     {
         InvokeAsync(() =>
         {
-            var ps = (int)(readLength * 100 / allLength);
+            var percentage = (int)(readLength * 100 / allLength);
 
-            if (ps > 0 && ps % 5 == 0)
+            if (percentage > 0 && percentage % 5 == 0)
             {
-                Ps = ps;
+                ProgressPercentage = percentage;
                 BytesReceived = readLength / 1024;
                 TotalBytesToReceive = allLength / 1024;
 
