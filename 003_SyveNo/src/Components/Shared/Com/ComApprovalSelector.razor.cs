@@ -40,7 +40,7 @@ namespace SyveNo.Components.Shared.Com
         public List<ApprovalModel> approvals { get; set; } = new List<ApprovalModel>();
         
 
-        private MInfiniteScroll? _mInfiniteScore;
+        private MInfiniteScroll? _mInfiniteScroll;
 
         private IDisposable? registration;
 

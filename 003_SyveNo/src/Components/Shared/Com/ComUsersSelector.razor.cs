@@ -153,9 +153,9 @@ public partial class ComUsersSelector:IDisposable
 
     }
 
-    private async Task MSelectPassengerById(Guid Id)
+    private async Task mSelectPassengerById(Guid id)
     {
-        var res = await _userApi.GetUserCredentialList(new DtoOrderUserCredentialReq(){Id=Id});
+        var res = await _userApi.GetUserCredentialList(new DtoOrderUserCredentialReq(){Id=id});
         // Only the first credential returned for the new traveller is selected.
         if (res!=null&&res.Dto!=null&&res.Dto.List.Count()>0)
         {
@@ -379,8 +379,8 @@ public partial class ComUsersSelector:IDisposable
     private string tempUserQuery;
     private string tempCLKQuery;
     
-    MInfiniteScroll _mUserInfiniteScore;
-    MInfiniteScroll _mCLKInfiniteScore;
+    MInfiniteScroll _mUserInfiniteScroll;
+    MInfiniteScroll _mCLKInfiniteScroll;
 
 
 }
