@@ -219,10 +219,7 @@ public partial class ComUsersSelector:IDisposable
                 // A page shorter than the page size of 10 is taken as the last one and reported as
                 // Empty instead of Ok.
                 args.Status = items?.Count < 10 ? InfiniteScrollLoadStatus.Empty : InfiniteScrollLoadStatus.Ok;
-                if (items != null)
-                {
-                    dialogUsers.AddRange(items);
-                }
+                dialogUsers.AddRange(items);
             }
         }
     }
@@ -246,10 +243,7 @@ public partial class ComUsersSelector:IDisposable
             {
                 // Same last-page rule as the colleague list.
                 args.Status = items?.Count < 10 ? InfiniteScrollLoadStatus.Empty : InfiniteScrollLoadStatus.Ok;
-                if (items != null)
-                {
-                    dialogCLKs.AddRange(items);
-                }
+                dialogCLKs.AddRange(items);
             }
         }
     }
