@@ -424,7 +424,7 @@ namespace SyveNo.Components.Pages.Flight
                                                             {
                                                                 // With filterZZ selected, only routes made of a
                                                                 // single flight are kept.
-                                                                if (zzjt.Contains("filterZZ") && !(zzjt.Contains("filterZZ") && route.Flights.Count == 1))
+                                                                if (zzjt.Contains("filterZZ") && route.Flights.Count != 1)
                                                                 {
                                                                     continue;
                                                                 }
@@ -433,10 +433,6 @@ namespace SyveNo.Components.Pages.Flight
                                                                 // counts as none.
                                                                 if (zzjt.Contains("filterJT"))
                                                                 {
-                                                                    if (!zzjt.Contains("filterJT"))
-                                                                    {
-                                                                        continue;
-                                                                    }
                                                                     if (route.Flights[0].StopOver is not null)
                                                                     {
                                                                         if (route.Flights[0].StopOver.Count != 0)
