@@ -344,12 +344,11 @@ namespace SyveNo.Components.Pages.Flight
                             {
                                 if (flightState.SearchRss?[routeIndex].Rets?.Count > 0)
                                 {
-                                    // Locals for the divider. zjCount counts routes with at most
-                                    // one flight, and this routeCount counts multi-flight routes.
-                                    // This routeCount shadows the field of the same name, so the
-                                    // click handler below uses this.routeCount to reach the field.
-                                    int zjCount = 0;
-                                    int routeCount = 0;
+                                    // Locals for the divider. directRouteCount counts routes with
+                                    // at most one flight, and transferRouteCount counts
+                                    // multi-flight routes.
+                                    int directRouteCount = 0;
+                                    int transferRouteCount = 0;
                                     foreach (var route in flightState.SearchRss?[routeIndex].Rets)
                                     {
                                         // Counting happens before any filter. A divider can
@@ -357,11 +356,11 @@ namespace SyveNo.Components.Pages.Flight
                                         // filtered out.
                                         if (route.Flights?.Count > 1)
                                         {
-                                            routeCount++;
+                                            transferRouteCount++;
                                             // The divider goes only before the first multi-flight
                                             // route. Its text depends on whether any one-flight
                                             // route came before it in the current order.
-                                            if (routeCount == 1 && zjCount == 0)
+                                            if (transferRouteCount == 1 && directRouteCount == 0)
                                             {
                                                 __builder3.OpenComponent<MDivider>(143);
                                                 __builder3.AddAttribute(144, "Center", true);
@@ -374,7 +373,7 @@ namespace SyveNo.Components.Pages.Flight
                                                 ));
                                                 __builder3.CloseComponent();
                                             }
-                                            else if (routeCount == 1 && zjCount > 0)
+                                            else if (transferRouteCount == 1 && directRouteCount > 0)
                                             {
                                                 __builder3.OpenComponent<MDivider>(150);
                                                 __builder3.AddAttribute(151, "Center", true);
@@ -390,7 +389,7 @@ namespace SyveNo.Components.Pages.Flight
                                         }
                                         else
                                         {
-                                            zjCount++;
+                                            directRouteCount++;
                                         }
 
                                         if (route.Flights != null && route.Flights.Count > 0)
@@ -1048,10 +1047,10 @@ namespace SyveNo.Components.Pages.Flight
                             // and is not restored.
                             flightState.SearchRss[routeIndex].Rets?.Clear();
                             await _popSvc.ShowToast("距上次查询已过5分钟，系统为您重新查询航班", AlertTypes.Info);
-                            var res3 = await _flightApi.GetFlightList(request);
-                            if (res3.Success)
+                            var res = await _flightApi.GetFlightList(request);
+                            if (res.Success)
                             {
-                                flightState.SearchRss[routeIndex].Rets = res3.Dto;
+                                flightState.SearchRss[routeIndex].Rets = res.Dto;
                             }
                             sortType = "time";
                             // The fetch time is renewed even when the call fails, so the next
