@@ -56,7 +56,7 @@ namespace SyveNo.Components.Pages.Flight
         /// texts when choosing the date rows, checking the return date in mTripTypeChanged,
         /// building the return leg and validating, so renaming one means changing every comparison.
         /// </summary>
-        List<string> items = new() { "单程", "往返" };
+        List<string> tripTypes = new() { "单程", "往返" };
 
         [Parameter] public StringNumber index { get; set; } = 0;
 
@@ -148,11 +148,11 @@ namespace SyveNo.Components.Pages.Flight
             formBuilder.AddAttribute(30, "Centered", true);
             formBuilder.AddAttribute(31, "ChildContent", (RenderFragment)(tabsBuilder =>
             {
-                foreach (var item in items)
+                foreach (var tripType in tripTypes)
                 {
                     tabsBuilder.OpenComponent<MTab>(32);
-                    tabsBuilder.AddAttribute(33, "Value", (StringNumber)item);
-                    tabsBuilder.AddAttribute(34, "ChildContent", (RenderFragment)(tabBuilder => tabBuilder.AddContent(35, item)));
+                    tabsBuilder.AddAttribute(33, "Value", (StringNumber)tripType);
+                    tabsBuilder.AddAttribute(34, "ChildContent", (RenderFragment)(tabBuilder => tabBuilder.AddContent(35, tripType)));
                     tabsBuilder.CloseComponent();
                 }
             }));
@@ -509,14 +509,14 @@ namespace SyveNo.Components.Pages.Flight
                 }
                 // The control config is looked up by the current organization's settlement entity.
                 // Travel standards are looked up per organization, in HandleOnValidSubmit.
-                var flightControlApi = await _flightControlApi.GetDomesticFlightControl(userInfo.CurrentOrganization.SettlementEntityId);
-                if (!flightControlApi.Success || flightControlApi.Dto?.Config is null)
+                var resConfigControl = await _flightControlApi.GetDomesticFlightControl(userInfo.CurrentOrganization.SettlementEntityId);
+                if (!resConfigControl.Success || resConfigControl.Dto?.Config is null)
                 {
                     btnSearchDisabled = true;
                     await _popSvc.ShowToast($"未获取到【国内机票差旅管控】配置，请联系管理员 ", AlertTypes.Warning);
                     return;
                 }
-                flightState.ControlInfo = flightControlApi.Dto.Config;
+                flightState.ControlInfo = resConfigControl.Dto.Config;
 
 
                 var res = await _approvalApi.GetApproverRule(EnumApprovalOrderType.国内机票, userInfo.CurrentOrganization.Id);
@@ -706,19 +706,19 @@ namespace SyveNo.Components.Pages.Flight
                                                        {
                                                            if (passenger.SelectedOrganization?.Id is not null)
                                                            {
-                                                               var dtores = await _flightStandardApi.GetDomesticFlightStandard(passenger.SelectedOrganization.Id);
-                                                               if (dtores.Success && dtores.Dto is not null && dtores.Dto.Config is not null)
+                                                               var resStandard = await _flightStandardApi.GetDomesticFlightStandard(passenger.SelectedOrganization.Id);
+                                                               if (resStandard.Success && resStandard.Dto is not null && resStandard.Dto.Config is not null)
                                                                {
-                                                                   passenger.FlightStandards = dtores.Dto.Config;
+                                                                   passenger.FlightStandards = resStandard.Dto.Config;
                                                                }
                                                            }
                                                            return;
                                                        }
 
-                                                       var dtores1 = await _flightStandardApi.GetDomesticFlightStandard(userInfo.CurrentOrganization.Id);
-                                                       if (dtores1.Success && dtores1.Dto is not null && dtores1.Dto.Config is not null)
+                                                       var resBookerStandard = await _flightStandardApi.GetDomesticFlightStandard(userInfo.CurrentOrganization.Id);
+                                                       if (resBookerStandard.Success && resBookerStandard.Dto is not null && resBookerStandard.Dto.Config is not null)
                                                        {
-                                                           passenger.FlightStandards = dtores1.Dto.Config;
+                                                           passenger.FlightStandards = resBookerStandard.Dto.Config;
                                                        }
                                                    }));
                                                });
@@ -903,10 +903,10 @@ namespace SyveNo.Components.Pages.Flight
                 }
             }
 
-            var radonArrive = flightState.SearchRq.Approval?.CityList?.Where(q => q.Type == "目的地")?.FirstOrDefault();
-            if (radonArrive != null)
+            var arrival = flightState.SearchRq.Approval?.CityList?.Where(q => q.Type == "目的地")?.FirstOrDefault();
+            if (arrival != null)
             {
-                var dbArrive = desResponse.Where(q => q.CityId == radonArrive.CityId).FirstOrDefault();
+                var dbArrive = desResponse.Where(q => q.CityId == arrival.CityId).FirstOrDefault();
                 if (dbArrive != null)
                 {
                     // The arrival name is taken from the approval entry, while the departure name
@@ -914,7 +914,7 @@ namespace SyveNo.Components.Pages.Flight
                     flightState.SearchRq.Arrival = new ModelSelectedRegion()
                     {
                         CityCode = dbArrive.Code ?? "",
-                        CityName = radonArrive.CityName
+                        CityName = arrival.CityName
                     };
                 }
                 else
