@@ -97,7 +97,7 @@ namespace SyveNo.Components.Pages.Flight
                         cardBuilder.OpenComponent<MForm>(19);
                         // The form validates the shared SearchRq in flightState, so values the
                         // user enters go straight into state that other flight pages read.
-                        cardBuilder.AddAttribute(20, "Model", (object)flightState.SearchRq);
+                        cardBuilder.AddAttribute(20, "Model", flightState.SearchRq);
                         cardBuilder.AddAttribute(21, "EnableValidation", true);
                         cardBuilder.AddAttribute(22, "OnValidSubmit", EventCallback.Factory.Create(this, HandleOnValidSubmit));
                         cardBuilder.AddAttribute(23, "OnInvalidSubmit", EventCallback.Factory.Create(this, HandleOnInvalidSubmit));
@@ -522,7 +522,7 @@ namespace SyveNo.Components.Pages.Flight
                 var res = await _approvalApi.GetApproverRule(EnumApprovalOrderType.国内机票, userInfo.CurrentOrganization.Id);
                 if (!res.Success)
                 {
-                    await IPopupServiceExt.ShowToast(_popSvc, res.Message, AlertTypes.Warning);
+                    await _popSvc.ShowToast(res.Message, AlertTypes.Warning);
                 }
 
 
@@ -576,7 +576,7 @@ namespace SyveNo.Components.Pages.Flight
             catch (Exception ex)
             {
                 btnSearchDisabled = true;
-                await IPopupServiceExt.ShowToast(_popSvc, ex.Message, AlertTypes.Warning);
+                await _popSvc.ShowToast(ex.Message, AlertTypes.Warning);
             }
             finally
             {
@@ -730,7 +730,7 @@ namespace SyveNo.Components.Pages.Flight
                     var lookups = Task.WhenAll(tasks);
                     if (await Task.WhenAny(lookups, Task.Delay(20000)) != lookups)
                     {
-                        await IPopupServiceExt.ShowToast(_popSvc, $"未能成功获取所有人员的差旅标准，查询被终止，请稍候再试 ", AlertTypes.Warning);
+                        await _popSvc.ShowToast($"未能成功获取所有人员的差旅标准，查询被终止，请稍候再试 ", AlertTypes.Warning);
                         return;
                     }
                     await lookups;
@@ -960,7 +960,7 @@ namespace SyveNo.Components.Pages.Flight
             }
             else
             {
-                await IPopupServiceExt.ShowToast(_popSvc, "申请单日期范围已过当前日期", AlertTypes.Warning);
+                await _popSvc.ShowToast("申请单日期范围已过当前日期", AlertTypes.Warning);
                 flightState.SearchRq.DepartureDate = null;
                 flightState.SearchRq.ArrivalDate = null;
             }
