@@ -212,7 +212,7 @@ namespace SyveNo.Components.Pages.Flight
                                         check.AddContent(100, " - ");
                                         check.AddContent(101, segment.ArrivalAirport);
                                         check.AddContent(102, " ");
-                                        check.AddContent(103, (object)segment.DepartureTime);
+                                        check.AddContent(103, segment.DepartureTime);
                                     }));
                                     text.CloseComponent();
                                     text.CloseElement();
@@ -417,13 +417,13 @@ namespace SyveNo.Components.Pages.Flight
                         // the wait.
                         if (checkedTicket.UserOrganizationId != null)
                         {
-                            var resStancard = await _flightStandardApi.GetDomesticFlightStandard(checkedTicket.UserOrganizationId.Value);
-                            if (resStancard.Success && resStancard.Dto != null && resStancard.Dto.Config != null)
+                            var resStandard = await _flightStandardApi.GetDomesticFlightStandard(checkedTicket.UserOrganizationId.Value);
+                            if (resStandard.Success && resStandard.Dto != null && resStandard.Dto.Config != null)
                             {
                                 // A failed or empty response leaves FlightStandards unchanged
                                 // instead of clearing it. The check below treats null and an empty
                                 // list alike.
-                                checkedTicket.FlightStandards = resStancard.Dto.Config;
+                                checkedTicket.FlightStandards = resStandard.Dto.Config;
                             }
                         }
                     }));
@@ -450,7 +450,7 @@ namespace SyveNo.Components.Pages.Flight
 
             // A new Guid in the path gives every search its own URL, so navigating again always
             // opens the result page fresh instead of reusing the previous address.
-            _navManager.NavigateTo("/exchange-flight-list/" + Guid.NewGuid().ToString());
+            _navManager.NavigateTo("/exchange-flight-list/" + Guid.NewGuid());
         }
 
         protected override void OnInitialized()
