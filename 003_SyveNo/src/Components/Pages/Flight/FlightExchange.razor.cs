@@ -82,13 +82,13 @@ namespace SyveNo.Components.Pages.Flight
             if (flightState.ExchangeRq.CheckedTickets.Any(q => q.OverStandards.Count > 0))
             {
 
-                var r = await _basicConfigApi.GetBasicConfigKV("jpwbyy");
+                var resReasons = await _basicConfigApi.GetBasicConfigKV("jpwbyy");
 
-                if (r.Success)
+                if (resReasons.Success)
                 {
                     // A failed or empty config lookup leaves an empty option list, so the picker
                     // shows no choices rather than throwing.
-                    form.OverStandardReasonOptions= r.Dto?.Select(q=>new ModelSelectOption<string>
+                    form.OverStandardReasonOptions= resReasons.Dto?.Select(q=>new ModelSelectOption<string>
                     {
                         Value = q.Value,
                         Title = q.Value
@@ -111,20 +111,20 @@ namespace SyveNo.Components.Pages.Flight
             var req = form.ToDto(userInfo, flightState);
             if (flightState.ExchangeRq.TravelMode == EnumTravelMode.因公)
             {
-                var r = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.国内机票改签, userInfo.CurrentOrganization.Id);
-                if (r == null)
+                var approvalRule = await _approvalApi.GetApproverRule(Shares.Enums.EnumApprovalOrderType.国内机票改签, userInfo.CurrentOrganization.Id);
+                if (approvalRule == null)
                 {
                     await _popSvc.ShowToast("未获取到审批信息");
                     return;
                 }
-                if (!r.Success)
+                if (!approvalRule.Success)
                 {
-                    await _popSvc.ShowToast(r.Message);
+                    await _popSvc.ShowToast(approvalRule.Message);
                     return;
                 }
                 // Only an explicit false skips approval; a null Dto or null flag falls through to
                 // requiring approval.
-                if (r.Dto?.IsNeedApproval == false)
+                if (approvalRule.Dto?.IsNeedApproval == false)
                 {
                     req.ApplyNumber.NeedApprove = false;
                 }
@@ -157,16 +157,16 @@ namespace SyveNo.Components.Pages.Flight
                 var sign = await _signApi.CreateExchangeApplySign(req);
                 if (sign.Success && sign.Dto != null)
                 {
-                    var r3 = await _applyApi.CreateTicketExchangeApply(req, sign.Dto);
-                    if (r3.Success)
+                    var resApply = await _applyApi.CreateTicketExchangeApply(req, sign.Dto);
+                    if (resApply.Success)
                     {
                         // Opens the new apply on its order page; backType=home is passed along as
                         // a query value.
-                        _navManager.NavigateTo($"/order-flight-details/{r3.Dto.OrderId}?defaultApplyId={r3.Dto.Id}&backType=home",false,false);
+                        _navManager.NavigateTo($"/order-flight-details/{resApply.Dto.OrderId}?defaultApplyId={resApply.Dto.Id}&backType=home",false,false);
                     }
                     else
                     {
-                        await _popSvc.ShowToast(r3.Message, AlertTypes.Warning);
+                        await _popSvc.ShowToast(resApply.Message, AlertTypes.Warning);
                     }
                 }
                 else
