@@ -54,10 +54,10 @@ namespace SyveNo.Components.Pages.Flight
             // over-standard entry; otherwise OverStandardReasonOptions stays unset.
             if (flightState.RefundRq.CheckedTickets.Any(q=>q.OverStandards.Count>0))
             {
-                var res1 = await _basicConfigApi.GetBasicConfigKV("jpwbyy");
-                if (res1.Success)
+                var resReasons = await _basicConfigApi.GetBasicConfigKV("jpwbyy");
+                if (resReasons.Success)
                 {
-                    form.OverStandardReasonOptions = res1.Dto?.Select(q => new ModelSelectOption<string>
+                    form.OverStandardReasonOptions = resReasons.Dto?.Select(q => new ModelSelectOption<string>
                     {
                         Value = q.Value,
                         Title = q.Value
