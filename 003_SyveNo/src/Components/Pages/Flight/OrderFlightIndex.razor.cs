@@ -65,13 +65,13 @@ namespace SyveNo.Components.Pages.Flight
         /// Adds the Chinese year, month and day suffix to each picker column, for example 2024
         /// becomes "2024年".
         /// </summary>
-        private static string CustomFormatter(DatePrecision type, int val)
+        private static string CustomFormatter(DatePrecision type, int value)
         {
             return type switch
             {
-                DatePrecision.Year => $"{val}年",
-                DatePrecision.Month => $"{val}月",
-                DatePrecision.Day => $"{val}日",
+                DatePrecision.Year => $"{value}年",
+                DatePrecision.Month => $"{value}月",
+                DatePrecision.Day => $"{value}日",
                 _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
             };
         }
@@ -118,14 +118,14 @@ namespace SyveNo.Components.Pages.Flight
                 var res = await _orderApi.GetOrders(filterRequest.ToDto());
                 if (res.Success)
                 {
-                    var ary = res.Dto.List;
+                    var orders = res.Dto.List;
                     // An empty page marks the list as finished, which stops further automatic
                     // loads until the key changes.
-                    args.Status = ary.Count == 0
+                    args.Status = orders.Count == 0
                         ? InfiniteScrollLoadStatus.Empty
                         : InfiniteScrollLoadStatus.Ok;
 
-                    _items.AddRange(ary);
+                    _items.AddRange(orders);
                     // The page number advances only after a successful response, so a failed
                     // request is retried with the same page on the next load.
                     filterRequest.PageNum = filterRequest.PageNum + 1;
@@ -139,7 +139,7 @@ namespace SyveNo.Components.Pages.Flight
 
         private void Filter()
         {
-            var offset=TimeZoneInfo.Local;
+            var localZone=TimeZoneInfo.Local;
             // A new filter always restarts paging, otherwise the next load would continue from the
             // old page count.
             filterRequest.PageNum = 1;
@@ -151,7 +151,7 @@ namespace SyveNo.Components.Pages.Flight
                 // daylight saving; an end date therefore starts at midnight of that day.
                 filterRequest.BeginDate = new DateTimeOffset(filterRequest.BeginDateOnly.Year, 
                     filterRequest.BeginDateOnly.Month, filterRequest.BeginDateOnly.Day, 0,0,0,
-                    offset.BaseUtcOffset);
+                    localZone.BaseUtcOffset);
             }
             else
             {
@@ -161,7 +161,7 @@ namespace SyveNo.Components.Pages.Flight
             {
                 filterRequest.EndDate = new DateTimeOffset(filterRequest.EndDateOnly.Year,
                     filterRequest.EndDateOnly.Month, filterRequest.EndDateOnly.Day, 0, 0, 0,
-                    offset.BaseUtcOffset);
+                    localZone.BaseUtcOffset);
             }
             else
             {
@@ -173,7 +173,7 @@ namespace SyveNo.Components.Pages.Flight
             // Changing the key makes Blazor discard and recreate MInfiniteScroll, so it loads
             // again from page 1 with the cleared list; clearing _items alone would not trigger a
             // new load.
-            mInfiniteScrollKey = DateTime.Now;;
+            mInfiniteScrollKey = DateTime.Now;
         }
 
         private void ResetFilterRequest()
