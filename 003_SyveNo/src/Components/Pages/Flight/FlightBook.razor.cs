@@ -1000,7 +1000,7 @@ namespace SyveNo.Components.Pages.Flight
                     {
                         OfficeCode = route.SelectedRouteAndFare?.SelectedFare?.OfficeCodes[0] ?? ""
                     }
-                }); ;
+                });
             });
 
             // Passenger over-standard results must be computed before mApprovalRequired and before
@@ -1150,7 +1150,7 @@ namespace SyveNo.Components.Pages.Flight
             // Only adults can be booked online, which matches total counting adults only.
             if (flightState.SearchRq.Passengers.Any(q => q.PassengerType != EnumPassengerType.成人))
             {
-                await _popSvc.ShowToast("暂不支持非成人线上预订，可电话4000000000线下预订", AlertTypes.Warning);
+                await _popSvc.ShowToast($"暂不支持非成人线上预订，可电话{PhoneHelper.ServicePhone}线下预订", AlertTypes.Warning);
                 return false;
             }
 
