@@ -34,7 +34,6 @@ using System.Threading.Tasks;
 namespace SyveNo.Components.Pages.Flight
 {
     [Authorize]
-    [Authorize]
     [Route("/flight-book/{patch:guid}")]
     public class FlightBook : ComponentBase, IDisposable
     {

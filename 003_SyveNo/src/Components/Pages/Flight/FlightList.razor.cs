@@ -23,7 +23,7 @@ namespace SyveNo.Components.Pages.Flight
     /// (rebooking) route has none, so index keeps its default of 0 there.
     /// </summary>
     [Authorize, Route("/flight-list/{patch:guid}/{index:int}")]
-    [Authorize, Route("/exchange-flight-list/{patch:guid}")]
+    [Route("/exchange-flight-list/{patch:guid}")]
     public class FlightList : ComponentBase, IDisposable
     {
         /// <summary>

@@ -23,9 +23,8 @@ using ClientApi.Config;
 namespace SyveNo.Components.Pages.Flight
 {
     /// <summary>
-    /// Only signed-in users can open this page. Both attributes have the same effect as one.
+    /// Only signed-in users can open this page.
     /// </summary>
-    [Authorize]
     [Authorize]
     [Route("/flight-search")]
     public class FlightSearch : ComponentBase, IDisposable
