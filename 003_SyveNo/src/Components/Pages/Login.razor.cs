@@ -317,7 +317,7 @@ public class Login : ComponentBase, IDisposable
                     // clientInfo is persisted on success and on failure alike. On failure the
                     // domains are saved as empty strings, which hides the picture and changes the
                     // code field's hint.
-                    PreferencesHelper.SetObj("client_info", clientInfo);
+                    PreferencesHelper.SetObj(PreferencesConst.CLIENT_INFO, clientInfo);
                     return true;
                 }
                 else
@@ -325,7 +325,7 @@ public class Login : ComponentBase, IDisposable
                     clientInfo.PCDomain = "";
                     clientInfo.MobileDomain = "";
                     clientInfo.ServiceDomain = "";
-                    PreferencesHelper.SetObj("client_info", clientInfo);
+                    PreferencesHelper.SetObj(PreferencesConst.CLIENT_INFO, clientInfo);
                     await _popSvc.ShowToast("未检索到可用企业编号信息", AlertTypes.Warning);
                 }
             }
@@ -389,7 +389,7 @@ public class Login : ComponentBase, IDisposable
                     // The token is stored before the user info is loaded and the auth state is
                     // switched. Storing it later would change the order in which those steps see
                     // it.
-                    PreferencesHelper.SetObj("oauth_token", res.Dto ?? "");
+                    PreferencesHelper.SetObj(PreferencesConst.TOKEN, res.Dto ?? "");
                     await userSvc.GetUserInfo(true);
                     await ((ExternalAuthStateProvider)AuthenticationStateProvider).LogInAsync();
                     // The employee number and company code are remembered only after a successful

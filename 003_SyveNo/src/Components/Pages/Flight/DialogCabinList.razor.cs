@@ -619,7 +619,7 @@ public class DialogCabinList : ComponentBase, IDisposable
                 if (this.route == null)
                 {
                     // 数据超时时，提示选择航班
-                    await _popSvc.ShowToast($"未获取到舱位数据，请重新查询和选择航班", AlertTypes.Warning);
+                    await _popSvc.ShowToast("未获取到舱位数据，请重新查询和选择航班", AlertTypes.Warning);
                     dialog = false;
                 }
 
@@ -697,7 +697,7 @@ public class DialogCabinList : ComponentBase, IDisposable
             var result = await _popSvc.ConfirmAsync(param =>
             {
                 param.Title = "座位不足";
-                param.Content = $"预订人数超过了您所选择的舱位和价格对应的座位数量，无法完成预订";
+                param.Content = "预订人数超过了您所选择的舱位和价格对应的座位数量，无法完成预订";
                 param.OkText = "放弃";
                 param.CancelText = "取消";
             });
@@ -711,7 +711,7 @@ public class DialogCabinList : ComponentBase, IDisposable
             var result = await _popSvc.ConfirmAsync(param =>
             {
                 param.Title = "座位不足";
-                param.Content = $"待改签票数超过了您所选择的舱位和价格对应的座位数量，无法完成预订";
+                param.Content = "待改签票数超过了您所选择的舱位和价格对应的座位数量，无法完成预订";
                 param.OkText = "放弃";
                 param.CancelText = "取消";
             });
@@ -767,7 +767,7 @@ public class DialogCabinList : ComponentBase, IDisposable
                 var result = await _popSvc.ConfirmAsync(param =>
                 {
                     param.Title = "航班时间间隔限制";
-                    param.Content = $"该航班和前航班时间间隔不足2小时，无法线上预订";
+                    param.Content = "该航班和前航班时间间隔不足2小时，无法线上预订";
                     param.OkText = "放弃";
                     param.CancelText = "取消";
                 });
@@ -781,7 +781,7 @@ public class DialogCabinList : ComponentBase, IDisposable
                 var result = await _popSvc.ConfirmAsync(param =>
                 {
                     param.Title = "航班时间间隔限制";
-                    param.Content = $"回程航班早于去程航班，无法线上预订";
+                    param.Content = "回程航班早于去程航班，无法线上预订";
                     param.OkText = "放弃";
                     param.CancelText = "取消";
                 });

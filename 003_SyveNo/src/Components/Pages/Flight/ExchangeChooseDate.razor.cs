@@ -248,8 +248,8 @@ namespace SyveNo.Components.Pages.Flight
                                 // exchange request. GoToExchangeFlightSearch still checks the date
                                 // again, because the stored value can be empty or can be earlier
                                 // than today.
-                                row.AddComponentParameter(122, "Min", (DateOnly?)flightState.ExchangeRq.minDate);
-                                row.AddComponentParameter(123, "Max", (DateOnly?)flightState.ExchangeRq.maxDate);
+                                row.AddComponentParameter(122, "Min", flightState.ExchangeRq.minDate);
+                                row.AddComponentParameter(123, "Max", flightState.ExchangeRq.maxDate);
                                 row.AddComponentParameter(124, "Value", flightState.ExchangeRq.ExchangeDepartureDate);
                                 row.AddComponentParameter(125, "ValueChanged", EventCallback.Factory.Create<DateOnly?>(this, (DateOnly? value) => { flightState.ExchangeRq.ExchangeDepartureDate = value; }));
                                 row.CloseComponent();

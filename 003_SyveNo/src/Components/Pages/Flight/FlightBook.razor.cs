@@ -221,7 +221,7 @@ namespace SyveNo.Components.Pages.Flight
 
             builder.OpenComponent<ComUsersSelector>(9);
             builder.AddComponentParameter(10, "travelMode", flightState.SearchRq.TravelMode);
-            builder.AddComponentParameter(11, "hide", (bool?)true);
+            builder.AddComponentParameter(11, "hide", true);
             builder.AddComponentParameter(12, "onDone", EventCallback.Factory.Create(this, mPassengersChanged));
             builder.AddComponentParameter(13, "value", flightState.SearchRq.Passengers);
             builder.AddComponentParameter(14, "valueChanged", EventCallback.Factory.Create<List<ModelFlightPassenger>>(this, value => { flightState.SearchRq.Passengers = value; }));
@@ -332,7 +332,7 @@ namespace SyveNo.Components.Pages.Flight
             {
                 builder.AddComponentParameter(3, "required", required.Value);
             }
-            builder.AddComponentParameter(4, "dense", (bool?)true);
+            builder.AddComponentParameter(4, "dense", true);
             builder.AddComponentParameter(5, "ChildContent", content);
             builder.CloseComponent();
         }

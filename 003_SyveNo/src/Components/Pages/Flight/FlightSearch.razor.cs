@@ -351,8 +351,8 @@ namespace SyveNo.Components.Pages.Flight
                     contentBuilder.AddAttribute(145, "class", "do");
                     contentBuilder.OpenComponent<ComDatePicker>(146);
                     contentBuilder.AddAttribute(147, "Label", "去程日期");
-                    contentBuilder.AddAttribute(148, "Min", (DateOnly?)flightState.SearchRq.minDate);
-                    contentBuilder.AddAttribute(149, "Max", (DateOnly?)flightState.SearchRq.maxDate);
+                    contentBuilder.AddAttribute(148, "Min", flightState.SearchRq.minDate);
+                    contentBuilder.AddAttribute(149, "Max", flightState.SearchRq.maxDate);
                     contentBuilder.AddAttribute(150, "Value", flightState.SearchRq.DepartureDate);
                     contentBuilder.AddAttribute(151, "ValueChanged", EventCallback.Factory.Create<DateOnly?>(this, value => flightState.SearchRq.DepartureDate = value));
                     contentBuilder.CloseComponent();
@@ -378,8 +378,8 @@ namespace SyveNo.Components.Pages.Flight
                     contentBuilder.AddAttribute(161, "Align", "right");
                     contentBuilder.AddAttribute(162, "DepartureDate", flightState.SearchRq.DepartureDate);
                     contentBuilder.AddAttribute(163, "ArrivalDate", flightState.SearchRq.ArrivalDate);
-                    contentBuilder.AddAttribute(164, "Min", (DateOnly?)flightState.SearchRq.minDate);
-                    contentBuilder.AddAttribute(165, "Max", (DateOnly?)flightState.SearchRq.maxDate);
+                    contentBuilder.AddAttribute(164, "Min", flightState.SearchRq.minDate);
+                    contentBuilder.AddAttribute(165, "Max", flightState.SearchRq.maxDate);
                     // The range picker reports its dates as a list. DatesChanged maps that list
                     // onto the departure and return dates.
                     contentBuilder.AddAttribute(166, "ValueChanged", EventCallback.Factory.Create<List<DateOnly>>(this, dates => DatesChanged(dates)));
@@ -491,7 +491,7 @@ namespace SyveNo.Components.Pages.Flight
                 if (userInfo == null)
                 {
                     btnSearchDisabled = true;
-                    await _popSvc.ShowToast($"未获取到员工信息", AlertTypes.Warning);
+                    await _popSvc.ShowToast("未获取到员工信息", AlertTypes.Warning);
                     return;
                 }
                 if(flightState.SearchRq == null)
@@ -503,7 +503,7 @@ namespace SyveNo.Components.Pages.Flight
                 if (userInfo.CurrentOrganization == null)
                 {
                     btnSearchDisabled = true;
-                    await _popSvc.ShowToast($"未获取到员工当前组织信息，请联系管理员 ", AlertTypes.Warning);
+                    await _popSvc.ShowToast("未获取到员工当前组织信息，请联系管理员 ", AlertTypes.Warning);
                     return;
                 }
                 // The control config is looked up by the current organization's settlement entity.
@@ -512,7 +512,7 @@ namespace SyveNo.Components.Pages.Flight
                 if (!resConfigControl.Success || resConfigControl.Dto?.Config is null)
                 {
                     btnSearchDisabled = true;
-                    await _popSvc.ShowToast($"未获取到【国内机票差旅管控】配置，请联系管理员 ", AlertTypes.Warning);
+                    await _popSvc.ShowToast("未获取到【国内机票差旅管控】配置，请联系管理员 ", AlertTypes.Warning);
                     return;
                 }
                 flightState.ControlInfo = resConfigControl.Dto.Config;
@@ -729,7 +729,7 @@ namespace SyveNo.Components.Pages.Flight
                     var lookups = Task.WhenAll(tasks);
                     if (await Task.WhenAny(lookups, Task.Delay(20000)) != lookups)
                     {
-                        await _popSvc.ShowToast($"未能成功获取所有人员的差旅标准，查询被终止，请稍候再试 ", AlertTypes.Warning);
+                        await _popSvc.ShowToast("未能成功获取所有人员的差旅标准，查询被终止，请稍候再试 ", AlertTypes.Warning);
                         return;
                     }
                     await lookups;
@@ -752,7 +752,7 @@ namespace SyveNo.Components.Pages.Flight
             }
             catch
             {
-                await _popSvc.ShowToast($"发生了未知的错误，请稍候再试或联系管理员处理。 ", AlertTypes.Warning);
+                await _popSvc.ShowToast("发生了未知的错误，请稍候再试或联系管理员处理。 ", AlertTypes.Warning);
             }
             finally
             {
@@ -813,7 +813,7 @@ namespace SyveNo.Components.Pages.Flight
             {
                 if (flightState.SearchRq.ArrivalDate == null)
                 {
-                    await _popSvc.ShowToast($"往返行程返程时间必选", AlertTypes.Warning);
+                    await _popSvc.ShowToast("往返行程返程时间必选", AlertTypes.Warning);
                     return false;
                 }
                 else if (flightState.SearchRq.ArrivalDate < flightState.SearchRq.DepartureDate)

@@ -257,7 +257,7 @@ public class BtnToRefund : ComponentBase, IDisposable
         bool confirmed = await _popSvc.ConfirmAsync(param =>
         {
             param.Title = "线下退票提醒";
-            param.Content = "暂不支持线上退票，请先通过示例服务热线4000000000申请线下退票";
+            param.Content = $"暂不支持线上退票，请先通过示例服务热线{PhoneHelper.ServicePhone}申请线下退票";
             param.OkText = "拨号";
             param.CancelText = "取消";
         });
