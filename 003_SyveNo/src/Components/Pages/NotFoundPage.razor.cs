@@ -9,7 +9,7 @@ namespace SyveNo.Components.Pages
     public partial class NotFoundPage : ComponentBase
     {
         [Inject]
-        NavigationManager _navMagager { get; set; } = null!;
+        NavigationManager _navManager { get; set; } = null!;
         [Inject]
         IPopupService _popSvc { get; set; } = null!;
         protected override void OnInitialized()
@@ -17,7 +17,7 @@ namespace SyveNo.Components.Pages
             // Redirects straight to login on initialization, so the buttons in the markup are
             // rarely reached; the false arguments keep client-side routing without forcing a
             // reload.
-            _navMagager.NavigateTo("/login", false, false);
+            _navManager.NavigateTo("/login", false, false);
             base.OnInitialized();
         }
     }

@@ -8,7 +8,7 @@ namespace SyveNo.Components.Pages
     public partial class RedirectToLogin : ComponentBase
     {
         [Inject]
-        NavigationManager _navMagager { get; set; } = null!;
+        NavigationManager _navManager { get; set; } = null!;
         [Inject]
         IPopupService _popSvc { get; set; } = null!;
         protected override void OnInitialized()
@@ -22,7 +22,7 @@ namespace SyveNo.Components.Pages
             // only the first.
             await Task.Delay(2000);
             // Navigates without forcing a reload, keeping the app's client-side routing.
-            _navMagager.NavigateTo("/login", false, false);
+            _navManager.NavigateTo("/login", false, false);
             base.OnAfterRender(firstRender);
         }
     }
